@@ -1,0 +1,7 @@
+namespace SolnoLix.Core.Math
+{
+	public enum Orientation
+	{
+		Horizontal = 0, Vertical
+	}
+}

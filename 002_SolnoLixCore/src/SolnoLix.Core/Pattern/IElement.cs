@@ -1,0 +1,7 @@
+namespace SolnoLix.Core.Pattern
+{
+    public interface IElement
+    {
+        void Accept(IVisitor visitor);
+    }
+}

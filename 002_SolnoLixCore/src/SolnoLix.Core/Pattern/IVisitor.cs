@@ -1,0 +1,7 @@
+namespace SolnoLix.Core.Pattern
+{
+    public interface IVisitor
+    {
+        void Visit(IElement element);
+    }
+}

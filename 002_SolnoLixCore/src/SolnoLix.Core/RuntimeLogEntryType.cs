@@ -1,0 +1,8 @@
+namespace SolnoLix.Core
+{
+	public enum RuntimeLogEntryType
+	{
+		Information = 0,
+		Warning, Error
+	}
+}

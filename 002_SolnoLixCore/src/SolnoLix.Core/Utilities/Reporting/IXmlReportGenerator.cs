@@ -1,0 +1,11 @@
+using System;
+using System.Xml.Linq;
+
+namespace SolnoLix.Core.Utilities.Reporting
+{
+	public interface IXmlReportGenerator : IDisposable
+	{
+		string OutputFormat { get; }
+		XDocument GenerateXmlDocument();
+	}
+}

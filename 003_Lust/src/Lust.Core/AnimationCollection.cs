@@ -1,0 +1,12 @@
+using System.Collections.ObjectModel;
+
+namespace Lust
+{
+	public sealed class AnimationCollection : KeyedCollection<string, Animation>
+	{
+		protected override string GetKeyForItem(Animation items)
+		{
+			return items.Name;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace CydeNo.Screens
+{
+	public sealed class PostGameScreen
+	{
+		public PostGameScreen()
+		{
+		}
+	}
+}
