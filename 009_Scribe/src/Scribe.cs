@@ -50,7 +50,8 @@ namespace Scribe
         Jump,
         Function,
         Call,
-        Return
+        Return,
+        Link
     }
 
     public delegate ExpressionTree

@@ -22,7 +22,7 @@ namespace SolnoLix.Core.Utilities
 		{
 			get
 			{
-				var attribute = source.GetCustomAttribute<AssemblyTitleAttribute>(false);
+				var attribute = source.GetCustomAttribute<AssemblyTitleAttribute>();
 				return (attribute == null) ? string.Empty : attribute.Title;
 			}
 		}
@@ -37,7 +37,7 @@ namespace SolnoLix.Core.Utilities
 		{
 			get
 			{
-				var attribute = source.GetCustomAttribute<AssemblyProductAttribute>(false);
+				var attribute = source.GetCustomAttribute<AssemblyProductAttribute>();
 				return (attribute == null) ? string.Empty : attribute.Product;
 			}
 		}
@@ -52,7 +52,7 @@ namespace SolnoLix.Core.Utilities
 		{
 			get
 			{
-				var attribute = source.GetCustomAttribute<AssemblyDescriptionAttribute>(false);
+				var attribute = source.GetCustomAttribute<AssemblyDescriptionAttribute>();
 				return (attribute == null) ? string.Empty : attribute.Description;
 			}
 		}
@@ -67,7 +67,7 @@ namespace SolnoLix.Core.Utilities
 		{
 			get
 			{
-				var attribute = source.GetCustomAttribute<AssemblyCompanyAttribute>(false);
+				var attribute = source.GetCustomAttribute<AssemblyCompanyAttribute>();
 				return (attribute == null) ? string.Empty : attribute.Company;
 			}
 		}
@@ -82,7 +82,7 @@ namespace SolnoLix.Core.Utilities
 		{
 			get
 			{
-				var attribute = source.GetCustomAttribute<AssemblyCopyrightAttribute>(false);
+				var attribute = source.GetCustomAttribute<AssemblyCopyrightAttribute>();
 				return (attribute == null) ? string.Empty : attribute.Copyright;
 			}
 		}
@@ -111,7 +111,7 @@ namespace SolnoLix.Core.Utilities
 		{
 			get
 			{
-				var attribute = source.GetCustomAttribute<AssemblyFileVersionAttribute>(false);
+				var attribute = source.GetCustomAttribute<AssemblyFileVersionAttribute>();
 				return (attribute == null) ? AssemblyVersion : new Version(attribute.Version);
 			}
 		}

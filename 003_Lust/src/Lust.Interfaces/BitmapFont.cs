@@ -251,7 +251,7 @@ namespace Lust {
 			return MeasureString(text, 0, text.Length);
 		}
 
-		public void DrawString(Renderer renderer, string text, Rectangle bounds, Color color, TextFormatFlags flags, BitmapFontFormatter formatter, params IStringEffect[] effects) {
+		public void DrawString(Renderer renderer, string text, Rectangle bounds, Color color, TextFormatFlags flags, BitmapFontFormatter formatter = null, params IStringEffect[] effects) {
 			var stringBatch = CreateBatch(text, bounds, color, flags, false);
 
 			if(formatter != null) formatter.Apply(stringBatch);

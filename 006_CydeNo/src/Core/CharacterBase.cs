@@ -1,6 +1,4 @@
-using SolnoLix.Core.Singleton;
 using Microsoft.Xna.Framework.Graphics;
-using CydeNo.Resources;
 
 namespace CydeNo.Core
 {

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Yggdrasil.Components;
-using Yggdrasil.Geometry;
 using Yggdrasil.Mapping;
 using Yggdrasil.Utilities;
 

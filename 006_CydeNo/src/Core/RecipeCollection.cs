@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.IO;
 using Yggdrasil.Core;
-using Yggdrasil.Mechanics.Crafting;
 using Yggdrasil.UI;
 
 namespace CydeNo.Core

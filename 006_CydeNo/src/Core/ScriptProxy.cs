@@ -21,7 +21,7 @@ namespace CydeNo.Core
         public ScriptProxy(GameEngine gameEngine)
         {
             this.engine = gameEngine;
-            Helper.RegisterTaggedMethods(this, this.engine.ScriptVM);
+            Scribe.Helper.RegisterTaggedMethods(this, this.engine.ScriptVM);
         }
 
         [ScriptCommand("SpawnProjectile")]
@@ -34,7 +34,7 @@ namespace CydeNo.Core
                 {
                     ScriptText = string.Format("Remote_SpawnProjectile {0} '{1}' '{2}' {3} {4} {5} {6} {7} {8}", new object[] { type, ownerId, id, x, y, vx, vy, range, damage })
                 };
-                ((LocalLobby)this.engine.CurrentLobby).NetServer.Broadcast(packet, DeliveryMethod.UnreliableSequenced, new string[0]);
+                ((LocalLobby)this.engine.CurrentLobby).NetServer.Broadcast(packet, DeliveryMethod.Sequenced, new string[0]);
             }
             else
             {
@@ -42,7 +42,7 @@ namespace CydeNo.Core
                 {
                     ScriptText = string.Format("Remote_SpawnProjectile {0} '{1}' '{2}' {3} {4} {5} {6} {7} {8}", new object[] { type, ownerId, id, x, y, vx, vy, range, damage })
                 };
-                ((RemoteLobby)this.engine.CurrentLobby).NetClient.SendPacket(packet2, DeliveryMethod.UnreliableSequenced);
+                ((RemoteLobby)this.engine.CurrentLobby).NetClient.SendPacket(packet2, DeliveryMethod.Sequenced);
             }
         }
 
@@ -61,7 +61,7 @@ namespace CydeNo.Core
             }
             switch (DirectionHelper.FromXY(vx, vy))
             {
-                case Direction.Up:
+                case Direction.North:
                     {
                         Entity entity2 = new Entity(id);
                         entity2.Position = new Vector3(x, y, 0f);
@@ -71,7 +71,7 @@ namespace CydeNo.Core
                         this.engine.CurrentLobby.Map.Entities.Add(entity2);
                         return;
                     }
-                case Direction.Down:
+                case Direction.South:
                     {
                         Entity entity3 = new Entity(id);
                         entity3.Position = new Vector3(x, y, 0f);
@@ -81,7 +81,7 @@ namespace CydeNo.Core
                         this.engine.CurrentLobby.Map.Entities.Add(entity3);
                         return;
                     }
-                case Direction.Left:
+                case Direction.West:
                     {
                         Entity entity4 = new Entity(id);
                         entity4.Position = new Vector3(x, y, 0f);
@@ -113,15 +113,15 @@ namespace CydeNo.Core
                 AvatarComponent component = entity.GetComponent<AvatarComponent>();
                 Tuple<float, float> tuple = DirectionHelper.ToVector(component.Facing, 1f);
                 Vector2 vector = new Vector2(tuple.Item1, tuple.Item2);
-                if (component.Facing == Direction.Right)
+                if (component.Facing == Direction.East)
                 {
                     this.SpawnProjectile(type, ownerId, id, ((entity.X - component.Offset.X) + component.AnimationController.CurrentFrame.TextureRegion.Width) + 8f, (entity.Y - component.Offset.Y) + (component.AnimationController.CurrentFrame.TextureRegion.Height / 2) + 1f, vector.X * speed, vector.Y * speed, range, damage);
                 }
-                else if (component.Facing == Direction.Left)
+                else if (component.Facing == Direction.West)
                 {
                     this.SpawnProjectile(type, ownerId, id, ((entity.X - component.Offset.X) - 8f), (entity.Y - component.Offset.Y) + (component.AnimationController.CurrentFrame.TextureRegion.Height / 2) + 1f, vector.X * speed, vector.Y * speed, range, damage);
                 }
-                else if (component.Facing == Direction.Up)
+                else if (component.Facing == Direction.North)
                 {
                     this.SpawnProjectile(type, ownerId, id, entity.X, ((entity.Y - component.Offset.Y) - 8f), vector.X * speed, vector.Y * speed, range, damage);
                 }
@@ -147,7 +147,7 @@ namespace CydeNo.Core
                 {
                     ScriptText = string.Format("Remote_PerformMeleeAttack '{0}'", attackerId)
                 };
-                ((LocalLobby)this.engine.CurrentLobby).NetServer.Broadcast(packet, DeliveryMethod.UnreliableSequenced, new string[0]);
+                ((LocalLobby)this.engine.CurrentLobby).NetServer.Broadcast(packet, DeliveryMethod.Sequenced, new string[0]);
             }
             else
             {

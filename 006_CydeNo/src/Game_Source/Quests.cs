@@ -3,8 +3,6 @@ using SolnoLix.Core.Extensions;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Scribe.ContentPipeline;
-using Scribe.Core;
 
 namespace CydeNo.Core
 {

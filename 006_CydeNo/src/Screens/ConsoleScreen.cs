@@ -3,7 +3,6 @@ using SolnoLix.Core.Extensions;
 using Lust;
 using Microsoft.Xna.Framework;
 using CydeNo.Core;
-using Yggdrasil.Configuration;
 using Yggdrasil.UI;
 using Scribe;
 using Yggdrasil.Utilities;
@@ -51,7 +50,7 @@ namespace CydeNo.Screens
 				Height = uiFont.CharacterSet.LineHeight + 6,
 				IsActive = true,
 				Font = uiFont,
-				TextFormatFlags = TextFormatFlags.NoWrap
+				TextFormatFlags = TextFormatFlags.SingleLine
 			});
 
 			textBox.Focus();

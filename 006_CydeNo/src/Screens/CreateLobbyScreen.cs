@@ -160,7 +160,7 @@ namespace CydeNo.Screens
 
             if (Engine.CurrentLobby.IsHost)
             {
-                Engine.CurrentLobby.AddPlayer(Engine.CurrentLobby.LocalClient as LocalClient, true);
+                Engine.CurrentLobby.AddPlayer(Engine.CurrentLobby.LocalClient, true);
             }
 
             ScreenManager.AddScreen(new LobbyScreen());
@@ -218,9 +218,9 @@ namespace CydeNo.Screens
             var controlStyles = new[]
             {
                 new KeyValuePair<ControlState, IStyle>(ControlState.Normal, normalStyle),
-                new KeyValuePair<ControlState, IStyle>(ControlState.Focused, focusedStyle),
-                new KeyValuePair<ControlState, IStyle>(ControlState.Pressed, focusedStyle),
-                new KeyValuePair<ControlState, IStyle>(ControlState.Highlighted, normalStyle),
+                new KeyValuePair<ControlState, IStyle>(ControlState.Selected, focusedStyle),
+                new KeyValuePair<ControlState, IStyle>(ControlState.Active, focusedStyle),
+                new KeyValuePair<ControlState, IStyle>(ControlState.Hover, normalStyle),
                 new KeyValuePair<ControlState, IStyle>(ControlState.Disabled, disabledStyle)
             };
 
@@ -345,7 +345,7 @@ namespace CydeNo.Screens
                 IconSize = 32
             };
             Panel.Controls.Add(cancelActionLabel);
-            Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", keyboardAtlas, "B", controllerAtlas);
+            CydeNo.Utilities.Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", keyboardAtlas, "B", controllerAtlas);
             cancelActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             cancelActionLabel.Refresh();
             cancelActionLabel.RightAlign().BottomAlign();
@@ -359,7 +359,7 @@ namespace CydeNo.Screens
                 IconSize = 32
             };
             Panel.Controls.Add(selectActionLabel);
-            Helper.SetActionMaps(Engine, selectActionLabel, "Enter", keyboardAtlas, "A", controllerAtlas);
+            CydeNo.Utilities.Helper.SetActionMaps(Engine, selectActionLabel, "Enter", keyboardAtlas, "A", controllerAtlas);
             selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             selectActionLabel.Refresh();
             selectActionLabel.BottomAlign().PlaceLeftOf(cancelActionLabel, 10);

@@ -12,7 +12,6 @@ using CydeNo.Core;
 using CydeNo.UI;
 using CydeNo.Utilities;
 using Wrath;
-using Wrath.Audio;
 using Yggdrasil;
 using Yggdrasil.Components;
 using Yggdrasil.Core;
@@ -79,7 +78,7 @@ namespace CydeNo.Screens
 
 				TriggerableComponent triggerable = entity.Components.GetComponent<TriggerableComponent>();
 
-				if (triggerable != null && triggerable.ActivationType == ActivationType.Action &&
+				if (triggerable != null && triggerable.ActivationType == ActivationType.KeyPress &&
 					!String.IsNullOrWhiteSpace(triggerable.ActivationScript))
 				{
 					ScriptThread scriptThread = Engine.ScriptVM.LoadChunk(triggerable.ActivationScript);
@@ -172,14 +171,14 @@ namespace CydeNo.Screens
 				Name = "playerOneHud",
 				Size = new Point(147, 71),
 				Font = Content.Load<BitmapFont>("Fonts/kenpixel_small"),
-				Style = new TextureStyle()
+			};
+			FlatStyle.ApplyStyles(playerHud, new TextureStyle()
 				{
 					StyleTexture = Content.Load<Texture2D>("Textures/player_hud"),
 					BackgroundColor = Color.White,
 					TextColor = Color.White,
-					StyleDrawingMode = TextureStyleDrawingMode.Fit
-				}
-			};
+					StyleDrawingMode = TextureStyleDrawingMode.Stretch
+				});
 			Panel.Bounds = Engine.InnerSafeArea;
 			Panel.Controls.Add(playerHud);
 
@@ -300,7 +299,7 @@ namespace CydeNo.Screens
 					{
 						if (Engine.Keybindings.IsActionReleased(PlayerAction.Attack, PlayerIndex.One, true))
 						{
-							avatar.OnAttack();
+							avatar.OnAttack(false);
 							Engine.ScriptProxy.PerformMeleeAttack(Engine.CurrentLobby.LocalClient.Id);
 						}
 						else if (Engine.Keybindings.IsActionReleased(PlayerAction.Tool, PlayerIndex.One, true))
@@ -362,7 +361,7 @@ namespace CydeNo.Screens
 				if (player.ControlledEntity == null)
 					continue;
 
-				Rectangle entityRect = player.ControlledEntity.GetEntityRectangle();
+				Rectangle entityRect = CydeNo.Utilities.Helper.GetEntityRectangle(player.ControlledEntity);
 				Rectangle nameRect = entityRect;
 				nameRect.Inflate(300, 0);
 				nameRect.Offset(0, -uiFont.CharacterSet.LineHeight);

@@ -4,7 +4,6 @@ using System.Linq;
 using SolnoLix.Core;
 using SolnoLix.Core.Extensions;
 using SolnoLix.Core.Utilities;
-using SolnoLix.Pride.Extensions;
 using Lust;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -12,9 +11,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Scribe;
 using CydeNo.Core;
-using CydeNo.Core.Helpers;
 using CydeNo.Data;
-using CydeNo.Graphics;
 using CydeNo.Packets;
 using CydeNo.UI;
 using CydeNo.Utilities;
@@ -43,9 +40,7 @@ using Microsoft.Phone.Shell;
 using Yggdrasil;
 using Yggdrasil.Core;
 using Yggdrasil.Utilities;
-using Yggdrasil.Graphics;
 using Yggdrasil.UI;
-using Yggdrasil.Input;
 namespace CydeNo.Screens
 {
 	public sealed class MenuLobbyScreen : PanelScreen<GameEngine>
@@ -166,7 +161,7 @@ namespace CydeNo.Screens
 				this.mapPreviewTextureBox = new TextureBox() {
 					Position = new Point(x + 3, y + 3),
 					Size = new Point(400, 266),
-					DrawMode = TextureBoxDrawMode.Fill,
+					DrawMode = TextureBoxDrawMode.Scale,
 				}
 			);
 			y = this.mapPreviewTextureBox.Y + this.mapPreviewTextureBox.Height + 3;
@@ -245,7 +240,7 @@ namespace CydeNo.Screens
 						Text = "Empty",
 					}
 				);
-				this.playerLabels[i].ApplyStyles(new FlatStyle() {
+				FlatStyle.ApplyStyles(this.playerLabels[i], new FlatStyle() {
 					BackgroundColor = Color.Transparent,
 					BorderSize = 0,
 					TextColor = TeamHelper.GetTeamColor(Team.None),
@@ -258,7 +253,7 @@ namespace CydeNo.Screens
 						IsVisible = false,
 					}
 				);
-				this.playerReadyBoxes[i].ApplyStyles(
+				FlatStyle.ApplyStyles(this.playerReadyBoxes[i],
 					new KeyValuePair<ControlState, IStyle>(
 						ControlState.Normal,
 						new TextureStyle() {
@@ -269,7 +264,7 @@ namespace CydeNo.Screens
 						}
 					),
 					new KeyValuePair<ControlState, IStyle>(
-						ControlState.Pressed,
+						ControlState.Selected,
 						new TextureStyle() {
 							BackgroundColor = Color.Green,
 							StyleTexture = this.Content.Load<Texture2D>("Textures/ui"),
@@ -278,7 +273,7 @@ namespace CydeNo.Screens
 						}
 					),
 					new KeyValuePair<ControlState, IStyle>(
-						ControlState.MouseOver,
+						ControlState.Hover,
 						new TextureStyle() {
 							BackgroundColor = Color.Green,
 							StyleTexture = this.Content.Load<Texture2D>("Textures/ui"),
@@ -287,7 +282,7 @@ namespace CydeNo.Screens
 						}
 					),
 					new KeyValuePair<ControlState, IStyle>(
-						ControlState.MouseDown,
+						ControlState.Active,
 						new TextureStyle() {
 							BackgroundColor = Color.Green,
 							StyleTexture = this.Content.Load<Texture2D>("Textures/ui"),
@@ -322,8 +317,8 @@ namespace CydeNo.Screens
 					},
 				}
 			);
-			Helper.SetActionMaps<Wrath.InputDeviceGroup>(this.Engine, this.readyUpActionLabel, "Right Alt", PCkeys, "X", XBkeys);
-			this.readyUpActionLabel.CurrentMapping = Wrath.InputDeviceGroup.PC; // The current (initial) mapping. This is the input that should be shown first.
+			CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.readyUpActionLabel, "Right Alt", PCkeys, "X", XBkeys);
+			this.readyUpActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardAndMouse; // The current (initial) mapping. This is the input that should be shown first.
 			this.readyUpActionLabel.Refresh();
 			this.readyUpActionLabel.Text = this.Engine.CurrentLobby.LocalClient.IsReady ? "Not Ready" : "Ready";
 			this.readyUpActionLabel.LeftAlign().BottomAlign();
@@ -338,8 +333,8 @@ namespace CydeNo.Screens
 					},
 				}
 			);
-			Helper.SetActionMaps<Wrath.InputDeviceGroup>(this.Engine, this.cancelActionLabel, "Right Shift", PCkeys, "B", XBkeys);
-			this.cancelActionLabel.CurrentMapping = Wrath.InputDeviceGroup.PC; // The current (initial) mapping. This is the input that should be shown first.
+			CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.cancelActionLabel, "Right Shift", PCkeys, "B", XBkeys);
+			this.cancelActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardAndMouse; // The current (initial) mapping. This is the input that should be shown first.
 			this.cancelActionLabel.Refresh();
 			this.cancelActionLabel.PlaceRightOf(previousActionLabel, 32).AlignTopSide(previousActionLabel);
 			previousActionLabel = this.cancelActionLabel;
@@ -354,8 +349,8 @@ namespace CydeNo.Screens
 					IsEnabled = this.Engine.CurrentLobby.PreviousGameStats != null,
 				}
 			);
-			Helper.SetActionMaps<Wrath.InputDeviceGroup>(this.Engine, this.statsActionLabel, "Tab", PCkeys, "Back", XBkeys);
-			this.statsActionLabel.CurrentMapping = Wrath.InputDeviceGroup.PC; // The current (initial) mapping. This is the input that should be shown first.
+			CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.statsActionLabel, "Tab", PCkeys, "Back", XBkeys);
+			this.statsActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardAndMouse; // The current (initial) mapping. This is the input that should be shown first.
 			this.statsActionLabel.Refresh();
 			this.statsActionLabel.PlaceRightOf(previousActionLabel, 32).AlignTopSide(previousActionLabel);
 			previousActionLabel = this.statsActionLabel;
@@ -370,8 +365,8 @@ namespace CydeNo.Screens
 						},
 					}
 				);
-				Helper.SetActionMaps<Wrath.InputDeviceGroup>(this.Engine, this.startGameActionLabel, "Enter", PCkeys, "Start", XBkeys);
-				this.startGameActionLabel.CurrentMapping = Wrath.InputDeviceGroup.PC; // The current (initial) mapping. This is the input that should be shown first.
+				CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.startGameActionLabel, "Enter", PCkeys, "Start", XBkeys);
+				this.startGameActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardAndMouse; // The current (initial) mapping. This is the input that should be shown first.
 				this.startGameActionLabel.Refresh();
 				this.startGameActionLabel.PlaceRightOf(previousActionLabel, 32).AlignTopSide(previousActionLabel);
 				previousActionLabel = this.startGameActionLabel;
@@ -379,16 +374,16 @@ namespace CydeNo.Screens
 			previousActionLabel = this.statsActionLabel;
 		}
 		public override void HandleInput(float delta) {
-			if(this.Engine.Keybindings.IsActionReleased<PlayerAction>(PlayerAction.Attack)) {
+			if(this.Engine.Keybindings.IsActionReleased(PlayerAction.Attack)) {
 				this.ToggleReady();
 			}
-			if(this.Engine.Keybindings.IsActionReleased<PlayerAction>(PlayerAction.Cancel)) {
+			if(this.Engine.Keybindings.IsActionReleased(PlayerAction.Cancel)) {
 				this.BackToLobby();
 			}
-			if(this.Engine.Keybindings.IsActionReleased<PlayerAction>(PlayerAction.Stats)) {
+			if(this.Engine.Keybindings.IsActionReleased(PlayerAction.Stats)) {
 				this.ShowStats();
 			}
-			if(this.Engine.Keybindings.IsActionReleased<PlayerAction>(PlayerAction.Accept)) {
+			if(this.Engine.Keybindings.IsActionReleased(PlayerAction.Accept)) {
 				this.StartGame();
 			}
 			base.HandleInput(delta);
@@ -403,7 +398,7 @@ namespace CydeNo.Screens
 				}
 				Label label = this.playerLabels[i + 1];
 				label.Text = String.Format("{0}", client.Name);
-				label.ApplyStyles(new FlatStyle() {
+				FlatStyle.ApplyStyles(label, new FlatStyle() {
 					BackgroundColor = Color.Transparent,
 					BorderSize = 0,
 					TextColor = TeamHelper.GetTeamColor(client.Team),
@@ -415,7 +410,7 @@ namespace CydeNo.Screens
 			for(; i < 7; i++) {
 				Label label = this.playerLabels[i + 1];
 				label.Text = "Empty";
-				label.ApplyStyles(new FlatStyle() {
+				FlatStyle.ApplyStyles(label, new FlatStyle() {
 					BackgroundColor = Color.Transparent,
 					BorderSize = 0,
 					TextColor = TeamHelper.GetTeamColor(Team.None),

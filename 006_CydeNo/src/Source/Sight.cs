@@ -2,11 +2,8 @@ using SolnoLix.Core.Math;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Scribe.ContentPipeline;
-using Scribe.Core;
 using Yggdrasil.Components;
 using Yggdrasil.Core;
-using Yggdrasil.Graphics;
 using Yggdrasil.UI;
 
 namespace CydeNo.UI

@@ -144,9 +144,9 @@ namespace Sloth
 				throw new InvalidOperationException("Cannot start a server when it is already running.");
 
 			this.rawServer.Start();
+			this.isRunning = true;
 			this.thread = new Thread(new ParameterizedThreadStart(ThreadHandler));
 			this.thread.Start(new object[] { this, userData });
-			this.isRunning = true;
 			this.Key = this.rawServer.UniqueIdentifier.ToString();
 		}
 

@@ -15,6 +15,8 @@ namespace Sloth
 
     private Thread thread = null;
 
+    private readonly object disconnectLock = new object();
+
     public ClientSettings Settings { get; set; }
 
     public string Key { get; set; }
@@ -60,6 +62,7 @@ namespace Sloth
       RegisterPacketType<DisconnectPacket>();
       RegisterPacketType<MessagePacket>();
       RegisterPacketType<PingPacket>();
+      RegisterPacketType<ClientConnectedPacket>();
 
       rawClient = null;
 
@@ -122,7 +125,9 @@ namespace Sloth
 
     public PacketBase ReadPacket()
     {
-      NetIncomingMessage msg = rawClient.ReadMessage();
+      // Disconnect() may clear rawClient from another thread while this one reads.
+      NetClient raw = rawClient;
+      NetIncomingMessage msg = raw == null ? null : raw.ReadMessage();
 
       if (msg == null)
       {
@@ -146,6 +151,15 @@ namespace Sloth
 
           switch (status)
           {
+            case NetConnectionStatus.Disconnected:
+              Log("Status changed to {0} - \"{1}\".", status, reason);
+              if (ConnectionState != ConnectionState.Disconnected) {
+                ConnectionState = ConnectionState.Disconnected;
+                if (Disconnected != null) {
+                  Disconnected(reason);
+                }
+              }
+              break;
             default:
               Log("Status changed to {0} - \"{1}\".", status, reason);
               break;
@@ -172,7 +186,7 @@ namespace Sloth
             packet.Log(PacketLogFileName);
           }
 
-            rawClient.Recycle(msg);
+            raw.Recycle(msg);
 
           return packet;
         default:
@@ -215,6 +229,8 @@ namespace Sloth
     /// </param>
     public void Disconnect(string reason = null)
     {
+      // A refused connect disconnects from the read thread; the owner may disconnect at the same time.
+      lock (disconnectLock)
       if (rawClient != null) {
         SendPacket(new DisconnectPacket() { Reason = reason ?? string.Empty },
           DeliveryMethod.ReliableOrdered);

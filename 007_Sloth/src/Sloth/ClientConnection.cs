@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using Lidgren.Network;
 
@@ -28,6 +29,8 @@ namespace Sloth
     }
 
     public ConnectionState State { get; set; }
+
+    public DateTime LastPingTime { get; set; }
 
     public ClientConnection(Server server, NetConnection rawConnection)
     {

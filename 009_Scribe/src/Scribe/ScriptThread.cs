@@ -92,6 +92,7 @@ namespace Scribe
 						}
 						
 					case ExpressionType.Label:
+					case ExpressionType.Link:
 						{
 							// We don't care about labels - move along
 							currentNode = (currentNode.Children.Length > 0) ? currentNode.Children[0] : null;

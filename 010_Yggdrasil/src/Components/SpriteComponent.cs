@@ -1,7 +1,9 @@
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Lust;
+using Yggdrasil.Core;
 
 namespace Yggdrasil.Components
 {
@@ -77,6 +79,38 @@ namespace Yggdrasil.Components
                 renderer.DrawTexture(Texture, new Vector2(Parent.X, Parent.Y), TextureRegion, Tint, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, Parent.Z);
 
             base.Draw(renderer);
+        }
+
+        /// <summary>
+        /// Serializes the component into a binary writer.
+        /// </summary>
+        /// <param name="writer">The binary writer to which to serialize the component.</param>
+        public override void Serialize(BinaryWriter writer)
+        {
+            writer.Write(Texture != null ? Texture.Name ?? string.Empty : string.Empty);
+            writer.Write(Tint.PackedValue);
+            writer.Write(TextureRegion.HasValue);
+
+            if (TextureRegion.HasValue)
+            {
+                writer.Write(TextureRegion.Value.X);
+                writer.Write(TextureRegion.Value.Y);
+                writer.Write(TextureRegion.Value.Width);
+                writer.Write(TextureRegion.Value.Height);
+            }
+        }
+
+        /// <summary>
+        /// Deserializes a component from a binary reader.
+        /// </summary>
+        /// <param name="reader">The binary reader containing the data for a serialized component.</param>
+        /// <param name="gameEngine">The game engine instance performing the deserialization.</param>
+        public override void Deserialize(BinaryReader reader, GameEngineBase gameEngine)
+        {
+            string textureAssetName = reader.ReadString();
+            Texture = string.IsNullOrEmpty(textureAssetName) ? null : gameEngine.Content.Load<Texture2D>(textureAssetName);
+            Tint = new Color(reader.ReadUInt32());
+            TextureRegion = reader.ReadBoolean() ? new Rectangle(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32()) : (Rectangle?)null;
         }
 
         /// <summary>

@@ -135,8 +135,8 @@ namespace Yggdrasil.Mapping {
 
         if(InputManager.Mouse.IsButtonPressed(MouseButton.Left, true))
           movement = InputManager.Mouse.Movement.ToVector2();
-        else if(InputManager.TouchPanel.IsPointerPressed(PointerIndex.First))
-          movement = InputManager.TouchPanel.GetPointerMovement(PointerIndex.First).ToVector2();
+        else if(InputManager.TouchPanel.IsPointerPressed(PointerIndex.One))
+          movement = InputManager.TouchPanel.GetPointerMovement(PointerIndex.One).ToVector2();
         else if(InputManager.PlayerOneGamePad.GetThumbStickPosition(Buttons.LeftStick) != Vector2.Zero)
           movement = new Vector2(
             InputManager.PlayerOneGamePad.GetThumbStickPosition(Buttons.LeftStick).X * 10,
@@ -153,7 +153,7 @@ namespace Yggdrasil.Mapping {
         }
 
         if(movement != Vector2.Zero)
-          this.Camera.Position += movement.ToVector3();
+          this.Camera.Position += movement.ToVector3(0f);
       }
 
       base.HandleInput(delta);

@@ -335,7 +335,7 @@ namespace Yggdrasil.UI {
               new FlatStyle {
                 TextColor = hintColor
               },
-              this.TextFormatFlags);
+              this.TextFormatFlags, null);
           }
         }
       }

@@ -98,7 +98,7 @@ namespace Yggdrasil.UI
 
                 LayoutItem panel = new LayoutItem { Index = -1, Position = new Point(0, 0), Size = new Point(iconSize + messageBoxWidth, messageBoxHeight), IsVisible = true, Styles = Notification.DefaultTheme };
                 LayoutItem iconPictureBox = new LayoutItem { Index = 0, Position = new Point(0, (messageBoxHeight - iconSize) / 2), Size = new Point(iconSize, iconSize), IsVisible = true, Styles = FlatStyle.ClearTheme };
-                LayoutItem messageLabel = new LayoutItem { Index = 1, Position = new Point(iconSize, 0), Size = new Point(messageBoxWidth, messageBoxHeight), IsVisible = true, Styles = FlatStyle.ClearTheme, TextFormatFlags = TextFormatFlags.Left | TextFormatFlags.VCenter };
+                LayoutItem messageLabel = new LayoutItem { Index = 1, Position = new Point(iconSize, 0), Size = new Point(messageBoxWidth, messageBoxHeight), IsVisible = true, Styles = FlatStyle.ClearTheme, TextFormatFlags = TextFormatFlags.Left | TextFormatFlags.VerticalCenter };
 
                 return new Layout { Items = new[] { panel, iconPictureBox, messageLabel } };
             }
@@ -114,7 +114,7 @@ namespace Yggdrasil.UI
 
                 LayoutItem panel = new LayoutItem { Index = -1, Position = new Point(0, 0), Size = new Point(messageBoxWidth, messageBoxHeight), IsVisible = true, Styles = Notification.DefaultTheme };
                 LayoutItem iconPictureBox = new LayoutItem { Index = 0, Position = new Point(0, (messageBoxHeight - iconSize) / 2), Size = new Point(iconSize, iconSize), IsVisible = false, Styles = FlatStyle.ClearTheme };
-                LayoutItem messageLabel = new LayoutItem { Index = 1, Position = new Point(0, 0), Size = new Point(messageBoxWidth, messageBoxHeight), IsVisible = true, Styles = FlatStyle.ClearTheme, TextFormatFlags = TextFormatFlags.Left | TextFormatFlags.VCenter };
+                LayoutItem messageLabel = new LayoutItem { Index = 1, Position = new Point(0, 0), Size = new Point(messageBoxWidth, messageBoxHeight), IsVisible = true, Styles = FlatStyle.ClearTheme, TextFormatFlags = TextFormatFlags.Left | TextFormatFlags.VerticalCenter };
 
                 return new Layout { Items = new[] { panel, iconPictureBox, messageLabel } };
             }

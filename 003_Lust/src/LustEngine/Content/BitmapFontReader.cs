@@ -1,6 +1,5 @@
 using SolnoLix.Core.Extensions;
 using Lust.Extensions;
-using Lust.Graphics.Font;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

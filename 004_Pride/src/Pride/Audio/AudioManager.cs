@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SolnoLix.Core.Extensions;
-using SolnoLix.Core.Collections;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

@@ -70,6 +70,8 @@ namespace Scribe.Content
 			ExpressionTreeNode root = ReadTreeNode(reader, ref nodes);
 			UpdateNode(root, nodes);
 			existingInstance.ExpressionTree = new ExpressionTree(root);
+			foreach(ExpressionTreeNode node in nodes.Values)
+				node.Parent = existingInstance.ExpressionTree;
 			return existingInstance;
 		}
     }

@@ -1,11 +1,7 @@
 using System.IO;
 using Yggdrasil.Components;
 using Yggdrasil.Core;
-using Yggdrasil.Logging;
-using Yggdrasil.Scripting;
-using Yggdrasil.Serialization;
 using CydeNo.Utilities;
-using Yggdrasil.Security.Cryptography;
 using Microsoft.Xna.Framework;
 using CydeNo.Core;
 

@@ -5,8 +5,6 @@ using SolnoLix.Core.Extensions;
 using Microsoft.Xna.Framework;
 using CydeNo.Utilities;
 using Yggdrasil.Core;
-using Yggdrasil.Maps;
-using Yggdrasil.Util;
 using Yggdrasil.Utilities;
 
 #endregion

@@ -1,6 +1,5 @@
 #region Using Statements
 
-using SolnoLix.Core.Collections;
 using System;
 using System.Collections;
 using System.Collections.Generic;

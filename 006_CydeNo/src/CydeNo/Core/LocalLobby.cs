@@ -365,7 +365,7 @@ namespace CydeNo.Core
 
         public void SendGameState(bool forceState)
         {
-            NetServer.Broadcast(new GameStatePacket(Engine, forceState), forceState ? DeliveryMethod.ReliableOrdered : DeliveryMethod.Unreliable);
+            NetServer.Broadcast(new GameStatePacket(Engine, forceState), forceState ? DeliveryMethod.ReliableOrdered : DeliveryMethod.Standard);
         }
 
         public void SendMessage(string message)

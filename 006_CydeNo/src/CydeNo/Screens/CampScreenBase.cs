@@ -73,7 +73,7 @@ namespace CydeNo.Screens
                 button.Position = new Point(lastX, 3);
                 button.Size = new Point(width, this.tabsContainer.Height - 6);
                 button.Text = kvp.Item1;
-                button.TextFormatFlags = Lust.TextFormatFlags.CenterHorizontal | Lust.TextFormatFlags.CenterVertical;
+                button.TextFormatFlags = Lust.TextFormatFlags.HorizontalCenter | Lust.TextFormatFlags.VerticalCenter;
                 int tabIndex = index;
                 button.Clicked = (clickedControl, clickedButton, clickedX, clickedY) => { this.SelectedPageIndex = tabIndex; };
                 this.tabsContainer.Controls.Add(button);

@@ -45,8 +45,8 @@ namespace CydeNo.Screens
                 IconSize = 32
             };
 
-            Helper.SetActionMaps(Engine, closeLabel, "Right Shift", pcKeyAtlas, "B", xboxButtonAtlas);
-            closeLabel.CurrentMapping = InputDeviceGroup.PC;
+            CydeNo.Utilities.Helper.SetActionMaps(Engine, closeLabel, "Right Shift", pcKeyAtlas, "B", xboxButtonAtlas);
+            closeLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             closeLabel.Refresh();
 
             closeLabel.RightAlign(Engine.InnerSafeArea).BottomAlign(Engine.InnerSafeArea);

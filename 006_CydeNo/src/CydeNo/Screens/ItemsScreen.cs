@@ -165,8 +165,8 @@ namespace CydeNo.Screens
 				TextIsOnRight = true,
 				IconSize = 32
 			});
-			Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", keyAtlas, "B", buttonAtlas);
-			cancelActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardMouse;
+			CydeNo.Utilities.Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", keyAtlas, "B", buttonAtlas);
+			cancelActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardAndMouse;
 			cancelActionLabel.Refresh();
 			cancelActionLabel.RightAlign().BottomAlign();
 
@@ -178,8 +178,8 @@ namespace CydeNo.Screens
 				TextIsOnRight = true,
 				IconSize = 32
 			});
-			Helper.SetActionMaps(Engine, selectActionLabel, "Enter", keyAtlas, "A", buttonAtlas);
-			selectActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardMouse;
+			CydeNo.Utilities.Helper.SetActionMaps(Engine, selectActionLabel, "Enter", keyAtlas, "A", buttonAtlas);
+			selectActionLabel.CurrentMapping = Wrath.InputDeviceGroup.KeyboardAndMouse;
 			selectActionLabel.Refresh();
 			selectActionLabel.BottomAlign().PlaceLeftOf(cancelActionLabel, 10);
 		}

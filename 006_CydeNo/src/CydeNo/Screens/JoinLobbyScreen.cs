@@ -171,9 +171,9 @@ namespace CydeNo.Screens
          lock (Engine.CurrentLobby)
             Engine.CurrentLobby.Map = Engine.Content.Load<GameMap>(@"Data/lobby");
 
-         Settings.Default.JoinHost = hostTextBox.Text;
-         Settings.Default.JoinPort = portTextBox.Text;
-         Settings.Default.Save();
+         Properties.Settings.Default.JoinHost = hostTextBox.Text;
+         Properties.Settings.Default.JoinPort = portTextBox.Text;
+         Properties.Settings.Default.Save();
 
          Engine.WaitingForInformation = true;
 
@@ -229,10 +229,10 @@ namespace CydeNo.Screens
 
          var flatStyles = new KeyValuePair<ControlState, IStyle>[] 
          { 
-            new KeyValuePair<ControlState, IStyle>(ControlState.Enabled, defaultStyle), 
-            new KeyValuePair<ControlState, IStyle>(ControlState.Hovered, highlightedStyle),
-            new KeyValuePair<ControlState, IStyle>(ControlState.Focused, highlightedStyle), 
-            new KeyValuePair<ControlState, IStyle>(ControlState.Featured, defaultStyle),
+            new KeyValuePair<ControlState, IStyle>(ControlState.Normal, defaultStyle), 
+            new KeyValuePair<ControlState, IStyle>(ControlState.Hover, highlightedStyle),
+            new KeyValuePair<ControlState, IStyle>(ControlState.Selected, highlightedStyle), 
+            new KeyValuePair<ControlState, IStyle>(ControlState.Active, defaultStyle),
             new KeyValuePair<ControlState, IStyle>(ControlState.Disabled, disabledStyle)
          };
 
@@ -270,7 +270,7 @@ namespace CydeNo.Screens
          hostTextBox = new TextBox();
          hostTextBox.Font = titleFont;
          hostTextBox.Hint = "Host";
-         hostTextBox.Text = Settings.Default.JoinHost;
+         hostTextBox.Text = Properties.Settings.Default.JoinHost;
          hostTextBox.Position = new Point(Margin, hostLabel.Y + hostLabel.Height + Margin);
          hostTextBox.Size = new Point(Width, lineHeightPlus2);
          hostTextBox.TextFormatFlags = textFormatFlags;
@@ -292,7 +292,7 @@ namespace CydeNo.Screens
          portTextBox = new TextBox();
          portTextBox.Font = titleFont;
          portTextBox.Hint = "Port";
-         portTextBox.Text = Settings.Default.JoinPort;
+         portTextBox.Text = Properties.Settings.Default.JoinPort;
          portTextBox.Position = new Point(Margin, portLabel.Y + portLabel.Height);
          portTextBox.Size = new Point(Width, lineHeightPlus2);
          portTextBox.TextFormatFlags = textFormatFlags;
@@ -367,8 +367,8 @@ namespace CydeNo.Screens
             IconSize = 32
          });
 
-         Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", padTextures, "B", buttonTextures);
-         cancelActionLabel.CurrentMapping = InputDeviceGroup.KeyboardMouse;
+         CydeNo.Utilities.Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", padTextures, "B", buttonTextures);
+         cancelActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
          cancelActionLabel.Refresh();
          cancelActionLabel.RightAlign().BottomAlign();
 
@@ -381,8 +381,8 @@ namespace CydeNo.Screens
             IconSize = 32
          });
 
-         Helper.SetActionMaps(Engine, selectActionLabel, "Enter", padTextures, "A", buttonTextures);
-         selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardMouse;
+         CydeNo.Utilities.Helper.SetActionMaps(Engine, selectActionLabel, "Enter", padTextures, "A", buttonTextures);
+         selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
          selectActionLabel.Refresh();
          selectActionLabel.BottomAlign().PlaceLeftOf(cancelActionLabel, 10);
 

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Yggdrasil.UI;
 using Wrath;
@@ -12,7 +11,6 @@ using Yggdrasil.Utilities;
 using Yggdrasil.Core;
 using Pride;
 using Lust;
-using Sloth.Utilities;
 using CydeNo.UI;
 
 namespace CydeNo.Screens
@@ -108,12 +106,12 @@ namespace CydeNo.Screens
             this.enableMusicLabel.Text = "Music";
             this.enableMusicLabel.Width = this.Panel.Width;
             this.enableMusicLabel.Height = optionFont.CharacterSet.LineHeight;
-            this.enableMusicLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.enableMusicLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             currentControl = this.enableMusicLabel;
                         
             this.enableMusicScroller.Width = this.Panel.Width;
             this.enableMusicScroller.Height = titleFont.CharacterSet.LineHeight;
-            this.enableMusicScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.enableMusicScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.enableMusicScroller.Tag = 0;
             this.enableMusicScroller.MouseEntered = delegate(Control control, Int32 x, Int32 y)
             {
@@ -135,13 +133,13 @@ namespace CydeNo.Screens
             this.musicLevelLabel.Text = "Music Level";
             this.musicLevelLabel.Width = this.Panel.Width;
             this.musicLevelLabel.Height = optionFont.CharacterSet.LineHeight;
-            this.musicLevelLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.musicLevelLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.musicLevelLabel.PlaceBelow(currentControl, optionFont.CharacterSet.LineHeight / 2);
             currentControl = this.musicLevelLabel;
 
             this.musicLevelScroller.Width = this.Panel.Width;
             this.musicLevelScroller.Height = titleFont.CharacterSet.LineHeight;
-            this.musicLevelScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.musicLevelScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.musicLevelScroller.Tag = 1;
             this.musicLevelScroller.MouseEntered = delegate(Control control, Int32 x, Int32 y)
             {
@@ -160,13 +158,13 @@ namespace CydeNo.Screens
             this.enableSoundEffectsLabel.Text = "SoundEffects";
             this.enableSoundEffectsLabel.Width = this.Panel.Width;
             this.enableSoundEffectsLabel.Height = optionFont.CharacterSet.LineHeight;
-            this.enableSoundEffectsLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.enableSoundEffectsLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.enableSoundEffectsLabel.PlaceBelow(currentControl, optionFont.CharacterSet.LineHeight / 2);
             currentControl = this.enableSoundEffectsLabel;
 
             this.enableSoundEffectsScroller.Width = this.Panel.Width;
             this.enableSoundEffectsScroller.Height = titleFont.CharacterSet.LineHeight;
-            this.enableSoundEffectsScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.enableSoundEffectsScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.enableSoundEffectsScroller.Tag = 2;
             this.enableSoundEffectsScroller.MouseEntered = delegate(Control control, Int32 x, Int32 y)
             {
@@ -188,13 +186,13 @@ namespace CydeNo.Screens
             this.soundEffectsLevelLabel.Text = "Sound Effects Level";
             this.soundEffectsLevelLabel.Width = this.Panel.Width;
             this.soundEffectsLevelLabel.Height = optionFont.CharacterSet.LineHeight;
-            this.soundEffectsLevelLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.soundEffectsLevelLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.soundEffectsLevelLabel.PlaceBelow(currentControl, optionFont.CharacterSet.LineHeight / 2);
             currentControl = this.soundEffectsLevelLabel;
 
             this.soundEffectsLevelScroller.Width = this.Panel.Width;
             this.soundEffectsLevelScroller.Height = titleFont.CharacterSet.LineHeight;
-            this.soundEffectsLevelScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.soundEffectsLevelScroller.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.soundEffectsLevelScroller.Tag = 3;
             this.soundEffectsLevelScroller.MouseEntered = delegate(Control control, Int32 x, Int32 y)
             {
@@ -213,7 +211,7 @@ namespace CydeNo.Screens
             this.acceptLabel.Text = "Accept";
             this.acceptLabel.Width = this.Panel.Width;
             this.acceptLabel.Height = optionFont.CharacterSet.LineHeight;
-            this.acceptLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.acceptLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.acceptLabel.Tag = 4;
             this.acceptLabel.MouseEntered = delegate(Control control, Int32 x, Int32 y)
             {
@@ -239,7 +237,7 @@ namespace CydeNo.Screens
             this.backLabel.Text = "Cancel";
             this.backLabel.Width = this.Panel.Width;
             this.backLabel.Height = optionFont.CharacterSet.LineHeight;
-            this.backLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalAlignmentMiddle;
+            this.backLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.VerticalCenter;
             this.backLabel.Tag = 5;
             this.backLabel.MouseEntered = delegate(Control control, Int32 x, Int32 y)
             {
@@ -258,13 +256,13 @@ namespace CydeNo.Screens
             var sonyButtonIcons = this.Content.Load<TextureAtlas>("Data/xbox_buttons");
 
             this.Panel.Controls.Add(this.cancelActionLabel = new MappedActionLabel<InputDeviceGroup>() { Name = "cancelActionLabel", Text = "Cancel", Font = this.Content.Load<BitmapFont>("Fonts/PortLligatSlab"), TextIsOnRight = true, IconSize = 32 });
-            Helper.SetActionMaps(this.Engine, this.cancelActionLabel, "Esc", keyButtonIcons, "B", sonyButtonIcons);
+            CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.cancelActionLabel, "Esc", keyButtonIcons, "B", sonyButtonIcons);
             this.cancelActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             this.cancelActionLabel.Refresh();
             this.cancelActionLabel.RightAlign().BottomAlign();
 
             this.Panel.Controls.Add(this.selectActionLabel = new MappedActionLabel<InputDeviceGroup>() { Name = "selectActionLabel", Text = "Select", Font = this.Content.Load<BitmapFont>("Fonts/PortLligatSlab"), TextIsOnRight = true, IconSize = 32 });
-            Helper.SetActionMaps(this.Engine, this.selectActionLabel, "Enter", keyButtonIcons, "A", sonyButtonIcons);
+            CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.selectActionLabel, "Enter", keyButtonIcons, "A", sonyButtonIcons);
             this.selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             this.selectActionLabel.Refresh();
             this.selectActionLabel.BottomAlign().PlaceLeftOf(this.cancelActionLabel, 10);

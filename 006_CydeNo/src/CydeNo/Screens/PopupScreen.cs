@@ -108,7 +108,7 @@ namespace CydeNo.Screens
             FlatStyle.ApplyStyles(this.Panel, new TextureStyle
             {
                 StyleTexture = this.Content.Load<Texture2D>(@"Textures/ui"),
-                StyleDrawingMode = TextureStyleDrawingMode.RoundedRectangle,
+                StyleDrawingMode = TextureStyleDrawingMode.Grid9,
                 StyleTextureRegion = new Rectangle(0, 0, 33, 33),
             });
             this.messageLabel = new Label();
@@ -117,7 +117,7 @@ namespace CydeNo.Screens
             messageLabel.Position = new Point(messagePadding, messagePadding);
             messageLabel.Size = new Point(panelWidth - (2 * messagePadding), panelHeight - font.CharacterSet.LineHeight - (4 * messagePadding));
             messageLabel.Text = this.message;
-            messageLabel.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.WrapText;
+            messageLabel.TextFormatFlags = TextFormatFlags.Center;
             this.Panel.Controls.Add(messageLabel);
 
             this.acceptButton = new Label();
@@ -125,7 +125,7 @@ namespace CydeNo.Screens
             this.acceptButton.Position = new Point(messageLabel.X, messageLabel.Y + messageLabel.Height + (2 * messagePadding));
             this.acceptButton.Size = new Point((panelWidth - (4 * messagePadding)) / 2, font.CharacterSet.LineHeight);
             this.acceptButton.Text = buttonTexts[0];
-            this.acceptButton.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.WrapText;
+            this.acceptButton.TextFormatFlags = TextFormatFlags.Center;
             this.acceptButton.Clicked = (control, button, x, y) =>
             {
                 // Call the callbacks
@@ -145,7 +145,7 @@ namespace CydeNo.Screens
                 this.cancelButton.Position = new Point(this.acceptButton.X + this.acceptButton.Width + (2 * messagePadding), this.acceptButton.Y);
                 this.cancelButton.Size = this.acceptButton.Size;
                 this.cancelButton.Text = buttonTexts[1];
-                this.cancelButton.TextFormatFlags = TextFormatFlags.Center | TextFormatFlags.WrapText;
+                this.cancelButton.TextFormatFlags = TextFormatFlags.Center;
                 this.cancelButton.Clicked = (control, button, x, y) =>
                 {
                     // Call the callbacks

@@ -246,13 +246,13 @@ namespace CydeNo.Screens
                                               IconSize = 32,
                                           });
 
-            Helper.SetActionMaps(this.Engine, selectActionLabel,
+            CydeNo.Utilities.Helper.SetActionMaps(this.Engine, selectActionLabel,
                                  @"Enter",
                                  pcKeysTextureAtlas,
                                  @"A",
                                  xboxButtonsTextureAtlas);
 
-            selectActionLabel.CurrentMapping = InputDeviceGroup.Keyboard;
+            selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             selectActionLabel.Refresh();
             selectActionLabel.RightAlign().BottomAlign();
             

@@ -59,7 +59,7 @@ namespace CydeNo.UI
 			InternalControls.Add(avatarTextureBox = new TextureBox()
 				{
 					Name = "avatarTextureBox",
-					DrawMode = TextureBoxDrawMode.SnapCenter,
+					DrawMode = TextureBoxDrawMode.Center,
 					Parent = this,
 				});
 			InternalControls.Add(descriptionLabel = new Label()

@@ -8,7 +8,6 @@ using Lust;
 
 using CydeNo.Components;
 using CydeNo.Core;
-using CydeNo.Entities;
 using CydeNo.Utilities;
 
 namespace CydeNo.UI
@@ -56,10 +55,10 @@ namespace CydeNo.UI
 		{
 			this.weaponBox.Position = new Point(0, 0);
 			this.weaponBox.Size = new Point(36, 36);
-			this.weaponBox.DrawMode = TextureBoxDrawMode.Default;
+			this.weaponBox.DrawMode = TextureBoxDrawMode.Normal;
 
 			this.toolBox.Size = new Point(36, 36);
-			this.toolBox.DrawMode = TextureBoxDrawMode.Default;
+			this.toolBox.DrawMode = TextureBoxDrawMode.Normal;
 			this.toolBox.PlaceRightOf(weaponBox, 3);
 
 			this.healthBar.Y = 5;
@@ -68,7 +67,7 @@ namespace CydeNo.UI
 			this.healthBar.MaximumValue = 100;
 			this.healthBar.BarColor = Color.Crimson;
 
-			this.healthBar.TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalTop;
+			this.healthBar.TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.Top;
 			this.healthBar.Text = null;
 			this.healthBar.PlaceRightOf(toolBox, 3);
 

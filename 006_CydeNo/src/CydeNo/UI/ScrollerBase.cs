@@ -95,7 +95,7 @@ namespace CydeNo.UI
 					SelectPreviousValue();
 				},
 				Text = "<",
-				TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalTop
+				TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.Top
 			});
 			FlatStyle.ApplyStyles(previousButton, UIEnvironment.GetStyles("previous-button"));
 
@@ -108,7 +108,7 @@ namespace CydeNo.UI
 					SelectNextValue();
 				},
 				Text = ">",
-				TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalTop
+				TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.Top
 			});
 
 			FlatStyle.ApplyStyles(nextButton, UIEnvironment.GetStyles("next-button"));
@@ -118,7 +118,7 @@ namespace CydeNo.UI
 				Name = "displayLabel",
 				Parent = this,
 				AutoSize = false,
-				TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalTop | TextFormatFlags.NoPrefix
+				TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.Top
 			});
 		}
 
@@ -140,7 +140,7 @@ namespace CydeNo.UI
 
 		protected override void OnTextFormatFlagsChanged()
 		{
-			this.displayLabel.TextFormatFlags = this.TextFormatFlags | TextFormatFlags.NoPrefix;
+			this.displayLabel.TextFormatFlags = this.TextFormatFlags;
 
 			base.OnTextFormatFlagsChanged();
 		}

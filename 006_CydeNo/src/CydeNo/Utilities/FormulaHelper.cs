@@ -168,7 +168,7 @@ namespace CydeNo.Utilities
                         break;
                 }
 
-                if (statModifier.ModifierType == ModifierType.Numeric)
+                if (statModifier.ModifierType == StatModifierType.Numeric)
                     numericModifier += statModifier.Value;
                 else
                     percentageModifier += statModifier.Value;

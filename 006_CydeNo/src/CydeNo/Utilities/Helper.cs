@@ -13,10 +13,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using CydeNo.Components;
 using CydeNo.Core;
-using Yggdrasil.Collections;
 using Yggdrasil.Components;
-using Yggdrasil.Controls;
-using Yggdrasil.Util;
 using Yggdrasil.Utilities;
 using SolnoLix.Core.Math;
 using Yggdrasil.UI;
@@ -168,8 +165,8 @@ namespace CydeNo.Utilities
 
 		public static void SetActionMaps(GameEngine engine, MappedActionLabel<InputDeviceGroup> actionLabel, string pcKey, TextureAtlas pcAtlas, string gamepadKey, TextureAtlas gamepadAtlas)
 		{
-			actionLabel.ActionMaps[InputDeviceGroup.PC] = CreateActionMap(engine, pcKey, pcAtlas);
-			actionLabel.ActionMaps[InputDeviceGroup.Gamepad] = CreateActionMap(engine, gamepadKey, gamepadAtlas);
+			actionLabel.ActionMaps[InputDeviceGroup.KeyboardAndMouse] = CreateActionMap(engine, pcKey, pcAtlas);
+			actionLabel.ActionMaps[InputDeviceGroup.GamePad] = CreateActionMap(engine, gamepadKey, gamepadAtlas);
 		}
 
 		#endregion UI

@@ -82,7 +82,7 @@ namespace CydeNo.Core
     /// </summary>
     public static string VersionKey
     {
-      get { return Helper.GetAssemblyVersion(); }
+      get { return CydeNo.Utilities.Helper.GetAssemblyVersion(); }
     }
 
     /// <summary>
@@ -151,11 +151,11 @@ namespace CydeNo.Core
 
       this.ScriptProxy = new ScriptProxy(this);
 
-      FourWayInputComponent.EntityMoving = Helper.EntityMoving;
-      FourWayInputComponent.EntityStoppedMoving = Helper.EntityStoppedMoving;
+      FourWayInputComponent.EntityMoving = CydeNo.Utilities.Helper.EntityMoving;
+      FourWayInputComponent.EntityStoppedMoving = CydeNo.Utilities.Helper.EntityStoppedMoving;
 
-      this.AudioManager.MasterMusicVolume = Settings.Default.MusicEnabled ? Settings.Default.MusicLevel / 100f : 0;
-      this.AudioManager.MasterSoundEffectVolume = Settings.Default.SoundEffectsEnabled ? Settings.Default.SoundEffectsLevel / 100f : 0f;
+      this.AudioManager.MasterMusicVolume = Properties.Settings.Default.MusicEnabled ? Properties.Settings.Default.MusicLevel / 100f : 0;
+      this.AudioManager.MasterSoundEffectVolume = Properties.Settings.Default.SoundEffectsEnabled ? Properties.Settings.Default.SoundEffectsLevel / 100f : 0f;
 
       // Load profile.
       this.Profile = PlayerProfile.ReadFromFile(DataFolder.Data.GetFullPath("profile.sip", true, this));
@@ -180,18 +180,18 @@ namespace CydeNo.Core
       base.LoadContent();
 
       UIEnvironment.RegisterStyles("previous-button",
-        new KeyValuePair<ControlState, IStyle>(ControlState.Normal, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Hover, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Selected, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Focused, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Disabled, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }));
+        new KeyValuePair<ControlState, IStyle>(ControlState.Normal, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Hover, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Selected, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Active, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Disabled, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(64, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }));
 
       UIEnvironment.RegisterStyles("next-button",
-        new KeyValuePair<ControlState, IStyle>(ControlState.Normal, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Hover, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Selected, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Focused, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
-        new KeyValuePair<ControlState, IStyle>(ControlState.Disabled, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Texture, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }));
+        new KeyValuePair<ControlState, IStyle>(ControlState.Normal, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Hover, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Selected, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Active, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }),
+        new KeyValuePair<ControlState, IStyle>(ControlState.Disabled, new TextureStyle { StyleTexture = this.Content.Load<Texture2D>("Textures/ui"), StyleTextureRegion = new Microsoft.Xna.Framework.Rectangle(96, 96, 32, 32), StyleDrawingMode = TextureStyleDrawingMode.Stretch, TextColor = Microsoft.Xna.Framework.Color.Transparent, BackgroundColor = Microsoft.Xna.Framework.Color.White }));
 
       if (!Directory.Exists(DataFolder.Data.GetFullPath(true, this)))
         Directory.CreateDirectory(DataFolder.Data.GetFullPath(true, this));

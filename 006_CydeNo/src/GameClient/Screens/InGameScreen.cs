@@ -86,7 +86,7 @@ namespace CydeNo.Screens
                                 var triggerable = otherEntity.Components.GetComponent<TriggerableComponent>();
                                 if(triggerable != null)
                                 {
-                                    if(triggerable.ActivationType == ActivationType.HeroInteractForm)
+                                    if(triggerable.ActivationType == ActivationType.KeyPress)
                                     {
                                         var hasScript = !string.IsNullOrWhiteSpace(triggerable.ActivationScript);
                                         if (hasScript)
@@ -146,7 +146,7 @@ namespace CydeNo.Screens
                 var projectile = collider.GetComponent<ProjectileComponent>();
                 if (projectile != null)
                 {
-                    var hasFlag = Engine.CurrentLobby.Map.CollisionLayer[column, row].Passability.HasFlag(Passability.Projectiles);
+                    var hasFlag = ((MapNode)Engine.CurrentLobby.Map.CollisionLayer[column, row]).Passability.HasFlag(Passability.Projectiles);
                     if (hasFlag == false)
                     {
                         projectile.IsDead = true;
@@ -209,7 +209,7 @@ namespace CydeNo.Screens
                 StyleTexture = Content.Load<Texture2D>("Textures/player_hud"),
                 BackgroundColor = Color.White,
                 TextColor = Color.White,
-                StyleDrawingMode = TextureStyleDrawingMode.StretchToFit
+                StyleDrawingMode = TextureStyleDrawingMode.Stretch
             };
 
             Panel.Bounds = Engine.InnerSafeArea;
@@ -230,7 +230,7 @@ namespace CydeNo.Screens
             notificationHudControl = new NotificationHudControl();
             notificationHudControl.Size = Panel.Size;
             notificationHudControl.Font = Content.Load<BitmapFont>("Fonts/PortLligatSlab_Small");
-            notificationHudControl.TextFormatFlags = TextFormatFlags.None;
+            notificationHudControl.TextFormatFlags = TextFormatFlags.Default;
             Panel.Controls.Add(notificationHudControl);
 
 
@@ -417,7 +417,7 @@ namespace CydeNo.Screens
             {
                 ScreenManager.AddScreen(new PopupScreen("[Help Page 1]\nF1 - This help screen\nWASD/Arrow Keys - Move player\nLeft Control - Attack (Melee)\nRight Control - Tool (Crossbow)",
                    new string[] { "OK" }, (arg) => { ScreenManager.AddScreen(new PopupScreen("[Help Page 2]\nTab (Hold) - Stats Screen\nDel - Console/Chat",
-                       new string[] { "OK" })); }));
+                       new string[] { "OK" }, null)); }));
             }
 
             base.HandleInput(delta);

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
-using Yggdrasil.Graphics;
 using Microsoft.Xna.Framework;
 using Yggdrasil.Components;
 

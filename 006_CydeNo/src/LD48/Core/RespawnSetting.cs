@@ -43,7 +43,7 @@ namespace CydeNo.Core
             if (container.CurrentIndex == 0)
                 return false;
 
-            return gameEngine.CurrentLobby.Stats.GetTotalKillCount(playerId) >= (int)container.CurrentValue;
+            return gameEngine.CurrentLobby.Stats.GetTotalKillCount(playerId, true) >= (int)container.CurrentValue;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace CydeNo.Screens
                 Font = font,
                 Text = "Kills",
                 Size = new Point(170, font.CharacterSet.LineHeight),
-                TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.IgnoreRightSideBearing
+                TextFormatFlags = TextFormatFlags.HorizontalCenter
             };
             kills.PlaceRightOf(name).AlignTopSide(name);
             scoresContainer.Controls.Add(kills);
@@ -59,7 +59,7 @@ namespace CydeNo.Screens
                 Font = font,
                 Text = "Deaths",
                 Size = new Point(170, font.CharacterSet.LineHeight),
-                TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.IgnoreRightSideBearing
+                TextFormatFlags = TextFormatFlags.HorizontalCenter
             };
             deaths.PlaceRightOf(kills).AlignTopSide(kills);
             scoresContainer.Controls.Add(deaths);
@@ -68,7 +68,7 @@ namespace CydeNo.Screens
                 Font = font,
                 Text = "K/D",
                 Size = new Point(170, font.CharacterSet.LineHeight),
-                TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.IgnoreRightSideBearing
+                TextFormatFlags = TextFormatFlags.HorizontalCenter
             };
             kdr.PlaceRightOf(deaths).AlignTopSide(deaths);
             scoresContainer.Controls.Add(kdr);
@@ -79,7 +79,7 @@ namespace CydeNo.Screens
             int rowY = name.Y + name.Height + 5;
             foreach (Team team in Enum.GetValues(typeof(Team)))
             {
-                if (team == Team.Observer)
+                if (team == Team.None)
                     continue;
                 LobbyClient[] players = Engine.CurrentLobby.GetTeamPlayers(team);
                 FlatStyle teamStyle = new FlatStyle()
@@ -205,8 +205,8 @@ namespace CydeNo.Screens
                     TextIsOnRight = true,
                     IconSize = 32
                 };
-                Helper.SetActionMaps(Engine, returnToLobby, "Right Shift", keyboardIcons, "B", gamePadIcons);
-                returnToLobby.CurrentMapping = InputDeviceGroup.Keyboard;
+                CydeNo.Utilities.Helper.SetActionMaps(Engine, returnToLobby, "Right Shift", keyboardIcons, "B", gamePadIcons);
+                returnToLobby.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
                 returnToLobby.Refresh();
                 Panel.Controls.Add(returnToLobby);
                 returnToLobby.RightAlign().BottomAlign();

@@ -244,7 +244,7 @@ namespace CydeNo.Components
 					Sprite.AddAnimation(new Animation()
 					{
 						Name = "Idle" + direction.ToString(),
-						LoopStyle = LoopStyle.Loop,
+						LoopStyle = LoopStyle.Normal,
 						FrameDelay = 0.0f,
 						Frames = new AnimationFrame[]
 						{
@@ -269,7 +269,7 @@ namespace CydeNo.Components
 					Sprite.AddAnimation(new Animation()
 					{
 						Name = "Walk" + direction.ToString(),
-						LoopStyle = LoopStyle.Reverse,
+						LoopStyle = LoopStyle.PingPong,
 						FrameDelay = 0.125f,
 						Frames = new AnimationFrame[]
 						{

@@ -79,7 +79,7 @@ namespace CydeNo.Core
 				switch (packet.Result)
 				{
 					default: return;
-					case ConnectResult.MaxPlayersReached:
+					case ConnectResult.ServerFull:
 						PopupScreen.Alert(Engine, "The game lobby is currently full.", null, "OK");
 						break;
 
@@ -87,19 +87,19 @@ namespace CydeNo.Core
 						PopupScreen.Alert(Engine, "The server password you entered is invalid.", null, "OK");
 						break;
 
-					case ConnectResult.RefusedVersionMismatch:
+					case ConnectResult.IncompatibleVersions:
 						PopupScreen.Alert(Engine, "Your version does not match the host's version.", null, "OK");
 						break;
 
-					case ConnectResult.Refused:
+					case ConnectResult.HostDenied:
 						PopupScreen.Alert(Engine, "You were denied connection by the host.", null, "OK");
 						break;
 
-					case ConnectResult.Accepted:
+					case ConnectResult.Success:
 						LocalClient.SelectedCharacter = Engine.Profile.Characters[0];
 						LocalClient.SkinName = "Textures/" + Engine.Profile.DefaultSkin;
 						
-						NetClient.SendPacket(new PlayerInfoPacket(LocalClient.SkinName, LocalClient.SelectedCharacter), DeliveryMethod.Default);
+						NetClient.SendPacket(new PlayerInfoPacket(LocalClient.SkinName, LocalClient.SelectedCharacter), DeliveryMethod.ReliableOrdered);
 
 						break;
 				}
@@ -274,9 +274,9 @@ namespace CydeNo.Core
 		{
 			Clients[NetClient.Key].IsReady = isReady;
 			if (isReady)
-				NetClient.SendPacket(LobbyActionPacket.ReadiedUp(), DeliveryMethod.Default);
+				NetClient.SendPacket(LobbyActionPacket.ReadiedUp(), DeliveryMethod.ReliableOrdered);
 			else
-				NetClient.SendPacket(LobbyActionPacket.CancelledReady(), DeliveryMethod.Default);
+				NetClient.SendPacket(LobbyActionPacket.CancelledReady(), DeliveryMethod.ReliableOrdered);
 		}
 
 		/// <summary>
@@ -337,7 +337,7 @@ namespace CydeNo.Core
 		{
 			if (NetClient != null)
 			{
-				NetClient.SendPacket(LobbyActionPacket.LeftLobby(), DeliveryMethod.Default);
+				NetClient.SendPacket(LobbyActionPacket.LeftLobby(), DeliveryMethod.ReliableOrdered);
 				NetClient.Disconnect("Client left lobby");
 			}
 
@@ -355,7 +355,7 @@ namespace CydeNo.Core
 		/// <param name="delta">The time, in seconds, since the last update.</param>
 		public void Update(float delta)
 		{
-			if (NetClient.ConnectionState == ConnectionState.Offline)
+			if (NetClient.ConnectionState == ConnectionState.Disconnected)
 			{
 				// The client has disconnected.
 
@@ -467,7 +467,7 @@ namespace CydeNo.Core
 		/// <param name="forceState">if set to <c>true</c> the game state to sent will be forced.</param>
 		public void SendGameState(bool forceState)
 		{
-			NetClient.SendPacket(new GameStatePacket(LocalClient), DeliveryMethod.Unreliable);
+			NetClient.SendPacket(new GameStatePacket(LocalClient), DeliveryMethod.Standard);
 		}
 
 		/// <summary>
@@ -477,7 +477,7 @@ namespace CydeNo.Core
 		public void SendMessage(string message)
 		{
 			var packet = new ChatPacket(NetClient.Key, message);
-			NetClient.SendPacket(packet, DeliveryMethod.Default);
+			NetClient.SendPacket(packet, DeliveryMethod.ReliableOrdered);
 
 			Engine.NotificationManager.AddNotification(packet.ToNotification());
 		}
@@ -555,7 +555,7 @@ namespace CydeNo.Core
 
 			var packet = LobbyActionPacket.ChangedTeam(newTeam);
 
-			NetClient.SendPacket(packet, DeliveryMethod.Default);
+			NetClient.SendPacket(packet, DeliveryMethod.ReliableOrdered);
 		}
 
 		/// <summary>

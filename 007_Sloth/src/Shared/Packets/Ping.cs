@@ -66,9 +66,10 @@ namespace Sloth.Packets
 					target.Log("Server responded");
 				else
 				{
-					server.Log("{0} responded in {1} ms", target.Username, (DateTime.Now - target.LastPingTime).TotalMilliseconds);
-					target.ConnectionState = ConnectionState.Connected;
-					target.LastPingTime = DateTime.Now;
+					var source = server.ClientConnections[this.ClientKey];
+					server.Log("{0} responded in {1} ms", source.Username, (DateTime.Now - source.LastPingTime).TotalMilliseconds);
+					source.State = ConnectionState.Connected;
+					source.LastPingTime = DateTime.Now;
 				}
 			}
 			else

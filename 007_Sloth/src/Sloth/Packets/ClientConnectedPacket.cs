@@ -21,7 +21,7 @@ namespace Sloth.Packets
 
     public override void Process(Server server, Client target, object data)
     {
-      target.Log("{0} connected", target.Username);
+      target.Log("{0} connected", Username);
     }
 
     protected override void Log(XElement parent)

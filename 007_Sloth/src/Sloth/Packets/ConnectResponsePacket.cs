@@ -60,14 +60,14 @@ namespace Sloth.Packets
 
       if (target.ConnectResponse != null) {
         target.ConnectResponse(this);
+      }
 
-        if (Result == ConnectResult.Success) {
-          if (target.Connected != null) {
-            target.Connected(string.Empty);
-          }
-        } else {
-          target.Disconnect();
+      if (Result == ConnectResult.Success) {
+        if (target.Connected != null) {
+          target.Connected(string.Empty);
         }
+      } else {
+        target.Disconnect();
       }
     }
 

@@ -3,7 +3,6 @@ namespace Yggdrasil.Mechanics.Growth
     using System;
     using System.Collections.Generic;
 
-    using SolnoLix.Core.Collections;
     using SolnoLix.Core.Math;
 
     public sealed class CurveGrowthHandler<TKey> : GrowthHandlerBase<TKey, Int32>

@@ -3,8 +3,6 @@ namespace Yggdrasil.Mechanics.Stats
     using System;
 
     using SolnoLix.Core.Math;
-    using SolnoLix.Core.Notations;
-    using SolnoLix.Core.Collections;
 
     using Yggdrasil.Mechanics.Growth;
 

@@ -249,7 +249,7 @@ namespace Yggdrasil.Components
 				var component = (ComponentBase)Activator.CreateInstance(componentType);
 
 				component.Deserialize(reader, gameEngine);
-				component.Parent = this;
+				Components.Add(component);
 			}
 		}
 

@@ -1,10 +1,9 @@
 using System;
-using SolnoLix.Pride.Serialization;
-using SolnoLix.Scribe.Core;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Wrath;
-using Yggdrasil.Objects;
+using Yggdrasil.Core;
 
 namespace Yggdrasil.Components
 {
@@ -716,6 +715,32 @@ namespace Yggdrasil.Components
 					}
 					break;
 			}
+		}
+
+		#endregion
+
+		#region Serialization
+
+		public override void Serialize(BinaryWriter writer)
+		{
+			writer.Write((int)movementType);
+			writer.Write(speed);
+			writer.Write(step);
+			writer.Write((int)playerGamePadIndex);
+			writer.Write(thumbstickDeadZone);
+			writer.Write(isAssignedToKeyboard);
+			writer.Write(isLocked);
+		}
+
+		public override void Deserialize(BinaryReader reader, GameEngineBase gameEngine)
+		{
+			movementType = (MovementType)reader.ReadInt32();
+			speed = reader.ReadSingle();
+			step = reader.ReadSingle();
+			playerGamePadIndex = (PlayerIndex)reader.ReadInt32();
+			thumbstickDeadZone = reader.ReadSingle();
+			isAssignedToKeyboard = reader.ReadBoolean();
+			isLocked = reader.ReadBoolean();
 		}
 
 		#endregion

@@ -1,3 +1,4 @@
+using System.IO;
 using Scribe;
 using Yggdrasil.Core;
 
@@ -17,6 +18,17 @@ namespace Yggdrasil.Components
 			: base()
 		{
 			Script = script;
+		}
+
+		public override void Serialize(BinaryWriter writer)
+		{
+			writer.Write(Script.Name);
+			writer.Write(Script.Text);
+		}
+
+		public override void Deserialize(BinaryReader reader, GameEngineBase gameEngine)
+		{
+			Script = new Script(reader.ReadString(), reader.ReadString());
 		}
 
 		public override ComponentBase Clone()

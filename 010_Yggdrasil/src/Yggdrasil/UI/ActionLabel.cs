@@ -1,3 +1,4 @@
+using Lust;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Linq;
@@ -65,7 +66,7 @@ namespace Yggdrasil.UI
                 DrawMode = TextureBoxDrawMode.Zoom,
                 Parent = this
             } );
-            textureBox.ApplyStyles( FlatStyle.ClearTheme );
+            FlatStyle.ApplyStyles( textureBox, FlatStyle.ClearTheme );
 
             // create label
             InternalControls.Add( actionLabel = new Label()
@@ -77,7 +78,7 @@ namespace Yggdrasil.UI
                 TextFormatFlags = TextFormatFlags.HorizontalCenter,
                 TextPadding = new Padding( 5, 0, 5, 0 )
             } );
-            actionLabel.ApplyStyles( FlatStyle.ClearTheme );
+            FlatStyle.ApplyStyles( actionLabel, FlatStyle.ClearTheme );
         }
 
         #endregion
@@ -127,7 +128,7 @@ namespace Yggdrasil.UI
 
         public override void Update( float delta )
         {
-            actionLabel.ApplyStyles( Styles.ToArray() );
+            FlatStyle.ApplyStyles( actionLabel, Styles.ToArray() );
 
             base.Update( delta );
         }

@@ -68,7 +68,7 @@ namespace Yggdrasil.UI
                 headerLabel.Text = group.Item1;
                 headerLabel.TextFormatFlags = TextFormatFlags.HorizontalCenter;
                 headerLabel.CanBatchText = false;
-                headerLabel.ApplyStyles( FlatStyle.ClearTheme );
+                FlatStyle.ApplyStyles( headerLabel, FlatStyle.ClearTheme );
                 Panel.Controls.Add( headerLabel );
 
                 offset += headerFont.CharacterSet.LineHeight;
@@ -84,7 +84,7 @@ namespace Yggdrasil.UI
                     entryLabel.Text = entryValue;
                     entryLabel.TextFormatFlags = TextFormatFlags.HorizontalCenter;
                     entryLabel.CanBatchText = false;
-                    entryLabel.ApplyStyles( FlatStyle.ClearTheme );
+                    FlatStyle.ApplyStyles( entryLabel, FlatStyle.ClearTheme );
                     Panel.Controls.Add( entryLabel );
 
                     offset += entryFont.CharacterSet.LineHeight;
@@ -134,7 +134,7 @@ namespace Yggdrasil.UI
         /// </summary>
         public virtual void DrawBackground()
         {
-            Renderer.DrawFilledRectangle( 0, 0, Engine.ScreenWidth, Engine.ScreenHeight, Color.Black );
+            Renderer.DrawFilledRectangle( 0, 0, GameEngine.ScreenWidth, GameEngine.ScreenHeight, Color.Black );
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Yggdrasil.UI
 
       if (frame != null)
         renderer.DrawTexture(frame.Texture, new Vector2(X, Y), frame.TextureRegion,
-          Color, 0.0f, frame.Offset, 1.0f, SpriteEffects.None);
+          Color, 0.0f, frame.Offset, 1.0f, SpriteEffects.None, 0.0f);
     }
 
     public void SetAnimation(string animationName)

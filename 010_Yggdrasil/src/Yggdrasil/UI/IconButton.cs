@@ -34,9 +34,9 @@ namespace Yggdrasil.UI
         {
           // Calculate how to transition
           if (transitioningTo.Value == ControlState.Normal)
-            x = MathHelper.Lerp(triangleWidth, 0, transitionTimeElapsed / transitionDelay);
+            x = Microsoft.Xna.Framework.MathHelper.Lerp(triangleWidth, 0, transitionTimeElapsed / transitionDelay);
           else
-            x = MathHelper.Lerp(0, triangleWidth, transitionTimeElapsed / transitionDelay);
+            x = Microsoft.Xna.Framework.MathHelper.Lerp(0, triangleWidth, transitionTimeElapsed / transitionDelay);
 
           // We are transitioning, so return the lerp
           return new Rectangle((int)x, 0,

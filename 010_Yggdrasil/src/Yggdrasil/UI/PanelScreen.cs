@@ -26,7 +26,7 @@ namespace Yggdrasil.UI
         public PanelScreen()
         {
             Panel = new Panel();
-            Panel.ApplyStyles( FlatStyle.ClearTheme );
+            FlatStyle.ApplyStyles( Panel, FlatStyle.ClearTheme );
         }
 
         #endregion

@@ -332,7 +332,7 @@ namespace Yggdrasil.UI
             return null;
         }
 
-        public static void RegisterStyles(string className, KeyValuePair<ControlState, IStyle>[] styles)
+        public static void RegisterStyles(string className, params KeyValuePair<ControlState, IStyle>[] styles)
         {
             registeredStyles[className] = styles;
         }

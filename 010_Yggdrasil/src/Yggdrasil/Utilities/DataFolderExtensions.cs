@@ -21,7 +21,7 @@ namespace Yggdrasil.Utilities
         public static string GetFullPath(this DataFolder folder,
             bool perUserFolder, GameEngineBase gameEngine)
         {
-            string structureFolder = StorageFolder.Root.GetFullPath( perUserFolder, GameEngineBase.Activity );
+            string structureFolder = StorageFolder.Data.GetFullPath( perUserFolder, GameEngineBase.Activity );
 
             if( folder == DataFolder.Data )
                 return Path.Combine( structureFolder, gameEngine.DataFolderPath );

@@ -50,7 +50,11 @@ namespace Pride
 
 		protected override void OnUpdate(float delta)
 		{
+			timeElapsed = MathHelper.Min(timeElapsed + delta, duration);
 			sound.Volume = MathHelper.Lerp(startVolume, endVolume, timeElapsed / duration);
+
+			if (timeElapsed >= duration)
+				Kill();
 		}
 
 		public override string ToString()

@@ -86,7 +86,7 @@ namespace Yggdrasil.UI
             this.Controls.Add(this.TextureBox);
 
             this.MessageLabel = new Label {
-                TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordWrap,
+                TextFormatFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter,
                 Parent = this
             };
             this.Controls.Add(this.MessageLabel);

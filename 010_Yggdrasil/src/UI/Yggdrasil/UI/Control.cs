@@ -932,7 +932,7 @@ namespace Yggdrasil.UI
             {
                 if (Contains(args.Position))
                 {
-                    OnClick(args.PointerIndex, args.Position);
+                    OnClick((MouseButton)args.PointerIndex, args.Position);
                 }
             }
         }

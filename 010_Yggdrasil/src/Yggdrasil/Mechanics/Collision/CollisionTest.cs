@@ -2,15 +2,12 @@ namespace Yggdrasil.Mechanics.Collision
 {
     using System;
 
-    using SolnoLix.Core.Collections;
     using SolnoLix.Core.Math;
 
     using Microsoft.Xna.Framework;
 
     using Yggdrasil.Components;
     using Yggdrasil.Mapping;
-    using Yggdrasil.Mapping.Utilities;
-    using Yggdrasil.Messaging.Utilities;
 
     /// <summary>
     /// Provides collision testing and resolution methods for entities.

@@ -71,7 +71,7 @@ namespace Yggdrasil.Mechanics.Loot
                         itemCount++;
 
                         // We have reached the pool's item limit, break.
-                        if (itemCount > pool.MaximumNumberOfItems)
+                        if (itemCount >= pool.MaximumNumberOfItems)
                             break;
                     }
 
@@ -89,7 +89,7 @@ namespace Yggdrasil.Mechanics.Loot
 
         public static LootTable FromXml(XElement element)
         {
-            return new LootTable(element.Elements("LootPool").Select(poolElement => LootPool.FromXml(poolElement)).ToArray());
+            return new LootTable(element.Element("LootPools").Elements("LootPool").Select(poolElement => LootPool.FromXml(poolElement)).ToArray());
         }
 
         public static XElement ToXml(LootTable table, XElement element = null)

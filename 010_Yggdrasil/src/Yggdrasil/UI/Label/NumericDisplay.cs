@@ -2,7 +2,6 @@ namespace Yggdrasil.UI
 {
     using System;
 
-    using SolnoLix.Core.Collections;
 
     using Lust;
 

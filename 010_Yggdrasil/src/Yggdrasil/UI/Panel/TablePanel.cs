@@ -4,7 +4,6 @@ namespace Yggdrasil.UI
     using System.Collections.Generic;
     using System.Linq;
 
-    using SolnoLix.Core.Collections;
 
     using Lust;
 

@@ -174,7 +174,7 @@ namespace CydeNo.Screens
             {
                 Engine.Profile.Name = usernameTextBox.Text;
                 Engine.Profile.DefaultSkin = defaultSkinScroller.Value.Item1;
-                Engine.Profile.WriteToFile(DataFolder.Documents.GetFullPath("profile.sip", true, Engine));
+                Engine.Profile.WriteToFile(DataFolder.Data.GetFullPath("profile.sip", true, Engine));
                 ScreenManager.RemoveScreen(this);
             };
             acceptLabel.PlaceBelow(previousControl, largeFont.CharacterSet.LineHeight);
@@ -216,8 +216,8 @@ namespace CydeNo.Screens
                 TextIsOnRight = true,
                 IconSize = 32
             });
-            Helper.SetActionMaps(Engine, cancelActionLabel, "Right Shift", keyboardKeysAtlas, "B", gamepadButtonsAtlas);
-            cancelActionLabel.CurrentMapping = InputDeviceGroup.Keyboard;
+            CydeNo.Utilities.Helper.SetActionMaps(Engine, cancelActionLabel, "Right Shift", keyboardKeysAtlas, "B", gamepadButtonsAtlas);
+            cancelActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             cancelActionLabel.Refresh();
             cancelActionLabel
                 .RightAlign()
@@ -231,8 +231,8 @@ namespace CydeNo.Screens
                 TextIsOnRight = true,
                 IconSize = 32
             });
-            Helper.SetActionMaps(Engine, selectActionLabel, "Enter", keyboardKeysAtlas, "A", gamepadButtonsAtlas);
-            selectActionLabel.CurrentMapping = InputDeviceGroup.Keyboard;
+            CydeNo.Utilities.Helper.SetActionMaps(Engine, selectActionLabel, "Enter", keyboardKeysAtlas, "A", gamepadButtonsAtlas);
+            selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             selectActionLabel.Refresh();
             selectActionLabel
                 .BottomAlign()

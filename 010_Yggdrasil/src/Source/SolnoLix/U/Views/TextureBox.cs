@@ -143,8 +143,8 @@ namespace Yggdrasil.UI
               var bounds = GlobalBounds;
               renderer.DrawTexture(
                 texture:  SelectedTexture, 
-                position: new Vector2(bounds.X, bounds.Y), 
-                source:   TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
+                destination: new Vector2(bounds.X, bounds.Y), 
+                sourceRectangle: TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
                 color:    Color.White
               );
             }
@@ -182,8 +182,8 @@ namespace Yggdrasil.UI
 
               renderer.DrawTexture(
                 texture: SelectedTexture,
-                bounds:  new Rectangle(bounds.X + centerX, bounds.Y + centerY, zoomedW, zoomedH),
-                source:  TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
+                destinationRectangle: new Rectangle(bounds.X + centerX, bounds.Y + centerY, zoomedW, zoomedH),
+                sourceRectangle: TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
                 color:   Color.White
               );
             }
@@ -207,8 +207,8 @@ namespace Yggdrasil.UI
               var bounds = GlobalBounds;
               renderer.DrawTexture(
                 texture: SelectedTexture,
-                bounds:  new Rectangle(bounds.X, bounds.Y, width, height),
-                source:  TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
+                destinationRectangle: new Rectangle(bounds.X, bounds.Y, width, height),
+                sourceRectangle: TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
                 color:   Color.White
               );
             }
@@ -223,8 +223,8 @@ namespace Yggdrasil.UI
 
               renderer.DrawTexture(
                 texture: SelectedTexture,
-                bounds:  new Rectangle(bounds.X + centerX, bounds.Y + centerY, width, height),
-                source:  TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
+                destinationRectangle: new Rectangle(bounds.X + centerX, bounds.Y + centerY, width, height),
+                sourceRectangle: TextureRegion.IsEmpty ? null : (Rectangle?)TextureRegion, //Only provide the regeion if it wasn't empty.
                 color:   Color.White
               );
             }

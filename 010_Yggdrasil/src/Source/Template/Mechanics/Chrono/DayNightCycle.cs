@@ -105,7 +105,7 @@ namespace Yggdrasil.Mechanics.Chrono
       if (Palette == null || Palette.Length == 0)
         return -1;
 
-      return (int)MathHelper.Lerp
+      return (int)Microsoft.Xna.Framework.MathHelper.Lerp
       (
         0,
         Palette.Length,

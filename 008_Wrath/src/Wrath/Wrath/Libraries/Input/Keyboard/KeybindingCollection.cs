@@ -214,7 +214,7 @@ namespace Wrath
         /// <param name="playerIndex"></param>
         /// <param name="thisFrameOnly"></param>
         /// <returns></returns>
-        public bool IsActionPressed(TKey key, PlayerIndex playerIndex, bool thisFrameOnly)
+        public bool IsActionPressed(TKey key, PlayerIndex playerIndex = PlayerIndex.One, bool thisFrameOnly = true)
         {
             Keybinding keybinding;
             if (bindings.TryGetValue(key, out keybinding))
@@ -241,7 +241,7 @@ namespace Wrath
         /// <param name="playerIndex"></param>
         /// <param name="thisFrameOnly"></param>
         /// <returns></returns>
-        public bool IsActionReleased(TKey key, PlayerIndex playerIndex, bool thisFrameOnly)
+        public bool IsActionReleased(TKey key, PlayerIndex playerIndex = PlayerIndex.One, bool thisFrameOnly = true)
         {
             Keybinding keybinding;
             if (bindings.TryGetValue(key, out keybinding))
