@@ -10,6 +10,7 @@
 //   Disconnect (either way): reason
 using System;
 using System.Buffers.Binary;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -35,6 +36,7 @@ namespace Lidgren.Network
 		private readonly NetworkStream stream;
 		private readonly object sendLock = new object();
 		private readonly object statusLock = new object();
+		private readonly List<BinaryWriter> heldData = new List<BinaryWriter>();
 
 		internal NetConnection(NetPeer peer, TcpClient socket)
 		{
@@ -70,11 +72,15 @@ namespace Lidgren.Network
 			{
 				if(this.Status != NetConnectionStatus.RespondedAwaitingApproval)
 					return;
+				BinaryWriter payload = NewPayload();
+				payload.Write(this.peer.UniqueIdentifier);
+				this.SendFrame(FrameApproved, payload);
+				this.SetStatus(NetConnectionStatus.Connected, string.Empty);
+				// What the server sent while the connection awaited approval follows, in order, as Lidgren delivers it.
+				foreach(BinaryWriter data in this.heldData)
+					this.SendFrame(FrameData, data);
+				this.heldData.Clear();
 			}
-			BinaryWriter payload = NewPayload();
-			payload.Write(this.peer.UniqueIdentifier);
-			this.SendFrame(FrameApproved, payload);
-			this.SetStatus(NetConnectionStatus.Connected, string.Empty);
 		}
 
 		/// <summary>
@@ -118,11 +124,17 @@ namespace Lidgren.Network
 
 		internal void SendData(byte[] data, NetDeliveryMethod method)
 		{
-			if(this.Status != NetConnectionStatus.Connected)
-				return;
 			BinaryWriter payload = NewPayload();
 			payload.Write((byte)method);
 			payload.Write(data);
+			lock(this.statusLock)
+				if(this.Status == NetConnectionStatus.RespondedAwaitingApproval)
+				{
+					this.heldData.Add(payload);
+					return;
+				}
+			if(this.Status != NetConnectionStatus.Connected)
+				return;
 			this.SendFrame(FrameData, payload);
 		}
 

@@ -43,7 +43,7 @@ namespace Lidgren.Network
 		public int Port { get; set; }
 
 		/// <summary>
-		/// Gets or sets how many connections a server holds at once; further connection attempts are denied with "Server full".
+		/// Gets or sets how many connections a server holds at once; further connection attempts are denied with "Server full" (unless ConnectionApproval is enabled: then the application decides).
 		/// </summary>
 		public int MaximumConnections { get; set; }
 

@@ -70,7 +70,8 @@ namespace Lidgren.Network
 				foreach(NetConnection other in this.GetConnections())
 					if(other != connection && (other.Status == NetConnectionStatus.Connected || other.Status == NetConnectionStatus.RespondedAwaitingApproval))
 						held++;
-				full = held >= this.Configuration.MaximumConnections;
+				// With ConnectionApproval enabled the application approves or refuses every connection itself, its own limit included.
+				full = held >= this.Configuration.MaximumConnections && !this.Configuration.IsMessageTypeEnabled(NetIncomingMessageType.ConnectionApproval);
 				connection.SetAwaitingApproval();
 			}
 

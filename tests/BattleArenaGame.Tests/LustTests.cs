@@ -51,7 +51,7 @@ namespace BattleArenaGame.Tests
         public void L5_RendererDrawsTexturesAndAlignedTextAndAnimationsLoop()
         {
             // The game is not disposed: Game.Dispose shuts MonoGame's OpenAL down for the whole process.
-            Game game = new Game();
+            Game game = GameHost.Keep(new Game());
             {
                 GraphicsDeviceManager graphics = new GraphicsDeviceManager(game);
                 ((IGraphicsDeviceManager)graphics).CreateDevice();

@@ -108,7 +108,7 @@ namespace BattleArenaGame.Tests
             try
             {
                 // The game is not disposed: Game.Dispose shuts MonoGame's OpenAL down for the whole process.
-                Game game = new Game();
+                Game game = GameHost.Keep(new Game());
                 {
                     new GraphicsDeviceManager(game);
                     game.Content.RootDirectory = directory;

@@ -246,13 +246,11 @@ namespace BattleArenaGame.Tests
                 {
                     Assert.Equal(ConnectResult.Success, first.Response().Result);
 
-                    // The transport holds at most MaximumNumberOfConnections and turns the next one away.
+                    // The server holds at most MaximumNumberOfConnections and answers the next one ServerFull.
                     using (ClientProbe extra = new ClientProbe(server.Port, "1.0", "bob"))
                     {
-                        WaitFor(() => !extra.Disconnects.IsEmpty, "the full server's refusal");
-                        Assert.Equal("Server full", extra.Disconnects.Single());
+                        Assert.Equal(ConnectResult.ServerFull, extra.Response().Result);
                         Assert.Equal(ConnectionState.Disconnected, extra.Client.ConnectionState);
-                        Assert.True(extra.Responses.IsEmpty);
                         Assert.Single(server.Connected);
                     }
 

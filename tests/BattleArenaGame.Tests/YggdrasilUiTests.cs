@@ -73,7 +73,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void L8_EngineRunsAPanelScreenThatDrawsItsControls()
         {
-            using (var engine = new TestEngine())
+            var engine = GameHost.Keep(new TestEngine());
             {
                 var hud = new HudScreen();
                 engine.ScreenManager.AddScreen(hud);
@@ -146,7 +146,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void L9_MapScreenDrawsTheMapWithTilesFromAGeneratedTileSet()
         {
-            using (var engine = new TestEngine())
+            var engine = GameHost.Keep(new TestEngine());
             {
                 engine.RunOneFrame();
                 var field = new FieldScreen();
@@ -217,7 +217,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void ScreenManagerTellsScreensBelowAFullScreenThatTheyAreCovered()
         {
-            using (var engine = new TestEngine())
+            var engine = GameHost.Keep(new TestEngine());
             {
                 var hud = new HudScreen();
                 engine.ScreenManager.AddScreen(hud);

@@ -439,6 +439,7 @@ namespace Lust
 			{
 				spriteBatch.End();
 				hasBegun = false;
+				batchMode = BatchMode.None;
 				return;
 			}
 

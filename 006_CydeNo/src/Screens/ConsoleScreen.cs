@@ -88,15 +88,15 @@ namespace CydeNo.Screens
 					Position = new Point(0, py),
 					Size = new Point(messagesPanel.Width, uiFont.CharacterSet.LineHeight),
 				};
-				if (string.IsNullOrWhiteSpace(notifications[count - 1 - i].Source))
+				if (string.IsNullOrWhiteSpace(notifications[notifications.Length - 1 - i].Source))
 				{
-					nextMessage.Text = notifications[count - 1 - i].Message;
+					nextMessage.Text = notifications[notifications.Length - 1 - i].Message;
 				}
 				else
 				{
 					nextMessage.Text = string.Format("{0}: {1}",
-						Engine.CurrentLobby.GetClientById(notifications[count - 1 - i].Source).Name,
-						notifications[count - 1 - i].Message);
+						Engine.CurrentLobby.GetClientById(notifications[notifications.Length - 1 - i].Source).Name,
+						notifications[notifications.Length - 1 - i].Message);
 				}
 
 				py += nextMessage.Height + 3;
@@ -121,7 +121,7 @@ namespace CydeNo.Screens
 					{
 						try
 						{
-							Engine.ScriptVM.RunChunk(textBox.Text);
+							Engine.ScriptVM.RunChunk(textBox.Text.Substring(1));
 						}
 						catch (UnrecognizedCommandException)
 						{

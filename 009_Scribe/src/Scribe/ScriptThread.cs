@@ -102,7 +102,15 @@ namespace Scribe
 					case ExpressionType.Command:
 					case ExpressionType.Set:
 						{
-							currentNode.Expression.Process(virtualMachine, localLiterals);
+							try
+							{
+								currentNode.Expression.Process(virtualMachine, localLiterals);
+							}
+							catch (UnrecognizedCommandException)
+							{
+								// This thread is the script's own, so no caller can catch this: an unknown command ends the script.
+								Stop();
+							}
 							currentNode = (currentNode.Children.Length > 0) ? currentNode.Children[0] : null;
 							break;
 						}

@@ -87,7 +87,7 @@ namespace CydeNo.Core {
       int current = this.GetSuicideCount(idiotId) + 1;
       this.suicides[idiotId] = current;
       return Tuple.Create(
-        current, this.ModifyTotalKills(idiotId, -1)
+        current, this.GetTotalKillCount(idiotId, true)
       );
     }
 

@@ -264,6 +264,7 @@ namespace CydeNo.Core
                 AddPlayer(client, false);
 
             Stats = new GameStats();
+            SecondsInGame = 0;
             NetServer.Broadcast(LobbyActionPacket.StartedGame(), DeliveryMethod.ReliableOrdered);
             SendGameState(true);
             GameHasStarted = true;
@@ -290,6 +291,7 @@ namespace CydeNo.Core
 
         public void Update(float delta)
         {
+            SecondsInGame += delta;
             if (gameStatePacketTimer.Update(delta))
                 Engine.CurrentLobby.SendGameState(false);
 
@@ -345,7 +347,7 @@ namespace CydeNo.Core
             foreach (LobbyClient client in Clients)
             {
                 client.IsReady = false;
-                SpawnPlayer(client);
+                AddPlayer(client, false);
             }
             NetServer.Broadcast(new LobbyInfoPacket(this), DeliveryMethod.ReliableOrdered);
             System.Threading.Thread.Sleep(250);

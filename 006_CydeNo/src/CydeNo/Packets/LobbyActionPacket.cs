@@ -24,6 +24,7 @@ namespace CydeNo.Packets
 
         public override void Serialize(BinaryWriter writer)
         {
+            writer.Write(ClientKey ?? string.Empty); // The player it is about, when the host relays it; empty when sent by that player.
             writer.Write((int)Action);
 
             switch (Action)
@@ -39,6 +40,9 @@ namespace CydeNo.Packets
 
         public override void Deserialize(BinaryReader reader)
         {
+            string relayedFor = reader.ReadString();
+            if (relayedFor.Length > 0)
+                ClientKey = relayedFor;
             Action = (LobbyAction)reader.ReadInt32();
 
             switch (Action)
@@ -91,7 +95,7 @@ namespace CydeNo.Packets
                             gameEngine.CurrentLobby.Map.Entities.RemoveAll(entity => playerIds.Contains(entity.Id));
                             gameEngine.ScreenManager.Clear();
 
-                            gameEngine.CurrentLobby = null;
+                            gameEngine.CurrentLobby.LeaveLobby(); // Disconnects too, so that the host's DisconnectPacket finds no lobby to end.
 
                             gameEngine.ScreenManager.AddScreen(new Screens.TitleScreen());
                         }

@@ -28,12 +28,16 @@ namespace CydeNo.Packets
 
         public override void Serialize(BinaryWriter writer)
         {
+            writer.Write(this.ClientKey ?? string.Empty); // The player it is about, when the host relays it; empty when sent by that player.
             writer.Write(this.SkinName);
             this.SelectedCharacter.WriteToFile(writer);
         }
 
         public override void Deserialize(BinaryReader reader)
         {
+            string relayedFor = reader.ReadString();
+            if (relayedFor.Length > 0)
+                this.ClientKey = relayedFor;
             this.SkinName = reader.ReadString();
             this.SelectedCharacter = ProfileCharacter.ReadFromFile(reader);
         }

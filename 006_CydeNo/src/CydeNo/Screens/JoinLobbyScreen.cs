@@ -176,6 +176,7 @@ namespace CydeNo.Screens
          Properties.Settings.Default.Save();
 
          Engine.WaitingForInformation = true;
+         ((RemoteLobby)Engine.CurrentLobby).NetClient.Connect(Engine);
 
          hostTextBox.IsEnabled = portTextBox.IsEnabled = usernameTextBox.IsEnabled = serverPasswordTextBox.IsEnabled = acceptButton.IsEnabled = false;
       }
@@ -422,6 +423,9 @@ namespace CydeNo.Screens
 
       public override void Update(float delta, bool isCovered)
       {
+         if (joining && Engine.CurrentLobby == null) // The host refused the join; its message is showing.
+            CancelConnect();
+
          if (joining && !Engine.WaitingForInformation)
          {
             ScreenManager.Clear();

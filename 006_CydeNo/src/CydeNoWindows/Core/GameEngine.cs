@@ -154,6 +154,8 @@ namespace CydeNo.Core
       FourWayInputComponent.EntityMoving = CydeNo.Utilities.Helper.EntityMoving;
       FourWayInputComponent.EntityStoppedMoving = CydeNo.Utilities.Helper.EntityStoppedMoving;
 
+      // The user settings live under the local application data folder (~/.local/share on Linux): it must exist before they are first read.
+      Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
       this.AudioManager.MasterMusicVolume = Properties.Settings.Default.MusicEnabled ? Properties.Settings.Default.MusicLevel / 100f : 0;
       this.AudioManager.MasterSoundEffectVolume = Properties.Settings.Default.SoundEffectsEnabled ? Properties.Settings.Default.SoundEffectsLevel / 100f : 0f;
 

@@ -76,6 +76,8 @@ namespace CydeNo.Core
 
 			NetClient.ConnectResponse = (packet) =>
 			{
+				if (packet.Result != ConnectResult.Success)
+					Engine.CurrentLobby = null; // Refused: the client disconnects, and this lobby is done.
 				switch (packet.Result)
 				{
 					default: return;
@@ -109,13 +111,14 @@ namespace CydeNo.Core
 			};
 			NetClient.Disconnected = (reason) =>
 			{
-				Engine.CurrentLobby.OnGameEnd();
+				if (Host != null) // Only a lobby that the host described has a game to end; a failed connect has none.
+					Engine.CurrentLobby.OnGameEnd();
 				Engine.ScreenManager.Clear();
 				Engine.ScreenManager.AddScreen(new Screens.TitleScreen());
 				PopupScreen.Alert(Engine, "You have been disconnected:\n" + (reason ?? "No reason supplied"), null, "OK");
 			};
-
-			NetClient.Connect(engine);
+			// NetClient.Connect(engine) is called by whoever sets this lobby up as the engine's CurrentLobby, once its Map is set,
+			// so that the host's first LobbyInfoPacket finds the lobby it describes.
 		}
 
 		#region ILobby Members
@@ -378,7 +381,7 @@ namespace CydeNo.Core
 				}
 
 				PopupScreen.Alert(Engine, "You have been disconnected.", null, "OK");
-
+				return;
 			}
 
 			// Send whatever information the server might need.

@@ -16,7 +16,7 @@ namespace SolnoLix.Core.Storage {
         /// <returns>The full path.</returns>
         public static string GetFullPath(this StorageFolder folder, bool perUserFolder, object context) {
             if (folder == StorageFolder.Data)
-                return Environment.GetFolderPath(perUserFolder ? Environment.SpecialFolder.MyDocuments : Environment.SpecialFolder.CommonDocuments);
+                return Environment.GetFolderPath(perUserFolder ? Environment.SpecialFolder.MyDocuments : Environment.SpecialFolder.CommonDocuments, Environment.SpecialFolderOption.Create);
             else if (folder == StorageFolder.Music)
                 return Environment.GetFolderPath(perUserFolder ? Environment.SpecialFolder.MyMusic : Environment.SpecialFolder.CommonMusic);
             else if (folder == StorageFolder.Pictures)
