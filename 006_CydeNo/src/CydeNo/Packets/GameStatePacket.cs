@@ -244,7 +244,7 @@ namespace CydeNo.Packets
         {
             GameEngine gameEngine = data as GameEngine;
 
-            if (gameEngine.CurrentLobby.Host == null || gameEngine.CurrentLobby.Clients.Count == 0) // Ignore this packet if the lobby was already closed.
+            if (gameEngine.CurrentLobby == null || gameEngine.CurrentLobby.Host == null || gameEngine.CurrentLobby.Clients.Count == 0) // Ignore this packet if the lobby was already closed.
                 return;
 
             if (!gameEngine.CurrentLobby.IsHost)

@@ -73,7 +73,7 @@ namespace CydeNo.Packets
                     break;
                 case LobbyAction.LeftLobby:
                     // Abort if the client is not actually in this lobby.
-                    if (gameEngine.CurrentLobby.Host.Id != ClientKey && !gameEngine.CurrentLobby.Clients.Contains(ClientKey))
+                    if (gameEngine.CurrentLobby == null || gameEngine.CurrentLobby.Host.Id != ClientKey && !gameEngine.CurrentLobby.Clients.Contains(ClientKey))
                         return;
 
                     LobbyClient lobbyClientWhoLeft = null;
