@@ -29,14 +29,6 @@ namespace BattleArenaGame.Tests
     [Collection("Yggdrasil graphics")]
     public class PrideTests
     {
-        private sealed class NoGraphicsDeviceService : Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService
-        {
-            public Microsoft.Xna.Framework.Graphics.GraphicsDevice GraphicsDevice { get { return null; } }
-            public event EventHandler<EventArgs> DeviceCreated { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceDisposing { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceReset { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceResetting { add { } remove { } }
-        }
 
         // A compiled sound effect as the content pipeline writes it: 0.1 s of 16-bit mono silence at 22050 Hz.
         private static byte[] CompileSilentSoundEffect()
@@ -58,12 +50,7 @@ namespace BattleArenaGame.Tests
             writer.Write(100);     // duration (ms)
             writer.Flush();
 
-            MemoryStream file = new MemoryStream();
-            BinaryWriter header = new BinaryWriter(file);
-            header.Write(new[] { (byte)'X', (byte)'N', (byte)'B', (byte)'d', (byte)5, (byte)0 });
-            header.Write((int)(10 + body.Length));
-            header.Write(body.ToArray());
-            return file.ToArray();
+            return XnbFile.Wrap(body);
         }
 
         // A compiled song: the path of its Ogg Vorbis file (beside the .xnb) and its duration, as the content pipeline writes it.
@@ -83,12 +70,7 @@ namespace BattleArenaGame.Tests
             writer.Write(durationMs);
             writer.Flush();
 
-            MemoryStream file = new MemoryStream();
-            BinaryWriter header = new BinaryWriter(file);
-            header.Write(new[] { (byte)'X', (byte)'N', (byte)'B', (byte)'d', (byte)5, (byte)0 });
-            header.Write((int)(10 + body.Length));
-            header.Write(body.ToArray());
-            return file.ToArray();
+            return XnbFile.Wrap(body);
         }
 
         private static string TestDataFolder([CallerFilePath] string sourceFile = null)

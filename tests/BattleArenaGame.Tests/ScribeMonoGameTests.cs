@@ -11,16 +11,6 @@ namespace BattleArenaGame.Tests
 {
     public class ScribeMonoGameTests
     {
-        // ContentManager asks for this service before reading any asset; a script needs no device.
-        private sealed class NoGraphicsDeviceService : IGraphicsDeviceService
-        {
-            public GraphicsDevice GraphicsDevice { get { return null; } }
-            public event EventHandler<EventArgs> DeviceCreated { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceDisposing { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceReset { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceResetting { add { } remove { } }
-        }
-
         // The layout ScriptReader reads: a node once in full, every later reference to it as a Link node
         // (own unused id, Values[0] = the target id).
         private static void WriteNode(BinaryWriter writer, ExpressionTreeNode node, HashSet<long> written, ref long nextLinkId)
@@ -60,12 +50,7 @@ namespace BattleArenaGame.Tests
             WriteNode(writer, Parser.Parse(text, name).Root, new HashSet<long>(), ref nextLinkId);
             writer.Flush();
 
-            MemoryStream file = new MemoryStream();
-            BinaryWriter header = new BinaryWriter(file);
-            header.Write(new[] { (byte)'X', (byte)'N', (byte)'B', (byte)'d', (byte)5, (byte)0 });
-            header.Write((int)(10 + body.Length));
-            header.Write(body.ToArray());
-            return file.ToArray();
+            return XnbFile.Wrap(body);
         }
 
         [Fact]

@@ -15,14 +15,6 @@ namespace BattleArenaGame.Tests
 {
     public class YggdrasilEntityTests
     {
-        private sealed class NoGraphicsDeviceService : IGraphicsDeviceService
-        {
-            public GraphicsDevice GraphicsDevice { get { return null; } }
-            public event EventHandler<EventArgs> DeviceCreated { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceDisposing { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceReset { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceResetting { add { } remove { } }
-        }
 
         private sealed class Tile : MapNodeBase
         {
@@ -65,12 +57,7 @@ namespace BattleArenaGame.Tests
             }
             writer.Flush();
 
-            var file = new MemoryStream();
-            var header = new BinaryWriter(file);
-            header.Write(new[] { (byte)'X', (byte)'N', (byte)'B', (byte)'d', (byte)5, (byte)0 });
-            header.Write((int)(10 + body.Length));
-            header.Write(body.ToArray());
-            return file.ToArray();
+            return XnbFile.Wrap(body);
         }
 
         private static KeyValuePair<string, string> Property(string name, string value)

@@ -19,16 +19,6 @@ namespace BattleArenaGame.Tests
 {
     public class YggdrasilMechanicsTests
     {
-        // ContentManager asks for this service before reading any asset; a string table needs no device.
-        private sealed class NoGraphicsDeviceService : IGraphicsDeviceService
-        {
-            public GraphicsDevice GraphicsDevice { get { return null; } }
-            public event EventHandler<EventArgs> DeviceCreated { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceDisposing { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceReset { add { } remove { } }
-            public event EventHandler<EventArgs> DeviceResetting { add { } remove { } }
-        }
-
         private static KeyValuePair<TKey, TValue> Pair<TKey, TValue>(TKey key, TValue value)
         {
             return new KeyValuePair<TKey, TValue>(key, value);
@@ -339,12 +329,7 @@ namespace BattleArenaGame.Tests
             }
             writer.Flush();
 
-            var file = new MemoryStream();
-            var header = new BinaryWriter(file);
-            header.Write(new[] { (byte)'X', (byte)'N', (byte)'B', (byte)'d', (byte)5, (byte)0 });
-            header.Write((int)(10 + body.Length));
-            header.Write(body.ToArray());
-            return file.ToArray();
+            return XnbFile.Wrap(body);
         }
 
         [Fact]
