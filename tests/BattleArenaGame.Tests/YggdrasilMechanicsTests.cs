@@ -290,7 +290,7 @@ namespace BattleArenaGame.Tests
         }
 
         [Fact]
-        public void L10_ProfileManagerWritesAnXmlReportOfItsEntries()
+        public void L10_ProfileManagerWritesXmlAndHtmlReportsOfItsEntries()
         {
             string name = "yggdrasil-test-" + Guid.NewGuid().ToString("N");
             ProfileEntry first = ProfileManager.StartProfile(name);
@@ -310,6 +310,10 @@ namespace BattleArenaGame.Tests
             Assert.True((float)profile.Element("average") >= (float)profile.Element("min"));
             Assert.True((float)profile.Element("max") >= 0.015f);
             Assert.Contains(report.Nodes().OfType<XComment>(), comment => comment.Value.Contains("Yggdrasil.ProfileManager"));
+
+            string html = new HtmlProfileReportGenerator().GenerateHtmlDocument();
+            Assert.Contains("<title>Profiles</title>", html);
+            Assert.Contains(string.Format("<tr><td>{0}</td><td>2</td><td>{1}</td><td>{2}</td>", name, (float)profile.Element("min"), (float)profile.Element("max")), html);
         }
 
         private static byte[] StringTableXnb(params KeyValuePair<string, string>[] values)
