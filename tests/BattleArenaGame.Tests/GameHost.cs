@@ -58,6 +58,16 @@ namespace BattleArenaGame.Tests
                 .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
         }
 
+        /// <summary>A port on 127.0.0.1 that no server holds now, for a test's own server.</summary>
+        public static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         /// <summary>Holds the given keys down, as the platform's event loop does when keys go down or up.</summary>
         public static void HoldKeys(params Keys[] keys)
         {

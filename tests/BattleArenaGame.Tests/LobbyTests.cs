@@ -23,29 +23,15 @@ namespace BattleArenaGame.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        // Sloth hands packets to the game on its own threads; content they load waits for the game loop's queue of
-        // UI-thread work, which SdlGamePlatform.RunLoop runs after every frame (RunOneFrame does not).
-        private static readonly MethodInfo RunQueuedUiWork =
-            typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
-
         /// <summary>Runs a frame of each engine as the game loop does, then a little wall-clock time for the network.</summary>
         private static void Step(params GameEngine[] engines)
         {
             foreach (GameEngine engine in engines)
             {
                 engine.RunOneFrame();
-                RunQueuedUiWork.Invoke(null, null);
+                GameHost.RunQueuedWork();
             }
-            RunQueuedUiWork.Invoke(null, null);
+            GameHost.RunQueuedWork();
             Thread.Sleep(5);
         }
 
@@ -153,7 +139,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void G5_CreatePartyHostsOnThePortAndOpensTheLobbyWhereTheHostPicksGameTypeSettingsAndMap()
         {
-            int port = FreePort();
+            int port = GameHost.FreePort();
             GameEngine host = StartGame();
             try
             {
@@ -185,7 +171,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void G6_ASecondGameJoinsOnTheDefaultAddressAndBothLobbiesShowBothPlayers()
         {
-            int port = FreePort();
+            int port = GameHost.FreePort();
             GameEngine host = null, client = null;
             try
             {
@@ -238,7 +224,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void G7_BothSeeTheOtherWalk_SettingAndTeamChangesReachTheOther_ReadyAndTheHostsStartTakeBothIntoTheMatch()
         {
-            int port = FreePort();
+            int port = GameHost.FreePort();
             GameEngine host = null, client = null;
             try
             {
@@ -308,7 +294,7 @@ namespace BattleArenaGame.Tests
                 client = StartGame();
 
                 // A host of another version.
-                int port = FreePort();
+                int port = GameHost.FreePort();
                 otherVersion = new Server(new ServerSettings("lsba", port, "", "other", "", 7, false), "0.0.0.0-other");
                 otherVersion.Start(null);
                 JoinParty(client, port);
@@ -323,7 +309,7 @@ namespace BattleArenaGame.Tests
                 Assert.IsType<TitleScreen>(Top(client));
 
                 // A full party: this host takes one player.
-                port = FreePort();
+                port = GameHost.FreePort();
                 host = GameHost.Start();
                 LocalLobby hostLobby = CreateParty(host, port);
                 hostLobby.NetServer.Settings.MaximumNumberOfConnections = 1;
@@ -341,7 +327,7 @@ namespace BattleArenaGame.Tests
                 Taps(client, Keys.Enter, Keys.Down, Keys.Enter);
 
                 // This machine, but no party on the port.
-                JoinParty(client, FreePort());
+                JoinParty(client, GameHost.FreePort());
                 WaitFor(() => client.Screens()[0] is TitleScreen && PopupText(client) != null, "the failed connect");
                 Assert.StartsWith("You have been disconnected:\nFailed to establish connection", PopupText(client));
                 Assert.IsType<TitleScreen>(client.Screens()[0]);
@@ -357,7 +343,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void G12_APlayerLeavingReturnsOnlyItToTheTitle_TheHostQuittingReturnsEveryone()
         {
-            int port = FreePort();
+            int port = GameHost.FreePort();
             GameEngine host = null, leaver = null, stayer = null;
             try
             {

@@ -57,15 +57,6 @@ namespace BattleArenaGame.Tests
             }
         }
 
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static void WaitFor(Func<bool> condition, string what)
         {
             DateTime end = DateTime.UtcNow + Timeout;
@@ -86,7 +77,7 @@ namespace BattleArenaGame.Tests
 
             public ServerProbe(string versionKey, string password = "", int maxClients = 4, Func<ConnectPacket, bool> check = null)
             {
-                Port = FreePort();
+                Port = GameHost.FreePort();
                 Server = new Server(new ServerSettings(AppName, Port, "test server", "host", password, maxClients, false), versionKey);
                 Server.RegisterPacketType<ScoreTestPacket>();
                 Server.ConnectCheckCallback = check;
@@ -261,7 +252,7 @@ namespace BattleArenaGame.Tests
                 }
             }
 
-            using (ClientProbe nobody = new ClientProbe(FreePort(), "1.0", "alice"))
+            using (ClientProbe nobody = new ClientProbe(GameHost.FreePort(), "1.0", "alice"))
             {
                 WaitFor(() => !nobody.Disconnects.IsEmpty, "the failed connect");
                 Assert.StartsWith("Failed to establish connection", nobody.Disconnects.Single());
