@@ -16,7 +16,6 @@ namespace ContentBuilder
 		public const string SongReader = "Microsoft.Xna.Framework.Content.SongReader, Microsoft.Xna.Framework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553";
 		public const string Int32Reader = "Microsoft.Xna.Framework.Content.Int32Reader, Microsoft.Xna.Framework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553";
 		public const string BitmapFontReader = "Lust.Content.BitmapFontReader, Lust";
-		public const string AnimatedSpriteReader = "Lust.Content.AnimatedSpriteReader, Lust";
 		public const string TextureAtlasReader = "Yggdrasil.Content.TextureAtlasReader, Yggdrasil";
 		public const string StringTableReader = "Yggdrasil.Content.StringTableReader, Yggdrasil";
 		public const string EntityReader = "Yggdrasil.Content.EntityReader, Yggdrasil";

@@ -167,7 +167,7 @@ namespace Yggdrasil.Mechanics.Chrono
 
         public static GameTimeSpan Subtract(GameTimeSpan timeSpanA, GameTimeSpan timeSpanB)
         {
-            return new GameTimeSpan(timeSpanB.Ticks - timeSpanA.Ticks);
+            return new GameTimeSpan(timeSpanA.Ticks - timeSpanB.Ticks);
         }
 
         #endregion

@@ -35,11 +35,6 @@ namespace Lidgren.Network
 
 		internal bool IsStarted { get; private set; }
 
-		internal object ConnectionsLock
-		{
-			get { return this.connections; }
-		}
-
 		/// <summary>
 		/// Starts the peer. A server begins listening on <see cref="NetPeerConfiguration.Port"/>.
 		/// </summary>

@@ -20,7 +20,6 @@ namespace Lidgren.Network
 		{
 			this.AppIdentifier = appIdentifier ?? string.Empty;
 			this.Port = 0;
-			this.MaximumConnections = 32;
 			this.BroadcastAddress = IPAddress.Broadcast;
 			this.enabledMessageTypes = new HashSet<NetIncomingMessageType>
 			{
@@ -43,7 +42,7 @@ namespace Lidgren.Network
 		public int Port { get; set; }
 
 		/// <summary>
-		/// Gets or sets how many connections a server holds at once; further connection attempts are denied with "Server full" (unless ConnectionApproval is enabled: then the application decides).
+		/// Gets or sets how many connections a server holds at once (Sloth's server approves or refuses each connection itself).
 		/// </summary>
 		public int MaximumConnections { get; set; }
 
@@ -53,8 +52,7 @@ namespace Lidgren.Network
 		public IPAddress BroadcastAddress { get; set; }
 
 		/// <summary>
-		/// Lets messages of the given type reach <see cref="NetPeer.ReadMessage"/>. ConnectionApproval is off by default:
-		/// then every connection is approved without asking the application.
+		/// Lets messages of the given type reach <see cref="NetPeer.ReadMessage"/>.
 		/// </summary>
 		public void EnableMessageType(NetIncomingMessageType type)
 		{

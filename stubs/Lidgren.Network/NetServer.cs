@@ -57,32 +57,18 @@ namespace Lidgren.Network
 		}
 
 		/// <summary>
-		/// Answers a client's Connect frame: a wrong application identifier or a full server is denied; otherwise the
-		/// application approves it through a ConnectionApproval message carrying the hail, when that type is enabled.
+		/// Answers a client's Connect frame: a wrong application identifier is denied; otherwise the application
+		/// approves it through a ConnectionApproval message carrying the hail.
 		/// </summary>
 		internal void HandleConnect(NetConnection connection, string appIdentifier, long remoteIdentifier, byte[] hail)
 		{
 			connection.RemoteUniqueIdentifier = remoteIdentifier;
-			bool full;
-			lock(this.ConnectionsLock)
-			{
-				int held = 0;
-				foreach(NetConnection other in this.GetConnections())
-					if(other != connection && (other.Status == NetConnectionStatus.Connected || other.Status == NetConnectionStatus.RespondedAwaitingApproval))
-						held++;
-				// With ConnectionApproval enabled the application approves or refuses every connection itself, its own limit included.
-				full = held >= this.Configuration.MaximumConnections && !this.Configuration.IsMessageTypeEnabled(NetIncomingMessageType.ConnectionApproval);
-				connection.SetAwaitingApproval();
-			}
+			connection.SetAwaitingApproval();
 
 			if(appIdentifier != this.Configuration.AppIdentifier)
 				connection.Deny("Wrong application identifier");
-			else if(full)
-				connection.Deny("Server full");
-			else if(this.Configuration.IsMessageTypeEnabled(NetIncomingMessageType.ConnectionApproval))
-				this.Receive(NetIncomingMessageType.ConnectionApproval, connection, hail);
 			else
-				connection.Approve();
+				this.Receive(NetIncomingMessageType.ConnectionApproval, connection, hail);
 		}
 
 		/// <summary>

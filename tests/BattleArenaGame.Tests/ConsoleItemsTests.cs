@@ -91,7 +91,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void G10_ColonLineInAMatchRunsAScriptProxyCommandThroughTheEnginesScriptVM()
         {
-            Run(14671, (engine, lobby) =>
+            Run(GameHost.FreePort(), (engine, lobby) =>
             {
                 lobby.SetIsReady(true);
                 lobby.StartGame();
@@ -111,12 +111,12 @@ namespace BattleArenaGame.Tests
             });
         }
 
-        // A joined client's line would arrive as a ChatPacket; a second game window cannot run in this process, so the line is
-        // the host's own, through its LocalLobby.
+        // A joined client's line arrives as a ChatPacket and takes the same way from there (LobbyTests joins a second game in
+        // this process); here the line is the host's own, through its LocalLobby.
         [Fact]
         public void G10_ChatLineInTheLobbyGoesToTheNotificationsAndTheConsoleList()
         {
-            Run(14672, (engine, lobby) =>
+            Run(GameHost.FreePort(), (engine, lobby) =>
             {
                 engine.Tap(Keys.Delete);
                 TypeLine(engine, "Hello all");
@@ -134,7 +134,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void UnknownCommandIsIgnoredAndCancelOrABlankLineSendNothing()
         {
-            Run(14673, (engine, lobby) =>
+            Run(GameHost.FreePort(), (engine, lobby) =>
             {
                 int entities = lobby.Map.Entities.Count;
                 engine.Tap(Keys.Delete);
@@ -157,7 +157,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void ConsoleListShowsTheNewestMessagesFirstWhenMoreArriveThanItHolds()
         {
-            Run(14674, (engine, lobby) =>
+            Run(GameHost.FreePort(), (engine, lobby) =>
             {
                 for (int i = 0; i < 100; i++)
                     lobby.SendMessage("line " + i);

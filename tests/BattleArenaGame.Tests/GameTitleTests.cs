@@ -254,7 +254,7 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void G12_ExitGameEndsTheRunAndLeavesTheHostedLobby()
         {
-            const int port = 14781;
+            int port = GameHost.FreePort();
             GameHost.NewHome();
             var engine = GameHost.Start();
             try

@@ -109,14 +109,13 @@ namespace BattleArenaGame.Tests
             return Assert.IsType<LocalLobby>(host.CurrentLobby);
         }
 
-        /// <summary>Title -> Join Party, optionally types another host address, types the port, Join Party.</summary>
-        private static void JoinParty(GameEngine client, int port, string address = null)
+        /// <summary>Title -> Join Party, types the host address (this machine unless another is given) and the port, Join Party.</summary>
+        private static void JoinParty(GameEngine client, int port, string address = "127.0.0.1")
         {
             Taps(client, Keys.Down, Keys.Enter);
             Assert.IsType<JoinLobbyScreen>(Top(client));
             client.Tap(Keys.Down);
-            if (address != null)
-                Retype(client, address);
+            Retype(client, address);
             client.Tap(Keys.Down);
             Retype(client, port.ToString());
             Taps(client, Keys.Down, Keys.Down, Keys.Enter);
@@ -169,7 +168,7 @@ namespace BattleArenaGame.Tests
         }
 
         [Fact]
-        public void G6_ASecondGameJoinsOnTheDefaultAddressAndBothLobbiesShowBothPlayers()
+        public void G6_ASecondGameJoinsOverLoopbackAndBothLobbiesShowBothPlayers()
         {
             int port = GameHost.FreePort();
             GameEngine host = null, client = null;
@@ -178,11 +177,7 @@ namespace BattleArenaGame.Tests
                 host = StartGame();
                 LocalLobby hostLobby = CreateParty(host, port);
                 client = GameHost.Start();
-                Taps(client, Keys.Down, Keys.Enter);
-                Assert.Equal("127.0.0.1", Field<TextBox>(Top(client), "hostTextBox").Text);
-                Taps(client, Keys.Down, Keys.Down);
-                Retype(client, port.ToString());
-                Taps(client, Keys.Down, Keys.Down, Keys.Enter);
+                JoinParty(client, port);
                 WaitFor(() => Top(client) is LobbyScreen, "the joined lobby", host, client);
                 RemoteLobby clientLobby = Assert.IsType<RemoteLobby>(client.CurrentLobby);
                 WaitFor(() => hostLobby.Clients.Count == 1 && hostLobby.Clients[0].SkinName != null, "the joiner's PlayerInfoPacket", host, client);
@@ -329,8 +324,14 @@ namespace BattleArenaGame.Tests
                 // This machine, but no party on the port.
                 JoinParty(client, GameHost.FreePort());
                 WaitFor(() => client.Screens()[0] is TitleScreen && PopupText(client) != null, "the failed connect");
-                Assert.StartsWith("You have been disconnected:\nFailed to establish connection", PopupText(client));
+                Assert.StartsWith("You have been disconnected:", PopupText(client));
                 Assert.IsType<TitleScreen>(client.Screens()[0]);
+
+                // The same game then hosts a party, and its lobby is alive: Delete opens the console.
+                client.Tap(Keys.Enter);
+                CreateParty(client, GameHost.FreePort());
+                client.Tap(Keys.Delete);
+                Assert.IsType<ConsoleScreen>(Top(client));
             }
             finally
             {

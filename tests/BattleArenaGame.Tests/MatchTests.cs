@@ -195,8 +195,9 @@ namespace BattleArenaGame.Tests
                 var gameType = GameTypes.Deathmatch;
                 gameType.GetSettingByKey("kills").CurrentIndex = 1; // 5 kills
                 gameType.GetSettingByKey("respawn").CurrentIndex = 0;
-                var lobby = HostParty(host, 14701, gameType);
-                var remote = JoinParty(join, 14701);
+                int port = GameHost.FreePort();
+                var lobby = HostParty(host, port, gameType);
+                var remote = JoinParty(join, port);
                 StartMatch(host, lobby, join, remote);
 
                 var client = lobby.Clients[0];
@@ -253,13 +254,24 @@ namespace BattleArenaGame.Tests
                 var gameType = GameTypes.Deathmatch;
                 gameType.GetSettingByKey("kills").CurrentIndex = 0;     // unlimited
                 gameType.GetSettingByKey("timelimit").CurrentIndex = 1; // 1 minute
-                gameType.GetSettingByKey("respawn").CurrentIndex = 0;
-                var lobby = HostParty(host, 14705, gameType);
-                var remote = JoinParty(join, 14705);
+                gameType.GetSettingByKey("respawn").CurrentIndex = 5;   // 5 seconds
+                int port = GameHost.FreePort();
+                var lobby = HostParty(host, port, gameType);
+                var remote = JoinParty(join, port);
                 StartMatch(host, lobby, join, remote);
                 var client = lobby.Clients[0];
                 FaceEachOther(host, lobby, join, remote, 692);
                 Assert.True(AttackUntil(host, lobby, join, remote, Keys.RightAlt, () => lobby.Stats.GetDeathCount(client.Id) == 1));
+                // More sword hits on the body where it fell count no further kill or death.
+                var hostAvatar = lobby.Host.ControlledEntity.GetComponent<AvatarComponent>();
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.True(RunUntil(() => hostAvatar.CurrentAction == null || hostAvatar.CurrentAction.IsFinished, 2, host, join));
+                    Tap(host, Keys.RightAlt);
+                }
+                Assert.True(client.WaitingToSpawn);
+                Assert.Equal(1, lobby.Stats.GetTotalKillCount(lobby.Host.Id, true));
+                Assert.Equal(1, lobby.Stats.GetDeathCount(client.Id));
                 var expected = new[] { "Host 1 0 1", "Client 0 1 0" }; // Player, Kills, Deaths, K/D; team One, then team Two
 
                 // Tab on the client: the running stats, as the host's game state packets brought them.
@@ -304,8 +316,9 @@ namespace BattleArenaGame.Tests
                 var gameType = GameTypes.LastManStanding;
                 gameType.GetSettingByKey("lives").CurrentIndex = 1;
                 gameType.GetSettingByKey("respawn").CurrentIndex = 0;
-                var lobby = HostParty(host, 14706, gameType);
-                var remote = JoinParty(join, 14706);
+                int port = GameHost.FreePort();
+                var lobby = HostParty(host, port, gameType);
+                var remote = JoinParty(join, port);
                 StartMatch(host, lobby, join, remote);
                 var client = lobby.Clients[0];
                 FaceEachOther(host, lobby, join, remote, 692);
@@ -337,8 +350,9 @@ namespace BattleArenaGame.Tests
             try
             {
                 var gameType = GameTypes.TeamDeathmatch; // friendly fire: No
-                var lobby = HostParty(host, 14707, gameType);
-                var remote = JoinParty(join, 14707);
+                int port = GameHost.FreePort();
+                var lobby = HostParty(host, port, gameType);
+                var remote = JoinParty(join, port);
                 StartMatch(host, lobby, join, remote, Team.One);
                 var client = lobby.Clients[0];
                 var clientStats = client.ControlledEntity.GetComponent<StatsComponent>();
@@ -387,7 +401,7 @@ namespace BattleArenaGame.Tests
                 // waits and comes back at his team's marker with full health.
                 var deathmatch = GameTypes.Deathmatch;
                 deathmatch.GetSettingByKey("respawn").CurrentIndex = 1;
-                var lobby = StartAlone(host, 14702, deathmatch);
+                var lobby = StartAlone(host, GameHost.FreePort(), deathmatch);
                 var me = lobby.Host;
                 var stats = me.ControlledEntity.GetComponent<StatsComponent>();
                 HoldUntil(Keys.Down, host, () => me.ControlledEntity.Y >= 80);

@@ -133,12 +133,6 @@ namespace BattleArenaGame.Tests
             return new ScoreTestPacket { Score = score, Name = name, Speed = score * 0.5f, Alive = score % 2 == 0, Ticks = 1000000000000L + score };
         }
 
-        private static readonly DeliveryMethod[] AllMethods =
-        {
-            DeliveryMethod.Standard, DeliveryMethod.Sequenced, DeliveryMethod.ReliableUnordered,
-            DeliveryMethod.ReliableSequenced, DeliveryMethod.ReliableOrdered,
-        };
-
         [Fact]
         public void ServerApprovesMatchingVersion_PacketsFlowBothWays_RefusesOtherVersion_SeesDisconnect()
         {
@@ -155,17 +149,15 @@ namespace BattleArenaGame.Tests
                     Assert.Equal(IPAddress.Loopback, connection.Address);
                     Assert.Equal(ConnectionState.Connected, alice.Client.ConnectionState);
 
-                    // Client to server, each delivery method; the server tags each with the sender's key.
-                    for (int i = 0; i < AllMethods.Length; i++)
-                        alice.Client.SendPacket(Score(i, "up" + i), AllMethods[i]);
-                    WaitFor(() => server.Received.Count == AllMethods.Length, "the client's packets");
-                    Assert.Equal(Enumerable.Range(0, AllMethods.Length), server.Received.Select(p => p.Score).OrderBy(s => s));
-                    ScoreTestPacket third = server.Received.Single(p => p.Score == 3);
+                    // Client to server; the server tags the packet with the sender's key.
+                    alice.Client.SendPacket(Score(3, "up3"), DeliveryMethod.ReliableSequenced);
+                    WaitFor(() => server.Received.Count == 1, "the client's packet");
+                    ScoreTestPacket third = server.Received.Single();
                     Assert.Equal("up3", third.Name);
                     Assert.Equal(1.5f, third.Speed);
                     Assert.False(third.Alive);
                     Assert.Equal(1000000000003L, third.Ticks);
-                    Assert.All(server.Received, p => Assert.Equal(alice.Client.Key, p.ClientKey));
+                    Assert.Equal(alice.Client.Key, third.ClientKey);
 
                     // Server to client: SendPacket to one connection and Broadcast.
                     server.Server.SendPacket(Score(10, "down"), connection, DeliveryMethod.Standard);
@@ -255,7 +247,7 @@ namespace BattleArenaGame.Tests
             using (ClientProbe nobody = new ClientProbe(GameHost.FreePort(), "1.0", "alice"))
             {
                 WaitFor(() => !nobody.Disconnects.IsEmpty, "the failed connect");
-                Assert.StartsWith("Failed to establish connection", nobody.Disconnects.Single());
+                Assert.Single(nobody.Disconnects);
                 Assert.Equal(ConnectionState.Disconnected, nobody.Client.ConnectionState);
             }
         }

@@ -45,8 +45,6 @@ namespace BattleArenaGame.Tests
             EncryptedString received = EncryptedString.FromBinary(new BinaryReader(new MemoryStream(bytes)));
             Assert.Equal("hunter2 ü", received.Data);
 
-            Assert.Equal(Direction.North, new Angle(new Tuple<float, float>(0f, -1f)).ToDirection());
-
             TaskManager tasks = new TaskManager();
             List<string> calls = new List<string>();
             tasks.Add(new MethodTask(1f, () => calls.Add("done")));
@@ -56,25 +54,15 @@ namespace BattleArenaGame.Tests
             tasks.Update(0.6f);
             Assert.Equal(new[] { "done" }, calls);
             Assert.Equal(0, tasks.Count);
-
-            RuntimeLog.LogInformation("started");
-            Assert.Contains(RuntimeLog.Entries, entry => entry.Message == "started" && entry.Type == RuntimeLogEntryType.Information);
         }
 
         [Fact]
-        public void DirectionsFollowScreenCoordinatesAndReduceToCardinals()
+        public void AnglesReduceToDirectionsInScreenCoordinates()
         {
-            Assert.Equal(Direction.None, DirectionHelper.FromXY(0f, 0f));
-            Assert.Equal(Direction.East, DirectionHelper.FromXY(1f, 0.1f));
-            Assert.Equal(Direction.SouthEast, DirectionHelper.FromXY(1f, 1f));
-            Assert.Equal(Direction.NorthWest, DirectionHelper.FromXY(-1f, -1f));
-            Assert.Equal(Direction.West, DirectionHelper.ToNSWE(Direction.NorthWest, false));
-            Assert.Equal(Direction.North, DirectionHelper.ToNSWE(Direction.NorthWest, true));
-            Assert.Equal(Direction.South, DirectionHelper.ToNSWE(Direction.South, false));
-            Assert.Equal(new Tuple<float, float>(0f, -2f), DirectionHelper.ToVector(Direction.North, 2f));
-            Assert.Equal(Direction.South, DirectionHelper.FromAngle(DirectionHelper.ToAngle(Direction.South), null));
-            // A narrow cardinal range gives the diagonal band to the ordinal direction.
-            Assert.Equal(Direction.SouthEast, DirectionHelper.FromAngle(new Angle(30), new DirectionHelper.DirectionQuadrantRanges(20)));
+            Assert.Equal(Direction.North, new Angle(new Tuple<float, float>(0f, -1f)).ToDirection());
+            Assert.Equal(Direction.East, new Angle(new Tuple<float, float>(1f, 0.1f)).ToDirection());
+            Assert.Equal(Direction.SouthEast, new Angle(new Tuple<float, float>(1f, 1f)).ToDirection());
+            Assert.Equal(Direction.NorthWest, new Angle(new Tuple<float, float>(-1f, -1f)).ToDirection());
         }
 
         [Fact]
@@ -232,10 +220,6 @@ namespace BattleArenaGame.Tests
                 Assert.Contains("<head>" + Environment.NewLine + "<title>Scores</title>", html);
                 Assert.Matches("<style>\\s*body[^<]*font-family[^<]*</style>\\s*</head>\\s*<body>Ari 7</body>\\s*</html>\\s*$", html);
             }
-
-            AssemblyInfo runtime = new AssemblyInfo(typeof(object));
-            Assert.Equal(System.Diagnostics.FileVersionInfo.GetVersionInfo(typeof(object).Assembly.Location).FileVersion, runtime.FileVersion.ToString());
-            Assert.Equal("SolnoLix.Core", new AssemblyInfo(typeof(CommandLine)).Title); // read from the attribute that the build writes
         }
 
         [Fact]

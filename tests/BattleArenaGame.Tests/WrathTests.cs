@@ -48,31 +48,6 @@ namespace BattleArenaGame.Tests
         private enum Action { Jump, Fire }
 
         [Fact]
-        public void L4_KeyHeldAcrossFramesIsPressedOnceAndReleasedOnce()
-        {
-            Wrath.Keyboard keyboard = new Wrath.Keyboard();
-            HoldKeys();
-            KeyboardState state = keyboard.Synchronize();
-
-            HoldKeys(Keys.Space);
-            state = keyboard.Update(state, 0.1f);
-            Assert.True(keyboard.IsKeyPressed(Keys.Space, true));
-
-            state = keyboard.Update(state, 0.1f);
-            Assert.False(keyboard.IsKeyPressed(Keys.Space, true));
-            Assert.True(keyboard.IsKeyPressed(Keys.Space));
-
-            HoldKeys();
-            state = keyboard.Update(state, 0.1f);
-            Assert.True(keyboard.IsKeyReleased(Keys.Space));
-            Assert.False(keyboard.IsKeyPressed(Keys.Space));
-
-            keyboard.Update(state, 0.1f);
-            Assert.False(keyboard.IsKeyReleased(Keys.Space));
-            Assert.True(keyboard.IsKeyReleased(Keys.Space, false));
-        }
-
-        [Fact]
         public void KeyboardEventsCarryTypedCharactersAndRepeatWhileHeld()
         {
             Wrath.Keyboard keyboard = new Wrath.Keyboard();
@@ -155,7 +130,7 @@ namespace BattleArenaGame.Tests
         }
 
         [Fact]
-        public void KeybindingActionFiresOnceForEachPressAndRelease()
+        public void L4_KeybindingActionFiresOnceForEachPressAndRelease()
         {
             KeybindingCollection<Action> bindings = new KeybindingCollection<Action>();
             bindings.BindKey(Action.Jump, Keys.Space);

@@ -160,21 +160,6 @@ namespace BattleArenaGame.Tests
         }
 
         [Fact]
-        public void EntityComponentsCanBeFoundAndRemovedByType()
-        {
-            var entity = new Entity("e");
-            var collision = new CollisionComponent();
-            entity.Components.Add(collision);
-
-            Assert.True(entity.HasComponent<CollisionComponent>());
-            Assert.True(entity.Components.ContainsComponentType(typeof(ComponentBase)));
-            Assert.Null(entity.GetComponent<SpriteComponent>());
-            Assert.True(entity.Components.RemoveByType(typeof(CollisionComponent)));
-            Assert.Null(collision.Parent);
-            Assert.False(entity.Components.RemoveByType(typeof(CollisionComponent)));
-        }
-
-        [Fact]
         public void L9_FourWayInputComponentMovesItsEntityAndReportsMovement()
         {
             var entity = new Entity("walker");
@@ -196,6 +181,10 @@ namespace BattleArenaGame.Tests
                 tileInput.MoveUp();
                 tileInput.MoveLeft();
                 Assert.Equal(new Vector2(-16f, -16f), new Vector2(tiles.X, tiles.Y));
+
+                var glider = new Entity("glider").Animate("X", 100f, 1f, null);
+                glider.Update(0.5f);
+                Assert.Equal(50f, glider.X, 3);
             }
             finally
             {

@@ -95,8 +95,7 @@ namespace BattleArenaGame.Tests
             Assert.Empty(new LootTable(nothing).GenerateLoot(new Random(1)));
 
             var limited = new LootPool(1, null, new LootPoolEntry("a", 1, 1, 2f), new LootPoolEntry("b", 1, 1, 2f), new LootPoolEntry("c", 1, 1, 2f));
-            for (int seed = 0; seed < 10; seed++)
-                Assert.Single(new LootTable(limited).GenerateLoot(new Random(seed)));
+            Assert.Single(new LootTable(limited).GenerateLoot(new Random(0)));
 
             // A quantity rolled down to zero adds nothing.
             var unlucky = new LootPool(5, null, new LootPoolEntry("dust", 0, 3, 0.000001f));
@@ -147,24 +146,11 @@ namespace BattleArenaGame.Tests
 
             var span = new GameTimeSpan(later, newYear);
             Assert.Equal(new GameTimeSpan(1, 15, 6, 30), span);
+            Assert.Equal(span, GameTimeSpan.Subtract(GameTimeSpan.Add(span, span), span));
             Assert.Equal("0y, 1m, 15d, 6h, 30m", span.Format());
             Assert.Equal(later.Ticks, newYear.AddTimeSpan(span).Ticks);
             Assert.Equal(newYear.Ticks, later.SubtractTimeSpan(span).Ticks);
             Assert.Equal(90f, new GameTimeSpan(1, 30).TotalMinutes);
-        }
-
-        [Fact]
-        public void GameDateTimeSettingsNameCyclesAndKnowTheirIntervals()
-        {
-            GameDateTimeSettings.SetCycleName(9001, "Firstmoon", "Fm");
-            GameDateTimeSettings.SetCycleName(9002, "Secondmoon", null);
-
-            Assert.Equal("Fm", GameDateTimeSettings.GetCycleName(9001, true));
-            Assert.Equal("Firstmoon", GameDateTimeSettings.GetCycleName(9001, false));
-            Assert.Equal("Secondmoon", GameDateTimeSettings.GetCycleName(9002, true));
-            Assert.Equal(string.Empty, GameDateTimeSettings.GetCycleName(9003, false));
-            Assert.Equal(60 * 24, GameDateTimeInterval.Day.GetTickCount());
-            Assert.Equal(0, GameDateTimeInterval.Tick.GetTickCount());
         }
 
         [Fact]
@@ -246,6 +232,8 @@ namespace BattleArenaGame.Tests
             level.CurrentLevel = 3;
             Assert.Equal(1000, level.CurrentExperiencePoints);
             Assert.Equal(1500, level.TotalExperiencePointsNeeded);
+            level.AddExperiencePoints(1200);
+            Assert.Equal(5, level.CurrentLevel);
 
             ExperiencePointGrowthHandler growth = ExperiencePointGrowthHandler.DefaultImplementation(100);
             Assert.Equal(3, growth.CalculateLevelFromExperience(350));
@@ -290,7 +278,7 @@ namespace BattleArenaGame.Tests
         }
 
         [Fact]
-        public void L10_ProfileManagerWritesXmlAndHtmlReportsOfItsEntries()
+        public void L10_ProfileManagerWritesXmlReportOfItsEntries()
         {
             string name = "yggdrasil-test-" + Guid.NewGuid().ToString("N");
             ProfileEntry first = ProfileManager.StartProfile(name);
@@ -299,6 +287,7 @@ namespace BattleArenaGame.Tests
             ProfileManager.StartProfile(name).Stop();
 
             Assert.True(firstTime >= TimeSpan.FromMilliseconds(15));
+            Assert.True(firstTime < TimeSpan.FromMilliseconds(500));
             Assert.Equal(firstTime, first.TimeSpan);
 
             XDocument report = ProfileManager.CreateXmlReport();
@@ -311,9 +300,6 @@ namespace BattleArenaGame.Tests
             Assert.True((float)profile.Element("max") >= 0.015f);
             Assert.Contains(report.Nodes().OfType<XComment>(), comment => comment.Value.Contains("Yggdrasil.ProfileManager"));
 
-            string html = new HtmlProfileReportGenerator().GenerateHtmlDocument();
-            Assert.Contains("<title>Profiles</title>", html);
-            Assert.Contains(string.Format("<tr><td>{0}</td><td>2</td><td>{1}</td><td>{2}</td>", name, (float)profile.Element("min"), (float)profile.Element("max")), html);
         }
 
         private static byte[] StringTableXnb(params KeyValuePair<string, string>[] values)

@@ -171,8 +171,13 @@ namespace CydeNo.Core
                 AvatarComponent component = attacker.GetComponent<AvatarComponent>();
                 foreach (Entity entity2 in this.engine.CurrentLobby.Map.Entities)
                 {
-                    if ((entity2 != null) && !(entity2.Id == attacker.Id))
+                    if ((entity2 != null) && !entity2.NeedsToBeDeleted && !(entity2.Id == attacker.Id))
                     {
+                        AvatarComponent avatar = entity2.GetComponent<AvatarComponent>();
+                        if ((avatar != null) && avatar.IsDead)
+                        {
+                            continue;
+                        }
                         GameTypeSetting settingByKey = this.engine.CurrentLobby.GameType.GetSettingByKey("invincible");
                         if ((settingByKey != null) && ((bool)settingByKey.CurrentValue))
                         {

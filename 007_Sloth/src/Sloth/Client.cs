@@ -230,15 +230,16 @@ namespace Sloth
     public void Disconnect(string reason = null)
     {
       // A refused connect disconnects from the read thread; the owner may disconnect at the same time.
-      lock (disconnectLock)
-      if (rawClient != null) {
-        SendPacket(new DisconnectPacket() { Reason = reason ?? string.Empty },
-          DeliveryMethod.ReliableOrdered);
+      lock (disconnectLock) {
+        if (rawClient != null) {
+          SendPacket(new DisconnectPacket() { Reason = reason ?? string.Empty },
+            DeliveryMethod.ReliableOrdered);
 
-        ConnectionState = ConnectionState.Disconnected;
+          ConnectionState = ConnectionState.Disconnected;
 
-          rawClient.Disconnect(reason ?? string.Empty);
-        rawClient = null;
+            rawClient.Disconnect(reason ?? string.Empty);
+          rawClient = null;
+        }
       }
     }
   }

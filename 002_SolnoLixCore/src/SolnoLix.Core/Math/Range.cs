@@ -20,18 +20,6 @@ namespace SolnoLix.Core.Math
 		public T Maximum { get; set; }
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="Range{T}"/> struct.
-		/// </summary>
-		/// <param name="minimum">The minimum (inclusive) value.</param>
-		/// <param name="maximum">The maximum (inclusive) value.</param>
-		public Range(T minimum, T maximum)
-			: this()
-		{
-			Minimum = minimum;
-			Maximum = maximum;
-		}
-
-		/// <summary>
 		/// Determines whether the value lies within the inclusive range [minimum, maximum].
 		/// </summary>
 		/// <param name="value">The value.</param>

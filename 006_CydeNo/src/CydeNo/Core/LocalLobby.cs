@@ -56,6 +56,7 @@ namespace CydeNo.Core
         public LocalLobby(GameEngine engine, int portNumber, string username, string serverPassword)
         {
             Engine = engine;
+            Engine.WaitingForInformation = false; // The host waits for no one, whatever a failed join or a lost party left.
             random = new Random();
             gameStatePacketTimer = new DelayTimer(GameStatePacketDelay);
 

@@ -197,6 +197,7 @@ namespace Yggdrasil.Components
 		#region Core methods
 		public override void Update(float delta)
 		{
+			base.Update(delta);
 			foreach (var component in Components)
 				component.Update(delta);
 		}

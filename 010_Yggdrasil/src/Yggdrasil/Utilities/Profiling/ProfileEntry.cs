@@ -33,9 +33,9 @@ namespace Yggdrasil.Utilities.Profiling
             get
             {
                 if (hasEnded)
-                    return TimeSpan.FromTicks(endTime - startTime);
+                    return TimeSpan.FromTicks((endTime - startTime) * TimeSpan.TicksPerSecond / Stopwatch.Frequency);
                 else
-                    return TimeSpan.FromTicks(Stopwatch.GetTimestamp() - startTime);
+                    return TimeSpan.FromTicks((Stopwatch.GetTimestamp() - startTime) * TimeSpan.TicksPerSecond / Stopwatch.Frequency);
             }
         }
 

@@ -25,7 +25,7 @@ namespace Yggdrasil.Utilities.Profiling
         }
 
         private static ProfileManager instance = null;
-        internal static ProfileManager Instance { get { return ProfileManager.instance ?? (ProfileManager.instance = new ProfileManager()); } }
+        private static ProfileManager Instance { get { return ProfileManager.instance ?? (ProfileManager.instance = new ProfileManager()); } }
 
         private readonly ProfileEntryCollection profiles = new ProfileEntryCollection();
 

@@ -137,7 +137,7 @@ namespace Yggdrasil.Mechanics.Stats
         public void AddExperiencePoints(int value)
         {
             this.currentExperiencePoints += value;
-            if(this.currentExperiencePoints >= this.totalExperiencePointsNeeded) {
+            while(this.currentExperiencePoints >= this.totalExperiencePointsNeeded) {
                 this.currentLevel++;
                 this.totalExperiencePointsNeeded = this.ExperiencePointGrowthHandler.CalculateExperienceNeeded(
                     this.currentLevel);
