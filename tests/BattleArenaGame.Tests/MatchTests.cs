@@ -112,6 +112,7 @@ namespace BattleArenaGame.Tests
 
         private static void Leave(params GameEngine[] engines)
         {
+            RunUntil(() => false, 0.5, engines); // what is in flight (the script of a last swing) lands before the lobbies close
             GameHost.Close(engines);
         }
 
