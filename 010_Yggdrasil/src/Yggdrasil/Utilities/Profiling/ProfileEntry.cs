@@ -33,9 +33,9 @@ namespace Yggdrasil.Utilities.Profiling
             get
             {
                 if (hasEnded)
-                    return TimeSpan.FromTicks((endTime - startTime) * TimeSpan.TicksPerSecond / Stopwatch.Frequency);
+                    return TimeSpan.FromSeconds((endTime - startTime) / (double)Stopwatch.Frequency);
                 else
-                    return TimeSpan.FromTicks((Stopwatch.GetTimestamp() - startTime) * TimeSpan.TicksPerSecond / Stopwatch.Frequency);
+                    return TimeSpan.FromSeconds((Stopwatch.GetTimestamp() - startTime) / (double)Stopwatch.Frequency);
             }
         }
 
