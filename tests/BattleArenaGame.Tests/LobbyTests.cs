@@ -357,6 +357,12 @@ namespace BattleArenaGame.Tests
                 string leaverId = leaverLobby.LocalClientId;
                 WaitFor(() => stayerLobby.Clients.Contains(leaverId), "the first joiner on the second", host, leaver, stayer);
 
+                // The leaver sends a chat line from its console; it reaches the host.
+                leaver.Tap(Keys.Delete);
+                Type(leaver, "bye");
+                leaver.Tap(Keys.Enter);
+                WaitFor(() => host.NotificationManager.Notifications.Any(note => note.Message == "bye"), "the chat line", host, leaver, stayer);
+
                 // Esc, Quit: the leaver is back at the title; the others drop it and stay in the lobby.
                 leaver.Tap(Keys.Escape);
                 Taps(leaver, Keys.Right, Keys.Enter);
@@ -366,6 +372,12 @@ namespace BattleArenaGame.Tests
                 Assert.Same(stayerLobby, stayer.CurrentLobby);
                 Assert.IsType<LobbyScreen>(Top(stayer));
                 Assert.DoesNotContain(stayerLobby.Map.Entities, entity => entity.Id == leaverId);
+
+                // The host's console lists the line of a sender no longer in the lobby, without a name.
+                host.Tap(Keys.Delete);
+                Assert.IsType<ConsoleScreen>(Top(host));
+                Assert.Contains(Field<Panel>(Top(host), "messagesPanel").Controls, control => control.Text == "bye");
+                host.Tap(Keys.RightShift);
 
                 // The host quits: it and its remaining player are back at the title.
                 host.Tap(Keys.Escape);

@@ -88,7 +88,8 @@ namespace CydeNo.Screens
 					Position = new Point(0, py),
 					Size = new Point(messagesPanel.Width, uiFont.CharacterSet.LineHeight),
 				};
-				if (string.IsNullOrWhiteSpace(notifications[notifications.Length - 1 - i].Source))
+				if (string.IsNullOrWhiteSpace(notifications[notifications.Length - 1 - i].Source)
+					|| Engine.CurrentLobby.GetClientById(notifications[notifications.Length - 1 - i].Source) == null)
 				{
 					nextMessage.Text = notifications[notifications.Length - 1 - i].Message;
 				}
