@@ -260,6 +260,7 @@ namespace BattleArenaGame.Tests
             try
             {
                 engine.CurrentLobby = new LocalLobby(engine, port, "hosty", ""); // as CreateLobbyScreen does
+                engine.CurrentLobby.Map = engine.Content.Load<GameMap>("Data/lobby");
                 Choose(engine, "Exit Game");
 
                 // The platform's run loop stops after this frame; Game.Run then calls DoExiting (OnExiting). Run itself is not

@@ -387,6 +387,14 @@ namespace BattleArenaGame.Tests
                 WaitFor(() => stayer.CurrentLobby == null && Top(stayer) is TitleScreen, "the remaining player at the title", host);
                 Step(stayer);
                 Assert.Equal(ConnectionState.Disconnected, stayerLobby.NetClient.ConnectionState);
+
+                // The host hosts again and the leaver joins it: both lobbies list both players.
+                port = GameHost.FreePort();
+                hostLobby = CreateParty(host, port);
+                leaverLobby = Join(leaver, port, host);
+                Assert.True(hostLobby.Clients.Contains(leaverLobby.LocalClientId));
+                Assert.Equal(hostLobby.Host.Id, leaverLobby.Host.Id);
+                Assert.True(leaverLobby.Clients.Contains(leaverLobby.LocalClientId));
             }
             finally
             {

@@ -276,6 +276,7 @@ namespace CydeNo.Core
 
         public void LeaveLobby()
         {
+            Map.Entities.RemoveAll(entity => entity.Id == Host.Id || Clients.Any(client => client.Id == entity.Id));
             NetServer.Broadcast(LobbyActionPacket.LeftLobby(), DeliveryMethod.ReliableOrdered);
             Engine.ScreenManager.Clear();
             NetServer.Stop();

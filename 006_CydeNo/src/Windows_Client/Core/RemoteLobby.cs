@@ -338,6 +338,7 @@ namespace CydeNo.Core
 		/// </summary>
 		public void LeaveLobby()
 		{
+			Map.Entities.RemoveAll(entity => (Host != null && entity.Id == Host.Id) || Clients.Any(client => client.Id == entity.Id));
 			if (NetClient != null)
 			{
 				NetClient.SendPacket(LobbyActionPacket.LeftLobby(), DeliveryMethod.ReliableOrdered);
