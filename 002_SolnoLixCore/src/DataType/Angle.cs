@@ -217,9 +217,13 @@ namespace SolnoLix.Core.Math
 			int inRangeTestValue = degrees;
 
 			// This method is capable of allowing an angle range to be between -50 and 120 (which in actuality wraps around zero degrees);
-			// however, the stored value here will never be negative, so the Degrees value must be normalized to [0, 2pi].
+			// however, the stored value here will never be negative, so a normalized Degrees value above the high bound is shifted down by a full circle.
 			if (low.degrees < 0)
+			{
 				inRangeTestValue = Normalize(degrees);
+				if (inRangeTestValue > high.degrees)
+					inRangeTestValue -= 360;
+			}
 
 			return Range<float>.Contains((float)inRangeTestValue, low.degrees, high.degrees);
 		}
