@@ -61,15 +61,15 @@ namespace SolnoLix.Core.Extensions
 			// Normalize start value.
 			float normalizedStart = Angle.Normalize(start.Radians);
 
-			// Get clock-wise and counter-clock-wise angles, normalized.
-			float normalizedCounter = Angle.Normalize(normalizedStart + counterClockwiseOffset.Radians);
-			float normalizedClock = Angle.Normalize(normalizedStart + clockwiseOffset.Radians);
+			// Get clock-wise and counter-clock-wise angles, relative to the normalized start.
+			float normalizedCounter = normalizedStart + counterClockwiseOffset.Radians;
+			float normalizedClock = normalizedStart + clockwiseOffset.Radians;
 
 			// Get min/max of the clock-wise and counter-clock-wise ranges.
 			float min = System.Math.Min(normalizedClock, normalizedCounter);
 			float max = System.Math.Max(normalizedClock, normalizedCounter);
 
-			return new Angle(random.NextFloat(min, max));
+			return new Angle(Angle.Normalize(random.NextFloat(min, max)));
 		}
 
 		/// <summary>
