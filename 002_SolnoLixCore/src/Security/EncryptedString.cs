@@ -152,7 +152,9 @@ namespace SolnoLix.Core.Security
 
 				case AlgorithmType.BS1:
 				case AlgorithmType.BS2:
-					return rawData;
+					byte[] encodedBytes = Convert.FromBase64String(rawData);
+					int appendedSaltLength = (Salt == null) ? 0 : Salt.Length;
+					return Encoding.ASCII.GetString(encodedBytes, 0, encodedBytes.Length - appendedSaltLength);
 
 				default:
 					Debugging.ThrowInvalidValue(AlgorithmType, "AlgorithmType");
@@ -194,17 +196,17 @@ namespace SolnoLix.Core.Security
 					break;
 
 				case AlgorithmType.BS1:
-					var list1 = new List<byte>(Encoding.ASCII.GetByteCount(value) + salt.Length);
+					var list1 = new List<byte>(Encoding.ASCII.GetByteCount(value) + (Salt ?? new byte[0]).Length);
 					list1.AddRange(Encoding.ASCII.GetBytes(value));
-					list1.AddRange(salt);
+					list1.AddRange(Salt ?? new byte[0]);
 
 					rawData = Convert.ToBase64String(list1.ToArray());
 					break;
 
 				case AlgorithmType.BS2:
-					var list2 = new List<byte>(Encoding.ASCII.GetByteCount(value) + salt.Length);
+					var list2 = new List<byte>(Encoding.ASCII.GetByteCount(value) + (Salt ?? new byte[0]).Length);
 					list2.AddRange(Encoding.ASCII.GetBytes(value));
-					list2.AddRange(salt);
+					list2.AddRange(Salt ?? new byte[0]);
 
 					rawData = Convert.ToBase64String(list2.ToArray());
 					break;
@@ -268,7 +270,9 @@ namespace SolnoLix.Core.Security
 						writer.Write((int) AlgorithmType);
 						break;
 					case 'l':
-						writer.Write(Convert.FromBase64String(rawData).Length);
+						byte[] decodedData = new byte[rawData.Length];
+						int decodedLength;
+						writer.Write(Convert.TryFromBase64String(rawData, decodedData, out decodedLength) ? decodedLength : rawData.Length);
 						break;
 					case 'd':
 						writer.Write(rawData);
