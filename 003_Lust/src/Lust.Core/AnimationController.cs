@@ -77,7 +77,7 @@ namespace Lust
 				if (currentFrameIndex >= CurrentAnimation.FrameCount)
 				{
 					this.frameModifier = -1;
-					this.currentFrameIndex = CurrentAnimation.FrameCount - 2;
+					this.currentFrameIndex = CurrentAnimation.FrameCount > 1 ? CurrentAnimation.FrameCount - 2 : 0;
 				}
 				else if (currentFrameIndex <= 0)
 				{
@@ -105,7 +105,7 @@ namespace Lust
 				if (currentFrameIndex >= CurrentAnimation.FrameCount)
 				{
 					this.frameModifier = 1;
-					this.currentFrameIndex = CurrentAnimation.FrameCount - 2;
+					this.currentFrameIndex = CurrentAnimation.FrameCount > 1 ? CurrentAnimation.FrameCount - 2 : 0;
 				}
 				else if (currentFrameIndex < 0)
 				{
