@@ -108,6 +108,7 @@ namespace Lust {
 
 				if(c == '\n') {
 					width = 0;
+					index = -1;
 					continue;
 				}
 				else if(dy == null) {
@@ -136,7 +137,7 @@ namespace Lust {
 						formatted = formatted.Remove(index, 1);
 						formatted = formatted.Insert(index, "\n");
 						width = width2;
-						width2 = 0;
+						index = -1;
 					}
 					else {
 						if(flags.HasFlag(TextFormatFlags.SingleLine)) return formatted.Substring(0, i);
@@ -213,12 +214,12 @@ namespace Lust {
 			if(string.IsNullOrWhiteSpace(text = GetSubstring(text, index, length))) { return 0; }
 
 			int height = 0;
-			int lineHeight = int.MinValue;
+			int lineHeight = CharacterSet.LineHeight;
 
 			foreach(var c in text) {
 				if(c == '\n') {
 					height += lineHeight;
-					lineHeight = 0;
+					lineHeight = CharacterSet.LineHeight;
 					continue;
 				}
 
