@@ -99,7 +99,7 @@ namespace BattleArenaGame.Tests
                     audio.MasterMusicVolume = 0.25f;
                     audio.MasterSoundEffectVolume = 0.5f;
                     Assert.Equal(0.2f, MediaPlayer.Volume, 3);
-                    Assert.Equal(0.5f, Microsoft.Xna.Framework.Audio.SoundEffect.MasterVolume, 3);
+                    Assert.Equal(0.4f, Microsoft.Xna.Framework.Audio.SoundEffect.MasterVolume, 3);
 
                     Pride.SoundEffect blip = audio.LoadSoundEffect("blip");
                     blip.IsLooping = true;

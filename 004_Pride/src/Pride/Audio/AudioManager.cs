@@ -109,7 +109,7 @@ namespace Pride
 		}
 		void OnMasterSoundEffectVolumeChanged()
 		{
-			Audio.SoundEffect.MasterVolume = MasterSoundEffectVolume;
+			Audio.SoundEffect.MasterVolume = MasterVolume * MasterSoundEffectVolume;
 		}
 		void Dispose(bool disposing)
 		{
@@ -151,7 +151,10 @@ namespace Pride
 				rawMusic.Add(name, source);
 			}
 
-			return new Music(source, volume, volumeScale);
+			Music wrapper = new Music(source, volume, volumeScale);
+			music.Add(name + "#" + music.Count, wrapper);
+
+			return wrapper;
 		}
 
 		public SoundEffect LoadSoundEffect(string assetName, float volume = 1, float volumeScale = 1)
@@ -176,7 +179,8 @@ namespace Pride
 		{
 			foreach (Music m in music.Values)
 			{
-				m.Stop();
+				if (m.IsPlaying)
+					m.Stop();
 				m.Dispose();
 			}
 			
