@@ -21,6 +21,8 @@ namespace Pride
 		public Music(Song source, float startingVolume, float volumeScale)
 		{
 			this.song = source;
+			this.volume = startingVolume;
+			this.volumeScale = volumeScale;
 		}
 
 		#endregion
@@ -31,10 +33,14 @@ namespace Pride
 
 		public void Play()
 		{
-			if (IsPlaying)
+			bool isPaused = Media.MediaPlayer.State == MediaState.Paused && Media.MediaPlayer.Queue.ActiveSong == song;
+			if (IsPlaying && !isPaused)
 				throw new InvalidOperationException("The song is already playing.");
 
-			Media.MediaPlayer.Play(song);
+			if (isPaused)
+				Media.MediaPlayer.Resume();
+			else
+				Media.MediaPlayer.Play(song);
 			IsPlaying = true;
 		}
 
