@@ -168,6 +168,10 @@ namespace CydeNo.Core
             if ((clientById == null) || !clientById.IsDead)
             {
                 Entity attacker = this.engine.CurrentLobby.Map.Entities.Find(entity => entity.Id == attackerId);
+                if (attacker == null)
+                {
+                    return;
+                }
                 AvatarComponent component = attacker.GetComponent<AvatarComponent>();
                 foreach (Entity entity2 in this.engine.CurrentLobby.Map.Entities)
                 {
