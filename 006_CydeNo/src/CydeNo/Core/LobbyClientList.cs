@@ -105,7 +105,8 @@ namespace CydeNo.Core
 
 		static readonly Comparison<LobbyClient> clientComparison = (playerA, playerB) =>
 			{
-				return (((int)playerA.Team + playerA.Name[0]).CompareTo((int)playerB.Team + playerB.Name[0]));
+				int result = ((int)playerA.Team).CompareTo((int)playerB.Team);
+				return result != 0 ? result : string.CompareOrdinal(playerA.Name, playerB.Name);
 			};
 
 		public LobbyClient[] SortByTeam()
