@@ -111,6 +111,7 @@ namespace CydeNo.Core
                         {
                             Message = string.Format("{0} has disconnected.", Clients[i].Name)
                         }, DeliveryMethod.ReliableOrdered, connection.Key);
+                        Map.Entities.RemoveAll(entity => entity.Id == connection.Key);
                         Clients.Remove(Clients[i]);
                         break;
                     }
