@@ -284,11 +284,14 @@ namespace CydeNo.Packets
                     }
                     else
                     {
-                        if (lobbyClient == null || gameEngine.CurrentLobby.Map == null)
-                            return;
+                        if (gameEngine.CurrentLobby.Map == null)
+                            continue;
 
-                        lobbyClient.WaitingToSpawn = characterState.WaitingToRespawn;
-                        lobbyClient.SecondsToSpawn = characterState.SecondsToRespawn;
+                        if (lobbyClient != null)
+                        {
+                            lobbyClient.WaitingToSpawn = characterState.WaitingToRespawn;
+                            lobbyClient.SecondsToSpawn = characterState.SecondsToRespawn;
+                        }
 
                         AvatarComponent avatarComponent = localMapEntity.GetComponent<AvatarComponent>();
 
