@@ -75,7 +75,7 @@ namespace CydeNo.Screens
                 button.Text = kvp.Item1;
                 button.TextFormatFlags = Lust.TextFormatFlags.HorizontalCenter | Lust.TextFormatFlags.VerticalCenter;
                 int tabIndex = index;
-                button.Clicked = (clickedControl, clickedButton, clickedX, clickedY) => { this.SelectedPageIndex = tabIndex; };
+                button.Clicked = (clickedControl, clickedButton, clickedX, clickedY) => { this.SelectedPage.Blur(); this.SelectedPageIndex = tabIndex; this.SelectedPage.Focus(); this.ResetPanel(); };
                 this.tabsContainer.Controls.Add(button);
                 index++;
                 lastX = button.Bounds.Right;
