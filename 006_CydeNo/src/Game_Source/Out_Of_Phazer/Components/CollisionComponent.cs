@@ -56,7 +56,7 @@ namespace CydeNo.Components
 
         public override ComponentBase Clone()
         {
-            return new CollisionComponent(CollisionBox);
+            return new CollisionComponent(CollisionBox) { IsClippingEnabled = IsClippingEnabled };
         }
     }
 }
