@@ -259,6 +259,7 @@ namespace CydeNo.Core
                 return null;
 
             var entityBox = sourceCollComponent.TranslatedCollisionBox;
+            entityBox.Offset((int)offset.X, (int)offset.Y);
 
             for (int i = 0; i < entities.Count; ++i)
             {
