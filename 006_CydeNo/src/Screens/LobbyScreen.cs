@@ -400,7 +400,7 @@ namespace CydeNo.Screens
 			if (Engine.WaitingForInformation)
 				return;
 
-			List<Entity> entities = Engine.CurrentLobby.Map.Entities.ToList();
+			List<Entity> entities = Engine.CurrentLobby.Map.Entities.Where(e => e != null).ToList();
 
 			entities.Sort((entityA, entityB) =>
 			{
