@@ -83,24 +83,26 @@ namespace CydeNo.Core
             {
                 return true;
             }
-            foreach (ItemModificationSlot slot1 in Slots)
+            if ((Slots == null ? 0 : Slots.Length) != (other.Slots == null ? 0 : other.Slots.Length))
             {
-                foreach (ItemModificationSlot slot2 in other.Slots)
+                return false;
+            }
+            for (int i = 0; Slots != null && i < Slots.Length; i++)
+            {
+                if (!Slots[i].Equals(other.Slots[i]))
                 {
-                    if (!slot1.Equals(slot2))
-                    {
-                        return false;
-                    }
+                    return false;
                 }
             }
-            foreach (ItemModification modification1 in Modifications)
+            if ((Modifications == null ? 0 : Modifications.Length) != (other.Modifications == null ? 0 : other.Modifications.Length))
             {
-                foreach (ItemModification modification2 in other.Modifications)
+                return false;
+            }
+            for (int i = 0; Modifications != null && i < Modifications.Length; i++)
+            {
+                if (!Modifications[i].Equals(other.Modifications[i]))
                 {
-                    if (!modification1.Equals(modification2))
-                    {
-                        return false;
-                    }
+                    return false;
                 }
             }
             return true;
