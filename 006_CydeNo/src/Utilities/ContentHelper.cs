@@ -126,7 +126,7 @@ namespace CydeNo.Utilities
         public static Rectangle? ReadNullableRectangle(ContentReader reader, Rectangle? defaultValue = null)
         {
             if (!reader.ReadBoolean())
-                return null;
+                return defaultValue;
             return new Rectangle?(ReadRectangle(reader));
         }
 
