@@ -109,7 +109,7 @@ namespace Sloth
 		private void OnClientConnect(ClientConnection client)
 		{
 			string message = string.Format("{0} connected", client.Username);
-			this.Log(message);
+			this.Log("{0}", message);
 
 			MessagePacket response = new MessagePacket();
 			response.ClientKey = string.Empty;
@@ -123,7 +123,7 @@ namespace Sloth
 		private void OnClientDisconnect(ClientConnection client)
 		{
 			string message = string.Format("{0} disconnected", client.Username);
-			this.Log(message);
+			this.Log("{0}", message);
 
 			MessagePacket response = new MessagePacket();
 			response.ClientKey = string.Empty;
