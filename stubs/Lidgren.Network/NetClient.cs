@@ -22,6 +22,14 @@ namespace Lidgren.Network
 		}
 
 		/// <summary>
+		/// The connection to the server, once the socket is connected; null before that.
+		/// </summary>
+		public NetConnection ServerConnection
+		{
+			get { return this.serverConnection; }
+		}
+
+		/// <summary>
 		/// Starts connecting to the server at host:port in the background, sending the hail message for the server's approval.
 		/// The outcome arrives as StatusChanged messages: Connected once approved, Disconnected with a reason otherwise.
 		/// </summary>

@@ -27,7 +27,7 @@ namespace Sloth
     {
       get
       {
-        return rawClient.Configuration.BroadcastAddress;
+        return rawClient.ServerConnection == null ? null : rawClient.ServerConnection.RemoteEndpoint.Address;
       }
     }
 
@@ -216,6 +216,8 @@ namespace Sloth
       rawClient.Connect(Settings.HostAddress, Settings.PortNumber, hailMessage);
 
       Key = rawClient.UniqueIdentifier.ToString();
+
+      ConnectionState = ConnectionState.Unknown;
 
       thread = new Thread(ThreadHandler);
       thread.Start(new object[] { this, userData });
