@@ -104,7 +104,7 @@ namespace Wrath
             get
             {
                 return ((Buttons[])Enum.GetValues(typeof(Buttons)))
-                    .Where(button => (int)button >= 0 && (int)button < this.buttonStates.Length && this.GetButtonState(button) == InputState.PressedThisFrame)
+                    .Where(button => button != Buttons.None && this.GetButtonState(button) == InputState.PressedThisFrame)
                     .ToArray();
             }
         }
@@ -117,7 +117,7 @@ namespace Wrath
             get
             {
                 return ((Buttons[])Enum.GetValues(typeof(Buttons)))
-                    .Where(button => (int)button >= 0 && (int)button < this.buttonStates.Length && this.GetButtonState(button) == InputState.ReleasedThisFrame)
+                    .Where(button => button != Buttons.None && this.GetButtonState(button) == InputState.ReleasedThisFrame)
                     .ToArray();
             }
         }
@@ -442,7 +442,7 @@ namespace Wrath
         {
             foreach (Buttons button in Enum.GetValues(typeof(Buttons)))
             {
-                if (((int)button) < 0 || ((int)button) >= this.buttonStates.Length)
+                if (button == Buttons.None)
                     continue;
 
                 if (IsButtonReleased(button, true)) //true because we only want to process this once
