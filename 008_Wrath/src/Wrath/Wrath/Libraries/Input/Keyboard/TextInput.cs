@@ -32,7 +32,7 @@ namespace Wrath
                 text = text.Insert(SelectionStart, value);
                 SelectionStart += value.Length;
                 SelectionLength = 0;
-                ChangeText(text);
+                this.text = text;
             }
         }
 
@@ -93,7 +93,10 @@ namespace Wrath
             else if (character == 8) // back
             {
                 if (SelectionLength > 0)
-                    ChangeText(Text.Remove(SelectionStart, SelectionLength));
+                {
+                    this.text = Text.Remove(SelectionStart, SelectionLength);
+                    SelectionLength = 0;
+                }
                 else
                 {
                     if (SelectionStart == 0 || Text.Length == 0)
@@ -114,7 +117,10 @@ namespace Wrath
             if (key == Keys.Delete) // Delete
             {
                 if (SelectionLength > 0)
-                    ChangeText(Text.Remove(SelectionStart, SelectionLength));
+                {
+                    this.text = Text.Remove(SelectionStart, SelectionLength);
+                    SelectionLength = 0;
+                }
                 else
                 {
                     if (SelectionStart == text.Length)
