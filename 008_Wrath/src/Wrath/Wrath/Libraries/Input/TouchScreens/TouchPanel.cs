@@ -211,6 +211,7 @@ namespace Wrath
             for (int i = 0; i < pointerStates.Length; i++)
             {
                 pointerStates[i] = InputStateHelper.RemoveFrameQualifier(pointerStates[i]);
+                pointerMovements[i] = Point.Zero;
 
                 if (InputStateHelper.IsPressed(pointerStates[i]))
                     pointerPressedTimes[i] += delta;
