@@ -179,7 +179,7 @@ namespace Scribe
 			if (index == 1)
 			{
 				leftSide = values[0];
-				order = index;
+				order = index - 2;
 			}
 			
 			else
