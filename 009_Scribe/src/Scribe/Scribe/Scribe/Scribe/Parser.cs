@@ -36,7 +36,8 @@ namespace Scribe
                 Expression newExpression = newTreeNode.Expression;
                 if (newLineInformation.ScopeId <= lineInformation.ScopeId)
                 {
-                    currentNode.Children = new ExpressionTreeNode[] { breakNode };
+                    if (currentNode != treeNode)
+                        currentNode.Children = new ExpressionTreeNode[] { breakNode };
                     if (newLineInformation.ScopeId == lineInformation.ScopeId && (newExpression.Keyword == "elseif" || newExpression.Keyword == "else"))
                     {
                         index = ProcessConditional(chunkName, lines, index, breakNode);
