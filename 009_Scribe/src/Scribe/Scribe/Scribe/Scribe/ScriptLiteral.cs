@@ -16,7 +16,8 @@ namespace Scribe
         {
             this.VirtualMachine = virtualMachine;
             this.Name = name;
-            this.Value = initialValue;
+            if (initialValue != null)
+                this.Value = initialValue;
         }
 
         public void Clear()
