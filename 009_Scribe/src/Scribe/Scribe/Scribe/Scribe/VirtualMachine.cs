@@ -39,7 +39,7 @@ namespace Scribe
             }
             this.ImportFunction = (filePath) =>
             {
-                using (FileStream stream = new FileStream(filePath, FileMode.Open))
+                using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     StreamReader reader = new StreamReader(stream);
                     return Parser.Parse(reader.ReadToEnd(), Path.GetFileName(filePath));
