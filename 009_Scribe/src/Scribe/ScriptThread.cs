@@ -148,6 +148,7 @@ namespace Scribe
 							if (currentNode.Parent == null)
 							{
 								currentNode = null;
+								break;
 							}
 							
 							if (string.IsNullOrWhiteSpace(currentNode.Expression.Keyword))
@@ -181,6 +182,7 @@ namespace Scribe
 							if (currentNode.Parent == null)
 							{
 								currentNode = null;
+								break;
 							}
 
 							ExpressionTree tree = expressionTree.SubRoutines[currentNode.Expression.Keyword];
