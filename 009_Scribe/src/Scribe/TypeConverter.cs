@@ -19,7 +19,7 @@ namespace Scribe {
 			RegisterConverter(typeof(double), obj => System.Convert.ToDouble(obj));
 			RegisterConverter(typeof(decimal), obj => System.Convert.ToDecimal(obj));
 			RegisterConverter(typeof(string), obj => System.Convert.ToString(obj));
-			RegisterConverter(typeof(bool), obj => System.Convert.ToBoolean(obj));
+			RegisterConverter(typeof(bool), obj => ToBoolean(obj));
 		}
 
 		/// <summary>
@@ -62,7 +62,7 @@ namespace Scribe {
 		public static object Convert(Type destinationType, object value) {
 			if(value == null) {
 				// If we can accept a null value return null otherwise throw an error.
-				if(destinationType.IsClass || destinationType.IsValueType || Nullable.GetUnderlyingType(destinationType) != null)
+				if(destinationType.IsClass || !destinationType.IsValueType || Nullable.GetUnderlyingType(destinationType) != null)
 					return null;
 				else
 					throw new ArgumentException(string.Format("Cannot convert null to the type {0} as it is not nullable.", destinationType.Name));
