@@ -88,6 +88,7 @@ namespace Yggdrasil.UI
         {
             if (!this.IsEnabled) return;
 
+            this.sortedControls = this.Controls.Sort(null);
             if (this.sortedControls != null) {
                 foreach (var control in this.sortedControls)
                     control.Update(delta);
@@ -119,6 +120,7 @@ namespace Yggdrasil.UI
             this.OnDrawText(renderer, null);
 
             renderer.GraphicsDevice.ScissorRectangle = scissor;
+            this.sortedControls = this.Controls.Sort(null);
             if (sortedControls != null) {
                 foreach (var control in this.sortedControls)
                     control.Draw(renderer);
