@@ -285,7 +285,8 @@ namespace Yggdrasil.Mapping
             if (SupportsCylindricalIndexing)
                 NormalizeCoordinates(ref column, ref row);
 
-            return this[column, row].CanTransitionTo(comingFromDirection);
+            MapNodeBase node = this[column, row];
+            return node == null || node.CanTransitionTo(comingFromDirection);
         }
 
         /// <summary>
