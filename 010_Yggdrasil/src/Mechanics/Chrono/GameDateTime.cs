@@ -173,7 +173,8 @@ namespace Yggdrasil.Mechanics.Chrono {
       return new GameDateTime(
         (years * GameDateTimeInterval.Year.GetTickCount()) +
         ((months - 1) * GameDateTimeInterval.Month.GetTickCount()) +
-        ((days - 1) * GameDateTimeInterval.Day.GetTickCount()));
+        ((days - 1) * GameDateTimeInterval.Day.GetTickCount()) -
+        GameDateTimeSettings.Epoch.Ticks);
     }
 
     /// <summary>
@@ -183,7 +184,7 @@ namespace Yggdrasil.Mechanics.Chrono {
     /// <param name="hour">The hours.</param>
     /// <param name="minute">The minutes.</param>
     public GameDateTime SetTime(int hour, int minute) {
-      return new GameDateTime(this.Month, this.Day, this.Year, hour, minute);
+      return new GameDateTime(new GameDateTime(this.Month, this.Day, this.Year, hour, minute).Ticks - GameDateTimeSettings.Epoch.Ticks);
     }
 
     /// <summary>
@@ -196,7 +197,8 @@ namespace Yggdrasil.Mechanics.Chrono {
 
       return new GameDateTime(
         (hours * GameDateTimeInterval.Hour.GetTickCount()) +
-        (minutes * GameDateTimeInterval.Minute.GetTickCount()));
+        (minutes * GameDateTimeInterval.Minute.GetTickCount()) -
+        GameDateTimeSettings.Epoch.Ticks);
     }
 
     /// <summary>
@@ -207,7 +209,7 @@ namespace Yggdrasil.Mechanics.Chrono {
     /// <param name="day">The day.</param>
     /// <param name="year">The year.</param>
     public GameDateTime SetDate(int month, int day, int year) {
-      return new GameDateTime(month, day, year, this.Hour, this.Minute);
+      return new GameDateTime(new GameDateTime(month, day, year, this.Hour, this.Minute).Ticks - GameDateTimeSettings.Epoch.Ticks);
     }
 
     /// <summary>
