@@ -236,7 +236,7 @@ namespace BattleArenaGame.Tests
             Assert.Equal(5, level.CurrentLevel);
 
             ExperiencePointGrowthHandler growth = ExperiencePointGrowthHandler.DefaultImplementation(100);
-            Assert.Equal(3, growth.CalculateLevelFromExperience(350));
+            Assert.Equal(4, growth.CalculateLevelFromExperience(350));
             Assert.Equal(0, growth.CalculateExperienceFromLevel(0));
             Assert.Equal(200, growth.CalculateExperienceFromLevel(3));
         }

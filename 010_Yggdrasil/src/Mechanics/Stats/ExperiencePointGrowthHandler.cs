@@ -29,7 +29,7 @@ namespace Yggdrasil.Mechanics.Stats
 
             public override Int32 CalculateLevelFromExperience(Int32 experiencePoints)
             {
-                return experiencePoints / ExperiencePerLevel;
+                return experiencePoints / ExperiencePerLevel + 1;
             }
 
             public override Int32 CalculateExperienceFromLevel(Int32 level)
