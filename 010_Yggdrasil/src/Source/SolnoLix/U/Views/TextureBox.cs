@@ -157,20 +157,14 @@ namespace Yggdrasil.UI
 
               if (TextureRegion.IsEmpty)
               {
-                if (SelectedTexture.Width > SelectedTexture.Height)
-                  zoom = (float)Width / (float)SelectedTexture.Width;
-                else
-                  zoom = (float)Height / (float)SelectedTexture.Height;
+                zoom = Math.Min((float)Width / (float)SelectedTexture.Width, (float)Height / (float)SelectedTexture.Height);
 
                 zoomedW = (int)(SelectedTexture.Width * zoom);
                 zoomedH = (int)(SelectedTexture.Height * zoom);
               }
               else
               {
-                if (TextureRegion.Width > TextureRegion.Height)
-                  zoom = (float)Width / (float)TextureRegion.Width;
-                else
-                  zoom = (float)Height / (float)TextureRegion.Height;
+                zoom = Math.Min((float)Width / (float)TextureRegion.Width, (float)Height / (float)TextureRegion.Height);
 
                 zoomedW = (int)(TextureRegion.Width * zoom);
                 zoomedH = (int)(TextureRegion.Height * zoom);
