@@ -85,7 +85,7 @@ namespace Yggdrasil.UI
         if (hasFinished != value)
         {
           hasFinished         = value;
-          currentIndex        = Text.Length - 1;
+          currentIndex        = value ? Text.Length : 0;
           TextBatch           = null;
           if (value && TypingFinished != null)
             TypingFinished(this);
