@@ -207,7 +207,7 @@ namespace Yggdrasil.Core
 
             using (FileStream stream = new FileStream(saveDescription.FilePath, FileMode.Open))
             using (BinaryReader reader = new BinaryReader(stream))
-                ReadSaveState(reader);
+                TimePlayed = ReadSaveState(reader).TimePlayed.TotalSeconds;
         }
         /// <summary>
         /// Called when the game state is saved.
