@@ -10,7 +10,7 @@ namespace Yggdrasil.Mechanics.Stats
         /// <summary>
         /// The current level.
         /// </summary>
-        private int currentLevel = 0;
+        private int currentLevel = 1;
 
         /// <summary>
         /// The current experience points.
@@ -94,6 +94,7 @@ namespace Yggdrasil.Mechanics.Stats
         public ExperienceLevel()
         {
             ExperiencePointGrowthHandler = Stats.ExperiencePointGrowthHandler.DefaultImplementation(500);
+            this.totalExperiencePointsNeeded = this.ExperiencePointGrowthHandler.CalculateExperienceNeeded(this.currentLevel);
         }
 
         /// <summary>
