@@ -304,11 +304,12 @@ namespace Yggdrasil.UI {
 			}
 
 	    if(caretWidth == 0) {
-		    string selectionToStart = this.Text.Substring(0, this.SelectionStart);
+		    string shownText = textOverride ?? this.Text;
+		    string selectionToStart = shownText.Substring(0, this.SelectionStart);
 		    textSize = this.Font.MeasureString(selectionToStart);
 		    caretX = region.X + (int)textSize.X;
 
-		    string selection = this.Text.Substring(this.SelectionStart, this.SelectionLength);
+		    string selection = shownText.Substring(this.SelectionStart, this.SelectionLength);
 		    textSize = this.Font.MeasureString(selection);
 				caretWidth = Math.Max((int)textSize.X, TextBox.caretWidth);
 	    }
