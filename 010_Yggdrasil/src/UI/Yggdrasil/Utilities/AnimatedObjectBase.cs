@@ -151,7 +151,7 @@ namespace Yggdrasil.Utilities
         /// <returns>The object Stop() is called on.</returns>
         public TDerived Stop()
         {
-            animations.Clear();
+            animations = new List<IAnimation>();
             return (TDerived)this;
         }
 
@@ -161,22 +161,26 @@ namespace Yggdrasil.Utilities
         /// <param name="delta">The length in seconds of the time-step of the update cycle.</param>
         public virtual void Update(float delta)
         {
-            var remainingAnimations = new List<IAnimation>(animations.Count);
-            for (int i = 0; i < animations.Count; i++)
+            var currentAnimations = animations;
+            var remainingAnimations = new List<IAnimation>(currentAnimations.Count);
+            for (int i = 0; i < currentAnimations.Count && animations == currentAnimations; i++)
             {
-                animations[i].OnStep(delta);
+                currentAnimations[i].OnStep(delta);
+                if (animations != currentAnimations)
+                    break;
 
-                if (animations[i].IsFinished())
+                if (currentAnimations[i].IsFinished())
                 {
-                    animations[i].OnFinish();
+                    currentAnimations[i].OnFinish();
                 }
                 else
                 {
-                    remainingAnimations.Add(animations[i]);
+                    remainingAnimations.Add(currentAnimations[i]);
                 }
             }
 
-            animations = remainingAnimations;
+            if (animations == currentAnimations)
+                animations = remainingAnimations;
         }
 
         #endregion
