@@ -61,11 +61,11 @@ namespace Yggdrasil.Mapping
 
         public static TileSet Generate(string textureAssetName, Microsoft.Xna.Framework.Graphics.Texture2D texture, int tileWidth, int tileHeight, Rectangle margin, Rectangle padding)
         {
-            int availableWidth = texture.Width - margin.Left - margin.Right;
-            int availableHeight = texture.Height - margin.Top - margin.Bottom;
+            int availableWidth = texture.Width - margin.Left - margin.Width;
+            int availableHeight = texture.Height - margin.Top - margin.Height;
 
-            int tileCountX = availableWidth / (tileWidth + padding.Left + padding.Right);
-            int tileCountY = availableHeight / (tileHeight + padding.Top + padding.Bottom);
+            int tileCountX = availableWidth / (tileWidth + padding.Left + padding.Width);
+            int tileCountY = availableHeight / (tileHeight + padding.Top + padding.Height);
 
             TileSet tileSet = new TileSet(tileCountX * tileCountY);
 
@@ -81,8 +81,8 @@ namespace Yggdrasil.Mapping
                         texture,
                         new Rectangle
                         (
-                            margin.Left + x * (tileWidth + padding.Left + padding.Right) + padding.Left,
-                            margin.Top + y * (tileHeight + padding.Top + padding.Bottom) + padding.Top,
+                            margin.Left + x * (tileWidth + padding.Left + padding.Width) + padding.Left,
+                            margin.Top + y * (tileHeight + padding.Top + padding.Height) + padding.Top,
                             tileWidth,
                             tileHeight
                         ),
