@@ -47,17 +47,17 @@ namespace Yggdrasil.Utilities
                 if (propertyInfo == null)
                     throw new ArgumentException(string.Format("The supplied target does not contain a field or a property by the name '{0}'.", memberName));
 
-                startValue = (string)Convert.ChangeType(propertyInfo.GetValue(target, null), typeof(string));
+                startValue = (string)Convert.ChangeType(propertyInfo.GetValue(target, null), typeof(string)) ?? string.Empty;
             }
             else
-                startValue = (string)Convert.ChangeType(fieldInfo.GetValue(target), typeof(string));
+                startValue = (string)Convert.ChangeType(fieldInfo.GetValue(target), typeof(string)) ?? string.Empty;
         }
 
         public override void OnStep(float delta)
         {
             timeElapsed = Math.Min(timeSpan, timeElapsed + delta);
 
-            int valueLength = (int)MathHelper.Lerp(startValue.Length, endValue.Length, timeElapsed / timeSpan);
+            int valueLength = Math.Min(endValue.Length, (int)MathHelper.Lerp(startValue.Length, endValue.Length, timeElapsed / timeSpan));
 
             if (fieldInfo != null)
                 fieldInfo.SetValue(Target, Convert.ChangeType(endValue.Substring(0, valueLength), fieldInfo.FieldType));
