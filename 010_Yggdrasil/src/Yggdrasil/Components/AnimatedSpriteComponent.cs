@@ -189,6 +189,7 @@ namespace Yggdrasil.Components
             return new AnimatedSpriteComponent()
             {
                 Parent = Parent,
+                SpriteAssetName = SpriteAssetName,
                 Sprite = Sprite,
                 CurrentAnimation = CurrentAnimation,
                 Tint = Tint
