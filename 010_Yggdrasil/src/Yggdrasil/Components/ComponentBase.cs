@@ -30,7 +30,8 @@ namespace Yggdrasil.Components
 
         parent = value;
 
-        OnAdd();
+        if (parent != null)
+          OnAdd();
       }
     }
 
