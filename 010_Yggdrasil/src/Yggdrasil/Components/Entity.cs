@@ -269,11 +269,11 @@ namespace Yggdrasil.Components
 		public Vector3 GetFacing(int axis)
 		{
 			if (axis == 0)
-				return new Vector3((float)Math.Cos(X), (float)Math.Sin(X), 0);
+				return new Vector3((float)Math.Cos(Pitch), (float)Math.Sin(Pitch), 0);
 			else if (axis == 1)
-				return new Vector3((float)Math.Cos(Y), (float)Math.Sin(Y), 0);
+				return new Vector3((float)Math.Cos(Yaw), (float)Math.Sin(Yaw), 0);
 			else if (axis == 2)
-				return new Vector3((float)Math.Cos(Z), (float)Math.Sin(Z), 0);
+				return new Vector3((float)Math.Cos(Roll), (float)Math.Sin(Roll), 0);
 
 			return Vector3.Zero;
 		}
