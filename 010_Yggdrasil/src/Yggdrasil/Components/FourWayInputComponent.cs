@@ -157,9 +157,13 @@ namespace Yggdrasil.Components
 			if (InputManager.Keyboard.IsKeyPressed(Keys.Right, true)) { if (movement == Vector2.Zero) movement.X += step; }
 			if (InputManager.Keyboard.IsKeyPressed(Keys.Up, true)) { if (movement == Vector2.Zero) movement.Y -= step; }
 			if (InputManager.Keyboard.IsKeyPressed(Keys.Down, true)) { if (movement == Vector2.Zero) movement.Y += step; }
+			Vector2 appliedMovement = movement;
 
 			if (movement != Vector2.Zero)
 			{
+				//Check for movement
+				if (entityMoving != null && movement != previousMovement) OnEntityMoving();
+
 				if (Math.Abs(movement.X) <= step)
 				{
 					Parent.X += movement.X;
@@ -175,13 +179,11 @@ namespace Yggdrasil.Components
 				if(movement.X != 0f) Parent.X += movement.X;
 				if(movement.Y != 0f) Parent.Y += movement.Y;
 				
-				//Check for movement
-				if (entityMoving != null && movement != previousMovement) OnEntityMoving();
 			}
 
-			if (entityStoppedMoving != null && movement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
+			if (entityStoppedMoving != null && appliedMovement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
 			
-			previousMovement = movement;
+			previousMovement = appliedMovement;
 		}
 
 		private void UpdateSmoothTileBased(float delta)
@@ -195,8 +197,8 @@ namespace Yggdrasil.Components
 
 			if (movement != Vector2.Zero)
 			{
-				if (Math.Abs(movement.X) < movementAsAmountOfPixels) movement.X = 0f;
-				else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) movement.Y = 0f;
+				if (Math.Abs(movement.X) < movementAsAmountOfPixels) { Parent.X += movement.X; movement.X = 0f; }
+				else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) { Parent.Y += movement.Y; movement.Y = 0f; }
 
 				float xMove = Math.Sign(movement.X) * movementAsAmountOfPixels;
 				if (Math.Abs(xMove) > Math.Abs(movement.X))
@@ -304,8 +306,13 @@ namespace Yggdrasil.Components
 						movementAsAmountOfPixels = speed * (1f / 60f);
 						movement = new Vector2(0, -step);
 
+						Vector2 appliedMovement = movement;
+
 						if (movement != Vector2.Zero)
 						{
+							//Check for movement
+							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
+
 							if (Math.Abs(movement.X) <= step)
 							{
 								Parent.X += movement.X;
@@ -320,14 +327,11 @@ namespace Yggdrasil.Components
 
 							if (movement.X != 0f) Parent.X += movement.X;
 							if (movement.Y != 0f) Parent.Y += movement.Y;
-
-							//Check for movement
-							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
 						}
 
-						if (entityStoppedMoving != null && movement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
+						if (entityStoppedMoving != null && appliedMovement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
 
-						previousMovement = movement;
+						previousMovement = appliedMovement;
 					}
 					break;
 
@@ -338,8 +342,8 @@ namespace Yggdrasil.Components
 
 						if (movement != Vector2.Zero)
 						{
-							if (Math.Abs(movement.X) < movementAsAmountOfPixels) movement.X = 0f;
-							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) movement.Y = 0f;
+							if (Math.Abs(movement.X) < movementAsAmountOfPixels) { Parent.X += movement.X; movement.X = 0f; }
+							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) { Parent.Y += movement.Y; movement.Y = 0f; }
 
 							float xMove = Math.Sign(movement.X) * movementAsAmountOfPixels;
 							if (Math.Abs(xMove) > Math.Abs(movement.X))
@@ -411,8 +415,13 @@ namespace Yggdrasil.Components
 						movementAsAmountOfPixels = speed * (1f / 60f);
 						movement = new Vector2(0, step);
 
+						Vector2 appliedMovement = movement;
+
 						if (movement != Vector2.Zero)
 						{
+							//Check for movement
+							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
+
 							if (Math.Abs(movement.X) <= step)
 							{
 								Parent.X += movement.X;
@@ -427,14 +436,11 @@ namespace Yggdrasil.Components
 
 							if (movement.X != 0f) Parent.X += movement.X;
 							if (movement.Y != 0f) Parent.Y += movement.Y;
-
-							//Check for movement
-							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
 						}
 
-						if (entityStoppedMoving != null && movement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
+						if (entityStoppedMoving != null && appliedMovement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
 
-						previousMovement = movement;
+						previousMovement = appliedMovement;
 					}
 					break;
 
@@ -445,8 +451,8 @@ namespace Yggdrasil.Components
 
 						if (movement != Vector2.Zero)
 						{
-							if (Math.Abs(movement.X) < movementAsAmountOfPixels) movement.X = 0f;
-							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) movement.Y = 0f;
+							if (Math.Abs(movement.X) < movementAsAmountOfPixels) { Parent.X += movement.X; movement.X = 0f; }
+							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) { Parent.Y += movement.Y; movement.Y = 0f; }
 
 							float xMove = Math.Sign(movement.X) * movementAsAmountOfPixels;
 							if (Math.Abs(xMove) > Math.Abs(movement.X))
@@ -518,8 +524,13 @@ namespace Yggdrasil.Components
 						movementAsAmountOfPixels = speed * (1f / 60f);
 						movement = new Vector2(-step, 0);
 
+						Vector2 appliedMovement = movement;
+
 						if (movement != Vector2.Zero)
 						{
+							//Check for movement
+							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
+
 							if (Math.Abs(movement.X) <= step)
 							{
 								Parent.X += movement.X;
@@ -534,14 +545,11 @@ namespace Yggdrasil.Components
 
 							if (movement.X != 0f) Parent.X += movement.X;
 							if (movement.Y != 0f) Parent.Y += movement.Y;
-
-							//Check for movement
-							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
 						}
 
-						if (entityStoppedMoving != null && movement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
+						if (entityStoppedMoving != null && appliedMovement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
 
-						previousMovement = movement;
+						previousMovement = appliedMovement;
 					}
 					break;
 
@@ -552,8 +560,8 @@ namespace Yggdrasil.Components
 
 						if (movement != Vector2.Zero)
 						{
-							if (Math.Abs(movement.X) < movementAsAmountOfPixels) movement.X = 0f;
-							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) movement.Y = 0f;
+							if (Math.Abs(movement.X) < movementAsAmountOfPixels) { Parent.X += movement.X; movement.X = 0f; }
+							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) { Parent.Y += movement.Y; movement.Y = 0f; }
 
 							float xMove = Math.Sign(movement.X) * movementAsAmountOfPixels;
 							if (Math.Abs(xMove) > Math.Abs(movement.X))
@@ -625,8 +633,13 @@ namespace Yggdrasil.Components
 						movementAsAmountOfPixels = speed * (1f / 60f);
 						movement = new Vector2(step, 0);
 
+						Vector2 appliedMovement = movement;
+
 						if (movement != Vector2.Zero)
 						{
+							//Check for movement
+							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
+
 							if (Math.Abs(movement.X) <= step)
 							{
 								Parent.X += movement.X;
@@ -641,14 +654,11 @@ namespace Yggdrasil.Components
 
 							if (movement.X != 0f) Parent.X += movement.X;
 							if (movement.Y != 0f) Parent.Y += movement.Y;
-
-							//Check for movement
-							if (entityMoving != null && movement != previousMovement) OnEntityMoving();
 						}
 
-						if (entityStoppedMoving != null && movement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
+						if (entityStoppedMoving != null && appliedMovement == Vector2.Zero && previousMovement != Vector2.Zero) OnEntityStoppedMoving();
 
-						previousMovement = movement;
+						previousMovement = appliedMovement;
 					}
 					break;
 
@@ -659,8 +669,8 @@ namespace Yggdrasil.Components
 
 						if (movement != Vector2.Zero)
 						{
-							if (Math.Abs(movement.X) < movementAsAmountOfPixels) movement.X = 0f;
-							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) movement.Y = 0f;
+							if (Math.Abs(movement.X) < movementAsAmountOfPixels) { Parent.X += movement.X; movement.X = 0f; }
+							else if (Math.Abs(movement.Y) < movementAsAmountOfPixels) { Parent.Y += movement.Y; movement.Y = 0f; }
 
 							float xMove = Math.Sign(movement.X) * movementAsAmountOfPixels;
 							if (Math.Abs(xMove) > Math.Abs(movement.X))
@@ -749,7 +759,7 @@ namespace Yggdrasil.Components
 
 		public override ComponentBase Clone()
 		{
-			return new FourWayInputComponent() { Parent = Parent, MovementType = movementType, Speed = speed };
+			return new FourWayInputComponent() { Parent = Parent, MovementType = movementType, Speed = speed, Step = step, PlayerGamePadIndex = playerGamePadIndex, ThumbstickDeadZone = thumbstickDeadZone, IsAssignedToKeyboard = isAssignedToKeyboard, IsLocked = isLocked };
 		}
 
 		#endregion
