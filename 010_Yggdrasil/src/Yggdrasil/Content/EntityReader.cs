@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using Microsoft.Xna.Framework.Content;
 using Yggdrasil.Components;
@@ -47,7 +48,7 @@ namespace Yggdrasil.Content
                         // We can directly apply property.
                         if (propertyInfo.PropertyType == typeof(string))    propertyInfo.SetValue(component, data, null);
                         else if (propertyInfo.PropertyType == typeof(int))  propertyInfo.SetValue(component, int.Parse(data), null);
-                        else if (propertyInfo.PropertyType == typeof(float))propertyInfo.SetValue(component, float.Parse(data), null);
+                        else if (propertyInfo.PropertyType == typeof(float))propertyInfo.SetValue(component, float.Parse(data, CultureInfo.InvariantCulture), null);
                         else if (propertyInfo.PropertyType == typeof(bool)) propertyInfo.SetValue(component, bool.Parse(data), null);
                         else if (propertyInfo.PropertyType.IsEnum)          propertyInfo.SetValue(component, Enum.Parse(propertyInfo.PropertyType, data), null);
 
@@ -61,19 +62,19 @@ namespace Yggdrasil.Content
                         else if (propertyInfo.PropertyType == typeof(Microsoft.Xna.Framework.Vector2))
                         {
                             var values = data.Split(',');
-                            var vector = new Microsoft.Xna.Framework.Vector2(float.Parse(values[0]), float.Parse(values[1]));
+                            var vector = new Microsoft.Xna.Framework.Vector2(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture));
                             propertyInfo.SetValue(component, vector, null);
                         }
                         else if (propertyInfo.PropertyType == typeof(Microsoft.Xna.Framework.Vector3))
                         {
                             var values = data.Split(',');
-                            var vector = new Microsoft.Xna.Framework.Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                            var vector = new Microsoft.Xna.Framework.Vector3(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                             propertyInfo.SetValue(component, vector, null);
                         }
                         else if (propertyInfo.PropertyType == typeof(Microsoft.Xna.Framework.Vector4))
                         {
                             var values = data.Split(',');
-                            var vector = new Microsoft.Xna.Framework.Vector4(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]), float.Parse(values[3]));
+                            var vector = new Microsoft.Xna.Framework.Vector4(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture), float.Parse(values[3], CultureInfo.InvariantCulture));
                             propertyInfo.SetValue(component, vector, null);
                         }
                         else if (propertyInfo.PropertyType == typeof(Microsoft.Xna.Framework.Rectangle))
