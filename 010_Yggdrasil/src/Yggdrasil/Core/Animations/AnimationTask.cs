@@ -131,7 +131,7 @@ namespace Yggdrasil.Utilities
             float newValue = (float)MathHelper.Lerp((float)this.StartValue, (float)this.EndValue, this.timeElapsed / this.Duration);
             SetValue(newValue);
 
-            return (newValue >= (float)this.EndValue);
+            return (newValue == (float)this.EndValue);
         }
 
         private bool UpdateDouble(float delta)
@@ -139,7 +139,7 @@ namespace Yggdrasil.Utilities
             double newValue = (double)MathHelper.Lerp((double)this.StartValue, (double)this.EndValue, this.timeElapsed / this.Duration);
             SetValue(newValue);
 
-            return (newValue >= (double)this.EndValue);
+            return (newValue == (double)this.EndValue);
         }
 
         private bool UpdateInteger(float delta)
@@ -147,7 +147,7 @@ namespace Yggdrasil.Utilities
             int newValue = MathHelper.Lerp((int)this.StartValue, (int)this.EndValue, this.timeElapsed / this.Duration);
             SetValue(newValue);
 
-            return (newValue >= (int)this.EndValue);
+            return (newValue == (int)this.EndValue);
         }
 
         private bool UpdatePoint(float delta)
