@@ -305,7 +305,7 @@ namespace Yggdrasil.Mechanics.Collision
                     Rectangle tileBounds = new Rectangle(column * tileWidth, row * tileHeight, tileWidth, tileHeight);
 
                     // Run collision tests.
-                    HandleCollision(entity, collisionComponent, collisionBox, tileBounds, nodeCollision != null ? (nodeCollisionResolver ?? (nodeCollisionResolver = (() => nodeCollision(entity, column, row)))) : null);
+                    HandleCollision(entity, collisionComponent, collisionComponent.TranslatedCollisionBox, tileBounds, nodeCollision != null ? (nodeCollisionResolver ?? (nodeCollisionResolver = (() => nodeCollision(entity, column, row)))) : null);
                 }
             }
         }
