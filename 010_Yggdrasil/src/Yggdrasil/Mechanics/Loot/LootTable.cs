@@ -42,7 +42,10 @@ namespace Yggdrasil.Mechanics.Loot
 
                     // If the chance for this item is 0, skip it.
                     if (item.Chance == 0F || string.IsNullOrWhiteSpace(item.ItemId))
-                            continue;
+                    {
+                        itemPool.RemoveAt(itemIndex);
+                        continue;
+                    }
 
                     // Set initial quantity and check for minimum chance.
                     var quantity = item.MinimumQuantity;
