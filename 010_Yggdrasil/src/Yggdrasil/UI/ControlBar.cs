@@ -159,7 +159,7 @@ namespace Yggdrasil.UI
 
         private void HorizontalRefresh()
         {
-            int width = Width + ControlSpacing.Horizontal;
+            int width = Width;
             int height = Height;
 
             float controlWidth = ( width - ControlSpacing.Horizontal * Controls.Count ) / Controls.Count;
@@ -174,7 +174,7 @@ namespace Yggdrasil.UI
 
                 x += ControlSpacing.Left;
                 control.Position = new Point( ( int )x,
-                    ( CenterOnOppositeSide ) ? ( Height - ControlSpacing.Vertical - ( int )controlHeight ) / 2 : ( int )y );
+                    ( CenterOnOppositeSide ) ? ControlSpacing.Top + ( Height - ControlSpacing.Vertical - ( int )controlHeight ) / 2 : ( int )y );
                 control.Size = new Point( ( int )controlWidth, ( int )controlHeight );
                 x += controlWidth + ControlSpacing.Right;
             }
@@ -189,8 +189,11 @@ namespace Yggdrasil.UI
 
             foreach( Control control in Controls )
             {
+                if( !FillOppositeSide )
+                    controlWidth = control.Width;
+
                 y += ControlSpacing.Top;
-                control.Position = new Point( x, y );
+                control.Position = new Point( ( CenterOnOppositeSide ) ? x + ( Width - ControlSpacing.Horizontal - controlWidth ) / 2 : x, y );
                 control.Size = new Point( controlWidth, controlHeight );
                 y += controlHeight + ControlSpacing.Bottom;
             }
