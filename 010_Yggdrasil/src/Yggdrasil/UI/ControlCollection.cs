@@ -98,12 +98,12 @@ namespace Yggdrasil.UI
 
         bool IControlCollection.Remove(Control item)
         {
-            return this.Remove(item.Name);
+            return this.Remove(item as TControl);
         }
 
         bool IControlCollection.Contains(Control item)
         {
-            return this.Contains(item.Name);
+            return this.Items.Contains(item as TControl);
         }
 
         protected int GetIndexByKey(string key)
@@ -297,7 +297,7 @@ namespace Yggdrasil.UI
 
         public bool Contains(TControl item)
         {
-            return this.Contains(item.Name);
+            return this.Items.Contains(item);
         }
 
         public Control Find(Predicate<Control> predicate)
