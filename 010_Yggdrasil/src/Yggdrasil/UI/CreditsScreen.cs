@@ -114,6 +114,7 @@ namespace Yggdrasil.UI
         }
 
         private int textPosition = 0;
+        private float scrollRemainder = 0f;
 
         /// <summary>
         /// Handles updating and animation game logic for the game screen.
@@ -121,7 +122,10 @@ namespace Yggdrasil.UI
         /// <param name="delta">The amount of time which has passed since the last update.</param>
         public override void Update( float delta, bool isCovered )
         {
-            Panel.Y -= ( int )( 128 * delta );
+            scrollRemainder += 128 * delta;
+            int scrollStep = ( int )scrollRemainder;
+            scrollRemainder -= scrollStep;
+            Panel.Y -= scrollStep;
 
             if( Panel.GlobalBounds.Bottom < 0 )
                 ScreenManager.RemoveScreen( this );
