@@ -95,7 +95,7 @@ namespace Yggdrasil.UI
 
     public void OnThumbStickMoved(GamePadEventArgs args)
     {
-      X -= args.ThumbStickPosition.X;
+      X += args.ThumbStickPosition.X;
       Y -= args.ThumbStickPosition.Y;
     }
 
