@@ -52,12 +52,13 @@ namespace Yggdrasil.UI
             else if (deltaDeterminant >= 1000)
                 numericDelta = 1000;
 
-            numericDelta = Math.Abs(targetValue) / 5;
+            numericDelta = Math.Max(numericDelta, Math.Abs(targetValue) / 5);
+            Int32 step = (Int32)Math.Ceiling(numericDelta * delta);
 
             if (displayValue < targetValue)
-                displayValue = Math.Min(targetValue, (Int32)(displayValue + numericDelta * delta));
+                displayValue = Math.Min(targetValue, displayValue + step);
             else if (displayValue > targetValue)
-                displayValue = Math.Max(targetValue, (Int32)(displayValue - numericDelta * delta));
+                displayValue = Math.Max(targetValue, displayValue - step);
 
             base.Update(delta);
         }
