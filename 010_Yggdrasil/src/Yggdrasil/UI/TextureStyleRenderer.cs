@@ -36,7 +36,7 @@ namespace Yggdrasil.UI
 			if (style == null || style.BackgroundColor.A < TransparencyThreshold)
 				return;
 
-			int greatX = 0, greatY = 0;
+			int startX = 0, startY = 0, greatX = 0, greatY = 0;
 			if (!style.StyleTextureRegion.HasValue)
 			{
 				greatX = (style.StyleTexture.Width - 1) / 2;
@@ -44,13 +44,15 @@ namespace Yggdrasil.UI
 			}
 			else
 			{
+				startX = style.StyleTextureRegion.Value.X;
+				startY = style.StyleTextureRegion.Value.Y;
 				greatX = (style.StyleTextureRegion.Value.Width - 1) / 2;
 				greatY = style.StyleTextureRegion.Value.Height;
 			}
 
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y, greatX, bounds.Height), new Rectangle(0, 0, greatX, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + greatX, bounds.Y, bounds.Width - (greatX * 2), bounds.Height), new Rectangle(greatX + 1, 0, 1, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - greatX, bounds.Y, greatX, bounds.Height), new Rectangle(greatX + 1, 0, greatX, greatY), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y, greatX, bounds.Height), new Rectangle(startX, startY, greatX, greatY), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + greatX, bounds.Y, bounds.Width - (greatX * 2), bounds.Height), new Rectangle(startX + greatX + 1, startY, 1, greatY), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - greatX, bounds.Y, greatX, bounds.Height), new Rectangle(startX + greatX + 1, startY, greatX, greatY), style.BackgroundColor);
 		}
 
 		public static void DrawGrid9(Renderer renderer, Rectangle bounds, TextureStyle style)
