@@ -185,10 +185,10 @@ namespace Yggdrasil.UI
             // (in the immediate UIEnvironment at least), we need to do some checking here.  This
             // is how it goes...
 
-            if (panels.Count > 0 &&
-                panels.Last().IsTopMost == true &&
+            int firstTopMost = panels.FindLastIndex((p) => !p.IsTopMost) + 1;
+            if (firstTopMost < panels.Count &&
                 panel.IsTopMost == false)
-                panels.Insert(panels.Count - 1, panel);
+                panels.Insert(firstTopMost, panel);
             else
                 panels.Add(panel);
         }
@@ -281,7 +281,7 @@ namespace Yggdrasil.UI
 
         public static Panel GetPanelAtXY(int x, int y)
         {
-            foreach (Panel panel in panels)
+            foreach (Panel panel in Enumerable.Reverse(panels))
             {
                 if (!panel.IsVisible)
                     continue;
@@ -375,6 +375,8 @@ namespace Yggdrasil.UI
             string text = notification.Message;
 
             NotificationControl notifyControl = new NotificationControl();
+            notifyControl.SelectedNotification = notification;
+            notifyControl.MessageLabel.Text = text;
 
             if (notification.Duration > 0.0f)
             {
