@@ -310,7 +310,8 @@ namespace CydeNo.Screens
                 for (var i = 0; i < Engine.CurrentLobby.Map.Entities.Count; i++)
                 {
                     var entity = Engine.CurrentLobby.Map.Entities[i];
-                    entity.Update(delta);
+                    if (entity != null)
+                        entity.Update(delta);
                 }
 
                 collisionManager.Process(Engine.CurrentLobby.Map, Engine.CurrentLobby.Map.Entities);
@@ -497,7 +498,7 @@ namespace CydeNo.Screens
 
         protected override void DrawSecondPass()
         {
-            List<Entity> entities = new List<Entity>(Engine.CurrentLobby.Map.Entities);
+            List<Entity> entities = Engine.CurrentLobby.Map.Entities.Where(e => e != null).ToList();
             
             entities.Sort((entityA, entityB) => { return entityA.Y.CompareTo(entityB.Y); });
 
