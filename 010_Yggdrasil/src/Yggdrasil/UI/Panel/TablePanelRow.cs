@@ -74,7 +74,7 @@ namespace Yggdrasil.UI
                     childHeight = child.Height;
 
                 runningX += TextPadding.Left;
-                child.Position = new Point((Int32)runningX, (Int32)(((TablePanel)Parent).CenterInCell ? ((Single)Height - TextPadding.Vertical - childHeight) / 2 : runningY));
+                child.Position = new Point((Int32)runningX, (Int32)(((TablePanel)Parent).CenterInCell ? TextPadding.Top + ((Single)Height - TextPadding.Vertical - childHeight) / 2 : runningY));
                 child.Size = new Point((Int32)childWidth, (Int32)childHeight);
                 runningX += childWidth + TextPadding.Right;
             }
