@@ -160,6 +160,7 @@ namespace CydeNo.Core
                         continue;
 
                     var tileBox = new Rectangle(x * 32, y * 32, 32, 32);
+                    entityBox = collisionComponent.TranslatedCollisionBox;
                     var collision = Rectangle.Intersect(tileBox, entityBox);
                     int xDeflect = Math.Sign(entityBox.X - tileBox.X);
                     int yDeflect = Math.Sign(entityBox.Y - tileBox.Y);
