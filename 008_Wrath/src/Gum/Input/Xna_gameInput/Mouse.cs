@@ -159,7 +159,7 @@ namespace Wrath
             get
             {
                 return ((MouseButton[])Enum.GetValues(typeof(MouseButton)))
-                       .Where(mouseButton => GetButtonState(mouseButton) == InputState.PressedThisFrame)
+                       .Where(mouseButton => mouseButton != MouseButton.None && GetButtonState(mouseButton) == InputState.PressedThisFrame)
                        .ToArray();
             }
         }
@@ -173,7 +173,7 @@ namespace Wrath
             get
             {
                 return ((MouseButton[])Enum.GetValues(typeof(MouseButton)))
-                       .Where(mouseButton => GetButtonState(mouseButton) == InputState.ReleasedThisFrame)
+                       .Where(mouseButton => mouseButton != MouseButton.None && GetButtonState(mouseButton) == InputState.ReleasedThisFrame)
                        .ToArray();
             }
         }
