@@ -46,7 +46,7 @@ namespace Sloth.Packets
 			{
 				var temp = server.ClientConnections[this.ClientKey];
 				this.Message = string.Format("{0}: {1}", temp.Username, this.Message);
-				server.Log(this.Message);
+				server.Log("{0}", this.Message);
 				server.Broadcast(this, DeliveryMethod.ReliableOrdered, temp.Key);
 			}
 			else
