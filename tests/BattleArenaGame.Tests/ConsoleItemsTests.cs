@@ -108,6 +108,8 @@ namespace BattleArenaGame.Tests
                 ProjectileComponent bolt = lobby.Map.Entities.First(e => e.Id == "bolt").GetComponent<ProjectileComponent>();
                 Assert.Same(host, bolt.Shooter);
                 Assert.Equal(3, bolt.Damage);
+
+                engine.ScriptProxy.Remote_PerformMeleeAttack("gone"); // the last swing of a player no longer on the map
             });
         }
 

@@ -105,6 +105,8 @@ namespace BattleArenaGame.Tests
 
             Assert.Equal("AB", font.FormatString("AB AB", 12, TextFormatFlags.SingleLine));
             Assert.Equal("A...", font.FormatString("ABABAB", 21, TextFormatFlags.Ellipsis));
+            Assert.Equal("A\nA-\nBA-\nBA-\nB", font.FormatString("A ABABAB", 12, TextFormatFlags.Default));
+            Assert.Equal(24, font.MeasureHeight("A\n\nA"));
         }
 
         [Fact]

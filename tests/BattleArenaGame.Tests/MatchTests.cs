@@ -186,6 +186,42 @@ namespace BattleArenaGame.Tests
         }
 
         [Fact]
+        public void AStateOfAnEntityThatIsNoPlayerKeepsTheClientInStep_ADroppedConnectionLeavesNoAvatarBehind()
+        {
+            GameHost.NewHome();
+            var host = GameHost.Start();
+            var join = GameHost.Start();
+            try
+            {
+                int port = GameHost.FreePort();
+                var lobby = HostParty(host, port, GameTypes.Deathmatch);
+                var remote = JoinParty(join, port);
+                Assert.True(RunUntil(() => lobby.Clients.Count == 1 && remote.Clients.Any(c => c.Id == remote.LocalClientId), 10, host, join), "the client did not join");
+
+                // An entity with stats that is no player's (an NPC) stands on both maps, ahead of the players.
+                lobby.Map.Entities.Insert(0, new Yggdrasil.Components.Entity("npc"));
+                lobby.Map.Entities[0].Components.Add(new StatsComponent());
+                remote.Map.Entities.Insert(0, new Yggdrasil.Components.Entity("npc"));
+                remote.Map.Entities[0].Components.Add(new StatsComponent());
+                join.WaitingForInformation = true;
+                lobby.Host.ControlledEntity.X += 40;
+                lobby.SendGameState(true);
+                Assert.True(RunUntil(() => !join.WaitingForInformation && remote.Host.ControlledEntity.X == lobby.Host.ControlledEntity.X, 5, host, join),
+                    "the client did not take the host's state");
+
+                // The client's connection ends without a word: the host keeps no avatar of it.
+                string clientId = lobby.Clients[0].Id;
+                remote.NetClient.Disconnect("lost");
+                Assert.True(RunUntil(() => lobby.Clients.Count == 0, 10, host), "the host did not see the client go");
+                Assert.DoesNotContain(lobby.Map.Entities, entity => entity.Id == clientId);
+            }
+            finally
+            {
+                Leave(join, host);
+            }
+        }
+
+        [Fact]
         public void HostHitsTheJoinedClientWithCrossbowAndSwordUntilTheKillLimitEndsTheMatch()
         {
             GameHost.NewHome();

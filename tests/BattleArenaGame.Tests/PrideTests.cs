@@ -120,8 +120,12 @@ namespace BattleArenaGame.Tests
                     theme.Play();
                     Assert.True(theme.IsPlaying);
                     Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                    theme.Pause();
+                    theme.Play();
+                    Assert.Equal(MediaState.Playing, MediaPlayer.State);
                     theme.Stop();
                     Assert.Equal(MediaState.Stopped, MediaPlayer.State);
+                    audio.Unload();
                     audio.Dispose();
                 }
             }

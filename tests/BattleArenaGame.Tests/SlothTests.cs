@@ -217,6 +217,12 @@ namespace BattleArenaGame.Tests
                     }
                 }
                 WaitFor(() => server.Disconnected.Count == 3, "three disconnects");
+
+                using (ClientProbe braces = new ClientProbe(server.Port, "1.0", "{carol}", "secret"))
+                {
+                    Assert.Equal(ConnectResult.Success, braces.Response().Result);
+                    WaitFor(() => server.Connected.Count == 4, "a name with braces");
+                }
             }
         }
 

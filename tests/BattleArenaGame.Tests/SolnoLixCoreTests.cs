@@ -63,6 +63,11 @@ namespace BattleArenaGame.Tests
             Assert.Equal(Direction.East, new Angle(new Tuple<float, float>(1f, 0.1f)).ToDirection());
             Assert.Equal(Direction.SouthEast, new Angle(new Tuple<float, float>(1f, 1f)).ToDirection());
             Assert.Equal(Direction.NorthWest, new Angle(new Tuple<float, float>(-1f, -1f)).ToDirection());
+
+            // Facing East, with a range that wraps around zero: just above East is inside it, West is not.
+            Assert.True(new Angle(350).IsInRange(new Angle(-22), new Angle(22)));
+            Assert.True(new Angle(370).IsInRange(new Angle(-22), new Angle(22)));
+            Assert.False(new Angle(180).IsInRange(new Angle(-22), new Angle(22)));
         }
 
         [Fact]

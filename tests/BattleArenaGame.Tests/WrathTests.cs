@@ -100,6 +100,7 @@ namespace BattleArenaGame.Tests
             GamePadState held = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.A), new GamePadDPad());
 
             state = pad.Update(held, 0.1f);
+            Assert.Equal(new[] { Buttons.A }, pad.ButtonsReleasedThisFrame);
             Assert.True(pad.IsButtonReleased(Buttons.A, true));
             Assert.False(pad.IsButtonPressed(Buttons.A, false));
             Assert.False(pad.IsConnected);
@@ -180,6 +181,14 @@ namespace BattleArenaGame.Tests
             input.HandleCharacter('y');
             input.HandleKey(Keys.Delete);
             Assert.Equal("y", input.Text);
+
+            // Backspace over a selection leaves the caret where the selection began.
+            input.Text = "abcd";
+            input.SelectionStart = 1;
+            input.SelectionLength = 2;
+            input.HandleCharacter((char)8);
+            input.HandleCharacter('x');
+            Assert.Equal("axd", input.Text);
         }
     }
 }

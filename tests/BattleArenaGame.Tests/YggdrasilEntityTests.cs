@@ -255,6 +255,12 @@ namespace BattleArenaGame.Tests
 
             Assert.Equal(new[] { new Point(1, 0) }, hits);
             Assert.Equal(new Vector2(32f, 4f), new Vector2(walker.X, walker.Y));
+
+            // Against a wall two tiles high, the entity is pushed out once.
+            layer.ForEach((column, row, node) => new Tile(0, column == 1 && row <= 1));
+            Entity tall = Box("tall", 28, 10, new Rectangle(0, 0, 8, 12));
+            CollisionTest.EntityTileMapTest(layer, 16, 16, tall, null, (node, column, row) => layer.IsOccupied(column, row), null);
+            Assert.Equal(new Vector2(32f, 10f), new Vector2(tall.X, tall.Y));
         }
 
         [Fact]

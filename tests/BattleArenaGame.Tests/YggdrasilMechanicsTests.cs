@@ -209,6 +209,10 @@ namespace BattleArenaGame.Tests
         [Fact]
         public void L10_ExperienceLevelLevelsUpAsPointsArrive()
         {
+            var fresh = new ExperienceLevel();
+            Assert.Equal(1, fresh.CurrentLevel);
+            Assert.Equal(500, fresh.TotalExperiencePointsNeeded);
+
             var level = new ExperienceLevel { CurrentLevel = 1 };
             int levelUps = 0;
             level.LeveledUp += (sender, args) => levelUps++;
