@@ -93,17 +93,17 @@ namespace Lust {
 			if(wordWrapBounds <= 0) { return text; }
 			string formatted = text.Replace("\t", "    ");
 
-			int width = 0, index = -1, width2 = 0;
+			int width = 0, index = -1, wordWidth = 0;
 			for(int i = 0; i < formatted.Length; i++) {
 				char c = formatted[i];
 				char c2 = (i < formatted.Length - 1) ? formatted[i + 1] : '\0';
 
-				CharacterDescriptor dy = CharacterSet[c];
+				CharacterDescriptor descriptor = CharacterSet[c];
 
-				if(i == 0 && dy != null) width -= dy.Offset.X;
+				if(i == 0 && descriptor != null) width -= descriptor.Offset.X;
 				if(char.IsWhiteSpace(c)) {
 					index = i;
-					width2 = 0;
+					wordWidth = 0;
 				}
 
 				if(c == '\n') {
@@ -111,12 +111,12 @@ namespace Lust {
 					index = -1;
 					continue;
 				}
-				else if(dy == null) {
+				else if(descriptor == null) {
 					continue;
 				}
 
 				if(c2 != '\0') {
-					foreach(var kp in dy.KerningPairs) {
+					foreach(var kp in descriptor.KerningPairs) {
 						if(kp.Item1 == c2) {
 							width += kp.Item2;
 							break;
@@ -124,19 +124,19 @@ namespace Lust {
 					}
 				}
 
-				int characterWidth = i >= formatted.Length - 1 || c2 == '\n' ? dy.Offset.X + dy.TextureRegion.Width : dy.Advance;
+				int characterWidth = i >= formatted.Length - 1 || c2 == '\n' ? descriptor.Offset.X + descriptor.TextureRegion.Width : descriptor.Advance;
 				int calculatedWidth = characterWidth + width;
 
 				if(i == 0 && calculatedWidth >= wordWrapBounds) { return text; }
 
 				if(wordWrapBounds != -1 && calculatedWidth > wordWrapBounds) {
-					if(width2 <= wordWrapBounds && index != -1) {
+					if(wordWidth <= wordWrapBounds && index != -1) {
 						if(flags.HasFlag(TextFormatFlags.SingleLine)) return formatted.Substring(0, i);
 						if(flags.HasFlag(TextFormatFlags.Ellipsis)) return formatted.Substring(0, Math.Max(0, i - 3)) + "...";
 
 						formatted = formatted.Remove(index, 1);
 						formatted = formatted.Insert(index, "\n");
-						width = width2;
+						width = wordWidth;
 						index = -1;
 					}
 					else {
@@ -144,7 +144,7 @@ namespace Lust {
 						if(flags.HasFlag(TextFormatFlags.Ellipsis)) return formatted.Substring(0, Math.Max(0, i - 3)) + "...";
 
 						formatted = formatted.Insert(i, "-\n");
-						width = width2 = 0;
+						width = wordWidth = 0;
 						index = i;
 					}
 
@@ -152,7 +152,7 @@ namespace Lust {
 				}
 				else {
 					width += characterWidth;
-					width2 += characterWidth;
+					wordWidth += characterWidth;
 				}
 			}
 
@@ -168,9 +168,9 @@ namespace Lust {
 				char c = text[i];
 				char c2 = i < text.Length - 1 ? text[i + 1] : '\0';
 
-				CharacterDescriptor dy = CharacterSet[c];
+				CharacterDescriptor descriptor = CharacterSet[c];
 
-				if(i == 0 && dy != null) width -= dy.Offset.X;
+				if(i == 0 && descriptor != null) width -= descriptor.Offset.X;
 				if(c == '\n') {
 					widthMax = Math.Max(width, widthMax);
 					width = 0;
@@ -180,15 +180,15 @@ namespace Lust {
 					width += CharacterSet[' '].TextureRegion.Width * 4;
 					continue;
 				}
-				else if(dy == null) {
+				else if(descriptor == null) {
 					continue;
 				}
 
 				if(i < text.Length - 1 && c2 != '\n') {
-					width += dy.Advance;
+					width += descriptor.Advance;
 
 					if(c2 != '\0') {
-						foreach(var kp in dy.KerningPairs) {
+						foreach(var kp in descriptor.KerningPairs) {
 							if(kp.Item1 == c2) {
 								width += kp.Item2;
 								break;
@@ -197,7 +197,7 @@ namespace Lust {
 					}
 				}
 				else {
-					width += dy.Offset.X + dy.TextureRegion.Width;
+					width += descriptor.Offset.X + descriptor.TextureRegion.Width;
 					widthMax = Math.Max(width, widthMax);
 				}
 			}
@@ -223,9 +223,9 @@ namespace Lust {
 					continue;
 				}
 
-				CharacterDescriptor dy = CharacterSet[c];
+				CharacterDescriptor descriptor = CharacterSet[c];
 
-				if(dy == null) { continue; }
+				if(descriptor == null) { continue; }
 
 				lineHeight = CharacterSet.LineHeight;
 			}
