@@ -36,23 +36,23 @@ namespace Yggdrasil.UI
 			if (style == null || style.BackgroundColor.A < TransparencyThreshold)
 				return;
 
-			int startX = 0, startY = 0, greatX = 0, greatY = 0;
+			int startX = 0, startY = 0, edgeWidth = 0, edgeHeight = 0;
 			if (!style.StyleTextureRegion.HasValue)
 			{
-				greatX = (style.StyleTexture.Width - 1) / 2;
-				greatY = style.StyleTexture.Height;
+				edgeWidth = (style.StyleTexture.Width - 1) / 2;
+				edgeHeight = style.StyleTexture.Height;
 			}
 			else
 			{
 				startX = style.StyleTextureRegion.Value.X;
 				startY = style.StyleTextureRegion.Value.Y;
-				greatX = (style.StyleTextureRegion.Value.Width - 1) / 2;
-				greatY = style.StyleTextureRegion.Value.Height;
+				edgeWidth = (style.StyleTextureRegion.Value.Width - 1) / 2;
+				edgeHeight = style.StyleTextureRegion.Value.Height;
 			}
 
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y, greatX, bounds.Height), new Rectangle(startX, startY, greatX, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + greatX, bounds.Y, bounds.Width - (greatX * 2), bounds.Height), new Rectangle(startX + greatX + 1, startY, 1, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - greatX, bounds.Y, greatX, bounds.Height), new Rectangle(startX + greatX + 1, startY, greatX, greatY), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y, edgeWidth, bounds.Height), new Rectangle(startX, startY, edgeWidth, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + edgeWidth, bounds.Y, bounds.Width - (edgeWidth * 2), bounds.Height), new Rectangle(startX + edgeWidth + 1, startY, 1, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - edgeWidth, bounds.Y, edgeWidth, bounds.Height), new Rectangle(startX + edgeWidth + 1, startY, edgeWidth, edgeHeight), style.BackgroundColor);
 		}
 
 		public static void DrawGrid9(Renderer renderer, Rectangle bounds, TextureStyle style)
@@ -60,31 +60,31 @@ namespace Yggdrasil.UI
 			if (style == null || style.BackgroundColor.A < TransparencyThreshold)
 				return;
 
-			int startX = 0, startY = 0, greatX = 0, greatY = 0;
+			int startX = 0, startY = 0, edgeWidth = 0, edgeHeight = 0;
 			if (!style.StyleTextureRegion.HasValue)
 			{
 				startX = 0;
 				startY = 0;
-				greatX = (style.StyleTexture.Width - 1) / 2;
-				greatY = (style.StyleTexture.Height - 1) / 2;
+				edgeWidth = (style.StyleTexture.Width - 1) / 2;
+				edgeHeight = (style.StyleTexture.Height - 1) / 2;
 			}
 			else
 			{
 				startX = style.StyleTextureRegion.Value.X;
 				startY = style.StyleTextureRegion.Value.Y;
-				greatX = (style.StyleTextureRegion.Value.Width - 1) / 2;
-				greatY = (style.StyleTextureRegion.Value.Height - 1) / 2;
+				edgeWidth = (style.StyleTextureRegion.Value.Width - 1) / 2;
+				edgeHeight = (style.StyleTextureRegion.Value.Height - 1) / 2;
 			}
 
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y, greatX, greatY), new Rectangle(startX, startY, greatX, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - greatX, bounds.Y, greatX, greatY), new Rectangle(startX + greatX + 1, startY, greatX, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - greatX, bounds.Bottom - greatY, greatX, greatY), new Rectangle(startX + greatX + 1, startY + greatY + 1, greatX, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Bottom - greatY, greatX, greatY), new Rectangle(startX, startY + greatY + 1, greatX, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + greatX, bounds.Y + greatY, bounds.Width - (greatX * 2), bounds.Height - (greatY * 2)), new Rectangle(startX + greatX, startY + greatY, 1, 1), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + greatX, bounds.Y, bounds.Width - (greatX * 2), greatY), new Rectangle(startX + greatX, startY, 1, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + greatX, bounds.Bottom - greatY, bounds.Width - (greatX * 2), greatY), new Rectangle(startX + greatX, startY + greatY + 1, 1, greatY), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y + greatY, greatX, bounds.Height - (greatY * 2)), new Rectangle(startX, startY + greatY, greatX, 1), style.BackgroundColor);
-			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - greatX, bounds.Y + greatY, greatX, bounds.Height - (greatY * 2)), new Rectangle(startX + greatX + 1, startY + greatY, greatX, 1), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y, edgeWidth, edgeHeight), new Rectangle(startX, startY, edgeWidth, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - edgeWidth, bounds.Y, edgeWidth, edgeHeight), new Rectangle(startX + edgeWidth + 1, startY, edgeWidth, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - edgeWidth, bounds.Bottom - edgeHeight, edgeWidth, edgeHeight), new Rectangle(startX + edgeWidth + 1, startY + edgeHeight + 1, edgeWidth, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Bottom - edgeHeight, edgeWidth, edgeHeight), new Rectangle(startX, startY + edgeHeight + 1, edgeWidth, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + edgeWidth, bounds.Y + edgeHeight, bounds.Width - (edgeWidth * 2), bounds.Height - (edgeHeight * 2)), new Rectangle(startX + edgeWidth, startY + edgeHeight, 1, 1), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + edgeWidth, bounds.Y, bounds.Width - (edgeWidth * 2), edgeHeight), new Rectangle(startX + edgeWidth, startY, 1, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X + edgeWidth, bounds.Bottom - edgeHeight, bounds.Width - (edgeWidth * 2), edgeHeight), new Rectangle(startX + edgeWidth, startY + edgeHeight + 1, 1, edgeHeight), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.X, bounds.Y + edgeHeight, edgeWidth, bounds.Height - (edgeHeight * 2)), new Rectangle(startX, startY + edgeHeight, edgeWidth, 1), style.BackgroundColor);
+			renderer.DrawTexture(style.StyleTexture, new Rectangle(bounds.Right - edgeWidth, bounds.Y + edgeHeight, edgeWidth, bounds.Height - (edgeHeight * 2)), new Rectangle(startX + edgeWidth + 1, startY + edgeHeight, edgeWidth, 1), style.BackgroundColor);
 		}
 
 		public static StringBatch DrawText(Renderer renderer, BitmapFont font, string text, Rectangle bounds, TextureStyle style, TextureStyleDrawingMode drawMode, TextFormatFlags formatFlags, BitmapFontFormatter formatter, params IStringEffect[] effects)
@@ -95,25 +95,25 @@ namespace Yggdrasil.UI
 			if (string.IsNullOrWhiteSpace(text) || style.TextColor.A < TransparencyThreshold)
 				return null;
 
-			int greatX = 0, greatY = 0;
+			int edgeWidth = 0, edgeHeight = 0;
 			if (!style.StyleTextureRegion.HasValue)
 			{
-				greatX = (style.StyleTexture.Width - 1) / 2;
-				greatY = (style.StyleTexture.Height - 1) / 2;
+				edgeWidth = (style.StyleTexture.Width - 1) / 2;
+				edgeHeight = (style.StyleTexture.Height - 1) / 2;
 			}
 			else
 			{
-				greatX = (style.StyleTextureRegion.Value.Width - 1) / 2;
-				greatY = (style.StyleTextureRegion.Value.Height - 1) / 2;
+				edgeWidth = (style.StyleTextureRegion.Value.Width - 1) / 2;
+				edgeHeight = (style.StyleTextureRegion.Value.Height - 1) / 2;
 			}
 
 			var textBounds = Rectangle.Empty;
 			if (drawMode == TextureStyleDrawingMode.Stretch)
 				textBounds = bounds;
 			else if (drawMode == TextureStyleDrawingMode.Grid3)
-				textBounds = new Rectangle(bounds.X + greatX, bounds.Y, bounds.Width - (greatX * 2), bounds.Height);
+				textBounds = new Rectangle(bounds.X + edgeWidth, bounds.Y, bounds.Width - (edgeWidth * 2), bounds.Height);
 			else if (drawMode == TextureStyleDrawingMode.Grid9)
-				textBounds = new Rectangle(bounds.X + greatX, bounds.Y + greatY, bounds.Width - (greatX * 2), bounds.Height - (greatY * 2));
+				textBounds = new Rectangle(bounds.X + edgeWidth, bounds.Y + edgeHeight, bounds.Width - (edgeWidth * 2), bounds.Height - (edgeHeight * 2));
 
 			var batch = font.CreateBatch(text, textBounds, style.TextColor, formatFlags, false);
 			if (formatter != null)
