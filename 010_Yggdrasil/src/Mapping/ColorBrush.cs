@@ -141,12 +141,12 @@ namespace Yggdrasil.Mapping
 
 			var blendedAlpha = destination.A == 255 ? 1f : src.W + dst.W * (1f - src.W);
 
-			var stageTarget = new Vector3(
+			var blendedColor = new Vector3(
 				(src.X * src.W + dst.X * dst.W * (1f - src.W)) / blendedAlpha,
 				(src.Y * src.W + dst.Y * dst.W * (1f - src.W)) / blendedAlpha,
 				(src.Z * src.W + dst.Z * dst.W * (1f - src.W)) / blendedAlpha);
 
-			return new Color(stageTarget.X, stageTarget.Y, stageTarget.Z, blendedAlpha);
+			return new Color(blendedColor.X, blendedColor.Y, blendedColor.Z, blendedAlpha);
 		}
 
 		private void Draw(Renderer renderer, Rectangle destinationRectangle, SpriteEffects effects, Color topLeftColor, Color? bottomLeftColor = null, Color? topRightColor = null, Color? bottomRightColor = null)
