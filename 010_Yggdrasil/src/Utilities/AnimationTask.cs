@@ -89,27 +89,27 @@ namespace Yggdrasil.Utilities
             if (duration <= 0.0f)
                 Kill();
 
-            IntPtr Type = (this.fieldInfo != null) ? fieldInfo.FieldType.TypeHandle.Value : this.propertyInfo.PropertyType.TypeHandle.Value;
-            if (Type == typeof(float).TypeHandle.Value)
+            IntPtr typeHandle = (this.fieldInfo != null) ? fieldInfo.FieldType.TypeHandle.Value : this.propertyInfo.PropertyType.TypeHandle.Value;
+            if (typeHandle == typeof(float).TypeHandle.Value)
                 this.updateFunction = UpdateSingle;
-            else if (Type == typeof(double).TypeHandle.Value)
+            else if (typeHandle == typeof(double).TypeHandle.Value)
                 this.updateFunction = UpdateDouble;
-            else if (Type == typeof(int).TypeHandle.Value)
+            else if (typeHandle == typeof(int).TypeHandle.Value)
                 this.updateFunction = UpdateInteger;
-            else if (Type == typeof(Point).TypeHandle.Value)
+            else if (typeHandle == typeof(Point).TypeHandle.Value)
                 this.updateFunction = UpdatePoint;
-            else if (Type == typeof(Vector2).TypeHandle.Value)
+            else if (typeHandle == typeof(Vector2).TypeHandle.Value)
                 this.updateFunction = UpdateVector2;
-            else if (Type == typeof(Vector3).TypeHandle.Value)
+            else if (typeHandle == typeof(Vector3).TypeHandle.Value)
                 this.updateFunction = UpdateVector3;
-            else if (Type == typeof(Vector4).TypeHandle.Value)
+            else if (typeHandle == typeof(Vector4).TypeHandle.Value)
                 this.updateFunction = UpdateVector4;
-            else if (Type == typeof(Color).TypeHandle.Value)
+            else if (typeHandle == typeof(Color).TypeHandle.Value)
                 this.updateFunction = UpdateColor;
             else
                 throw new ArgumentException("The AnimationTask class only works with single, double, integer, point, vector (2, 3, or 4) or colors.", "propertyName");
 
-            if (endValue.GetType().TypeHandle.Value != Type)
+            if (endValue.GetType().TypeHandle.Value != typeHandle)
                 throw new ArgumentException("The supplied end value's type must match the property's type exactly.", "endValue");
         }
 
