@@ -84,12 +84,12 @@ namespace Yggdrasil.UI
 
 		public bool IsFinished(Control control)
 		{
-			var time = timeElapsed >= timeSpan;
+			var timeIsUp = timeElapsed >= timeSpan;
 
 			if (isField)
-				return time || (float)Convert.ChangeType(fieldInfo.GetValue(control), typeof(float)) == endValue;
+				return timeIsUp || (float)Convert.ChangeType(fieldInfo.GetValue(control), typeof(float)) == endValue;
 			else
-				return time || (float)Convert.ChangeType(propertyInfo.GetValue(control, null), typeof(float)) == endValue;
+				return timeIsUp || (float)Convert.ChangeType(propertyInfo.GetValue(control, null), typeof(float)) == endValue;
 		}
 
 		public void OnFinish(Control control)
