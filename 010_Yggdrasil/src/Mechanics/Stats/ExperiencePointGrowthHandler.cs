@@ -20,10 +20,10 @@ namespace Yggdrasil.Mechanics.Stats
 
         public static ExperiencePointGrowthHandler DefaultImplementation(Int32 experiencePerLevel)
         {
-            return new ExponentialGrowthHandler() { ExperiencePerLevel = experiencePerLevel };
+            return new LinearGrowthHandler() { ExperiencePerLevel = experiencePerLevel };
         }
 
-        private sealed class ExponentialGrowthHandler : ExperiencePointGrowthHandler
+        private sealed class LinearGrowthHandler : ExperiencePointGrowthHandler
         {
             public Int32 ExperiencePerLevel = 500;
 
