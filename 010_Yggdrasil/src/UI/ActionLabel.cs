@@ -45,8 +45,8 @@ namespace Yggdrasil.UI
         /// </summary>
         public bool TextIsOnRight
         {
-            get { return forceTextToRight; }
-            set { forceTextToRight = value; }
+            get { return textIsOnRight; }
+            set { textIsOnRight = value; }
         }
 
         #endregion
@@ -88,7 +88,7 @@ namespace Yggdrasil.UI
         private TextureBox textureBox = null;
         private Label actionLabel = null;
         private int? iconSize = null;
-        private bool forceTextToRight = false;
+        private bool textIsOnRight = false;
 
         #endregion
 
