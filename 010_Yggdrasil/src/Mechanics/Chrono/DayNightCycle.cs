@@ -149,8 +149,8 @@ namespace Yggdrasil.Mechanics.Chrono
         {
           timeElapsed -= 1; // Keeps any remainder instead of resetting to zero.
 
-          var seconds = 1.0f * SecondsToMinutesConversionRate;
-          InGameDateTime = InGameDateTime.AddMinutes(seconds);
+          var minutes = 1.0f * SecondsToMinutesConversionRate;
+          InGameDateTime = InGameDateTime.AddMinutes(minutes);
         }
       }
     }
