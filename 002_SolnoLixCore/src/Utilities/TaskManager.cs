@@ -54,21 +54,21 @@ namespace SolnoLix.Core.Utilities
         /// <param name="delta">The delta.</param>
         public void Update(float delta)
         {
-            int count = 0;
+            int index = 0;
 
-            while (count < this.tasks.Count)
+            while (index < this.tasks.Count)
             {
-                ITask task = tasks[count];
+                ITask task = tasks[index];
 
                 if (task == null || task.IsDead)
                 {
-                    tasks.RemoveAt(count);
+                    tasks.RemoveAt(index);
                     
                     continue;
                 }
 
                 task.Update(delta);
-                count++;
+                index++;
             }
         }
     }
