@@ -174,12 +174,12 @@ namespace Scribe
 			object leftSide = null;
 			ArithmeticOperator operatorType = ArithmeticOperator.None;
 			object rightSide = null;
-			int order = index;
+			int operatorIndex = index;
 			
 			if (index == 1)
 			{
 				leftSide = values[0];
-				order = index - 2;
+				operatorIndex = index - 2;
 			}
 			
 			else
@@ -187,7 +187,7 @@ namespace Scribe
 				leftSide = values[0];
 				operatorType = (ArithmeticOperator)values[1];
 				rightSide = values[2];
-				order = 1;
+				operatorIndex = 1;
 			}
 			
 			bool result = true;
@@ -226,8 +226,8 @@ namespace Scribe
 				}
 				
 				// Make sure we have one or more comparisons pending before testing them
-				order += 2;
-				if (!(order < values.Length))
+				operatorIndex += 2;
+				if (!(operatorIndex < values.Length))
 				{
 					break;
 				}
@@ -237,22 +237,22 @@ namespace Scribe
 				bool error = false;
 				while (true)
 				{
-					operatorType = (ArithmeticOperator)values[order];
+					operatorType = (ArithmeticOperator)values[operatorIndex];
 					if ((operatorType == ArithmeticOperator.LogicalAnd) || (operatorType == ArithmeticOperator.LogicalOr))
 					{
-						index = order;
+						index = operatorIndex;
 						lastOperator = operatorType;
 
-						order += 2;
-						if (order > values.Length)
+						operatorIndex += 2;
+						if (operatorIndex > values.Length)
 						{
 							error = true;
 							break;
 						}
 						
-						else if (order == values.Length)
+						else if (operatorIndex == values.Length)
 						{
-							leftSide = values[order - 1];
+							leftSide = values[operatorIndex - 1];
 							operatorType = ArithmeticOperator.None;
 							rightSide = null;
 							break;
@@ -261,9 +261,9 @@ namespace Scribe
 					
 					else
 					{
-						leftSide = values[order - 1];
-						operatorType = (ArithmeticOperator)values[order];
-						rightSide = values[order + 1];
+						leftSide = values[operatorIndex - 1];
+						operatorType = (ArithmeticOperator)values[operatorIndex];
+						rightSide = values[operatorIndex + 1];
 						break;
 					}
 				}
