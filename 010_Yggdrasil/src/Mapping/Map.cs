@@ -176,18 +176,18 @@ namespace Yggdrasil.Mapping
 
         public Tuple<Int32, Int32, Int32> IndexToColumnRowLayer(Int32 index)
         {
-            Int32 layerValue = Width * Height;
-            Int32 layerOut = index / layerValue;
-            Tuple<Int32, Int32> location = layers[layerOut].IndexToColumnRow(index % layerValue);
-            return new Tuple<Int32, Int32, Int32>(location.Item1, location.Item2, layerOut);
+            Int32 cellsPerLayer = Width * Height;
+            Int32 layer = index / cellsPerLayer;
+            Tuple<Int32, Int32> location = layers[layer].IndexToColumnRow(index % cellsPerLayer);
+            return new Tuple<Int32, Int32, Int32>(location.Item1, location.Item2, layer);
         }
 
         public void IndexToColumnRow(Int32 index, out Int32 column, out Int32 row, out Int32 layer)
         {
-            Int32 layerValue = Width * Height;
-            layer = index / layerValue;
+            Int32 cellsPerLayer = Width * Height;
+            layer = index / cellsPerLayer;
 
-            layers[layer].IndexToColumnRow(index % layerValue, out column, out row);
+            layers[layer].IndexToColumnRow(index % cellsPerLayer, out column, out row);
         }
 
         public Boolean IsInBounds(Int32 column, Int32 row)
