@@ -62,12 +62,12 @@ namespace SolnoLix.Core.Extensions
 			float normalizedStart = Angle.Normalize(start.Radians);
 
 			// Get clock-wise and counter-clock-wise angles, relative to the normalized start.
-			float normalizedCounter = normalizedStart + counterClockwiseOffset.Radians;
-			float normalizedClock = normalizedStart + clockwiseOffset.Radians;
+			float counterClockwiseEnd = normalizedStart + counterClockwiseOffset.Radians;
+			float clockwiseEnd = normalizedStart + clockwiseOffset.Radians;
 
 			// Get min/max of the clock-wise and counter-clock-wise ranges.
-			float min = System.Math.Min(normalizedClock, normalizedCounter);
-			float max = System.Math.Max(normalizedClock, normalizedCounter);
+			float min = System.Math.Min(clockwiseEnd, counterClockwiseEnd);
+			float max = System.Math.Max(clockwiseEnd, counterClockwiseEnd);
 
 			return new Angle(Angle.Normalize(random.NextFloat(min, max)));
 		}
