@@ -113,18 +113,18 @@ namespace Wrath
         /// <returns></returns>
         public bool UnbindKey(Keys key, bool removeAll = false)
         {
-            bool unbounded = false;
+            bool wasUnbound = false;
             foreach (KeyValuePair<TKey, Keybinding> pair in bindings)
             {
                 if (pair.Value.keyboardKeys.Remove(key))
                 {
-                    unbounded = true;
+                    wasUnbound = true;
 
                     if (!removeAll)
                         return true;
                 }
             }
-            return unbounded;
+            return wasUnbound;
         }
 
         #endregion
@@ -152,18 +152,18 @@ namespace Wrath
         /// <returns></returns>
         public bool UnbindGamePadButton(Buttons button, bool removeAll = false)
         {
-            bool unbounded = false;
+            bool wasUnbound = false;
             foreach (KeyValuePair<TKey, Keybinding> pair in bindings)
             {
                 if (pair.Value.gamePadButtons.Remove(button))
                 {
-                    unbounded = true;
+                    wasUnbound = true;
 
                     if (!removeAll)
                         return true;
                 }
             }
-            return unbounded;
+            return wasUnbound;
         }
 
         #endregion
@@ -191,18 +191,18 @@ namespace Wrath
         /// <returns></returns>
         public bool UnbindMouseButton(MouseButton button, bool removeAll = false)
         {
-            bool unbounded = false;
+            bool wasUnbound = false;
             foreach (KeyValuePair<TKey, Keybinding> pair in bindings)
             {
                 if (pair.Value.mouseButtons.Remove(button))
                 {
-                    unbounded = true;
+                    wasUnbound = true;
 
                     if (!removeAll)
                         return true;
                 }
             }
-            return unbounded;
+            return wasUnbound;
         }
 
         #endregion
