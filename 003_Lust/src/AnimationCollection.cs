@@ -4,9 +4,9 @@ namespace Lust
 {
 	public sealed class AnimationCollection : KeyedCollection<string, Animation>
 	{
-		protected override string GetKeyForItem(Animation items)
+		protected override string GetKeyForItem(Animation item)
 		{
-			return items.Name;
+			return item.Name;
 		}
 	}
 }
