@@ -112,10 +112,10 @@ namespace Yggdrasil.UI
             {
                 // Get the key of the item.
                 TControl item = this.Items[i];
-                var itemKeys = item.Name;
+                var itemKey = item.Name;
 
                 // Check if the item contains the key to check for.
-                if (itemKeys == key)
+                if (itemKey == key)
                     return i;
             }
 
