@@ -72,14 +72,14 @@ namespace Yggdrasil.UI
             Point relativeSize = currentRow == null ? new Point(Width - CellPadding.Horizontal * 2, RowSize) : currentRow.Size;
             KeyValuePair<ControlState, IStyle>[] relativeStyle = currentRow == null ? UIEnvironment.DefaultTheme : currentRow.Styles.ToArray();
 
-            TablePanelRow newPanel = new TablePanelRow(this, columnCount == 0 ? currentRow.ColumnCount : columnCount);
-            newPanel.Position = new Point(CellPadding.Left, relativeY + CellPadding.Top);
-            newPanel.Size = relativeSize;
-            newPanel.TextPadding = CellPadding;
-            FlatStyle.ApplyStyles(newPanel, relativeStyle);
-            Controls.Add(newPanel);
+            TablePanelRow newRow = new TablePanelRow(this, columnCount == 0 ? currentRow.ColumnCount : columnCount);
+            newRow.Position = new Point(CellPadding.Left, relativeY + CellPadding.Top);
+            newRow.Size = relativeSize;
+            newRow.TextPadding = CellPadding;
+            FlatStyle.ApplyStyles(newRow, relativeStyle);
+            Controls.Add(newRow);
 
-            currentRow = newPanel;
+            currentRow = newRow;
         }
 
         public void AddColumn(Control control)
