@@ -44,10 +44,10 @@ namespace Sloth.Packets
 		{
 			if(server != null)
 			{
-				var temp = server.ClientConnections[this.ClientKey];
-				this.Message = string.Format("{0}: {1}", temp.Username, this.Message);
+				var sender = server.ClientConnections[this.ClientKey];
+				this.Message = string.Format("{0}: {1}", sender.Username, this.Message);
 				server.Log("{0}", this.Message);
-				server.Broadcast(this, DeliveryMethod.ReliableOrdered, temp.Key);
+				server.Broadcast(this, DeliveryMethod.ReliableOrdered, sender.Key);
 			}
 			else
 				Console.WriteLine(this.Message);
