@@ -78,8 +78,8 @@ namespace Sloth.Packets
 					target.SendPacket(new PingPacket(target.Key, true));
 				else
 				{
-					var temp = server.ClientConnections[this.ClientKey];
-					server.SendPacket(new PingPacket(null, true), temp);
+					var sender = server.ClientConnections[this.ClientKey];
+					server.SendPacket(new PingPacket(null, true), sender);
 				}
 			}
 		}
