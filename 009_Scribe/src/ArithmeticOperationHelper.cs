@@ -135,13 +135,13 @@ namespace Scribe {
 
 				// This will be negative if comparable is less than rhs, 0 if they are equal,
 				// or positive if comparable is greater than rhs.
-				int result2 = comparable.CompareTo(rhs);
+				int comparison = comparable.CompareTo(rhs);
 
 				switch(op) {
-					case ArithmeticOperator.LessThan: result = result2 < 0; break;
-					case ArithmeticOperator.LessThanEqual: result = result2 <= 0; break;
-					case ArithmeticOperator.GreaterThan: result = result2 > 0; break;
-					case ArithmeticOperator.GreaterThanEqual: result = result2 >= 0; break;
+					case ArithmeticOperator.LessThan: result = comparison < 0; break;
+					case ArithmeticOperator.LessThanEqual: result = comparison <= 0; break;
+					case ArithmeticOperator.GreaterThan: result = comparison > 0; break;
+					case ArithmeticOperator.GreaterThanEqual: result = comparison >= 0; break;
 					default: throw new InvalidArithmeticOperatorException(op, debugState);
 				}
 			}
