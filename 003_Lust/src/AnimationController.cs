@@ -134,7 +134,7 @@ namespace Lust
 			currentFrameIndex = 0;
 			frameModifier = 1;
 			if (this.CurrentAnimation != null)
-				this.frameTimer.Delay = ((float)CurrentAnimation.FrameDelay);
+				this.frameTimer.Delay = CurrentAnimation.FrameDelay;
 			this.frameTimer.TimeElapsed = 0;
 		}
 		#endregion

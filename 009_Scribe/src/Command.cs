@@ -89,7 +89,6 @@ namespace Scribe {
 				// Handle the case where this is a parameter array (i.e. params object[] values.)
 				else if(IsParamsArray(param)) {
 					// Create an array to house the extra parameters.
-					object value = parameters[index];
 					Type elementType = param.ParameterType.GetElementType();
 					Array array = Array.CreateInstance(elementType, parameters.Length - index);
 					int i;
@@ -101,12 +100,12 @@ namespace Scribe {
 						array.SetValue(TypeConverter.Convert(elementType, parameters[i]), i - index);
 
 					// Add the array to resolved parameters.
-					int indexer = resolvedParameters.Add(array);
+					resolvedParameters.Add(array);
 
 					// Move the index past all values consumed by the parameter array.
 					index = i;
 				} else if(IsTypeCorrect(param, parameters[index])) {
-					int indexer = resolvedParameters.Add(TypeConverter.Convert(param.ParameterType, parameters[index]));
+					resolvedParameters.Add(TypeConverter.Convert(param.ParameterType, parameters[index]));
 
 					if(param.ParameterType.IsByRef)
 						outParams.Add(index);

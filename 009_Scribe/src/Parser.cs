@@ -25,7 +25,6 @@ namespace Scribe
         {
             LineInformation lineInformation = lines[conditionalLineIndex];
             ExpressionTreeNode treeNode = lineInformation.TreeNode;
-            Expression expression = treeNode.Expression;
             treeNode.Children = new ExpressionTreeNode[] { breakNode, breakNode };
             ExpressionTreeNode currentNode = treeNode;
             int index = (conditionalLineIndex + 1);
@@ -61,7 +60,6 @@ namespace Scribe
         {
             LineInformation lineInformation = lines[conditionalLineIndex];
             ExpressionTreeNode treeNode = lineInformation.TreeNode;
-            Expression expression = treeNode.Expression;
             treeNode.Children = new ExpressionTreeNode[] { breakNode, breakNode };
             ExpressionTreeNode currentNode = treeNode;
             int index = (conditionalLineIndex + 1);
@@ -69,7 +67,6 @@ namespace Scribe
             {
                 LineInformation newLineInformation = lines[index];
                 ExpressionTreeNode newTreeNode = newLineInformation.TreeNode;
-                Expression newExpression = newTreeNode.Expression;
                 if (newLineInformation.ScopeId <= lineInformation.ScopeId)
                 {
                     currentNode.Children = new ExpressionTreeNode[] { treeNode };
@@ -91,7 +88,6 @@ namespace Scribe
         {
             LineInformation lineInformation = lines[definitionLineIndex];
             ExpressionTreeNode treeNode = lineInformation.TreeNode;
-            Expression expression = treeNode.Expression;
             treeNode.Children = new ExpressionTreeNode[] { breakNode, breakNode };
             ExpressionTreeNode currentNode = treeNode;
             int index = (definitionLineIndex + 1);

@@ -59,8 +59,7 @@ namespace SolnoLix.Core.Pattern
 		{
 			if ((!IsDisposed) && (IsManaged) && (Value != null))
 			{
-				TData instance = Value;
-				instance.Dispose();
+				Value.Dispose();
 			}
 
 			// Release instance and mark this as disposed.

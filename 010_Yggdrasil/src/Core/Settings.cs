@@ -63,10 +63,7 @@ namespace Yggdrasil.Core
 		{
 			writer.Write("YSF");
 
-			var versionObj = new Version(1, 0);
-			var version = versionObj.ToString();
-
-			writer.Write(version);
+			writer.Write(new Version(1, 0).ToString());
 			NamedObjectCollection.Serialize(writer, values);
 		}
 

@@ -159,11 +159,8 @@ namespace Yggdrasil.UI
 
         private void HorizontalRefresh()
         {
-            int width = Width;
-            int height = Height;
-
-            float controlWidth = ( width - ControlSpacing.Horizontal * Controls.Count ) / Controls.Count;
-            float controlHeight = height - ControlSpacing.Vertical;
+            float controlWidth = ( Width - ControlSpacing.Horizontal * Controls.Count ) / Controls.Count;
+            float controlHeight = Height - ControlSpacing.Vertical;
             float x = 0;
             float y = ControlSpacing.Top;
 

@@ -63,8 +63,7 @@ namespace Yggdrasil.UI
     /// <returns>A string batch containing the drawing information.</returns>
     public StringBatch DrawText(Renderer renderer, Control target, string overrideText = null)
     {
-      var trimmedBounds = target.GlobalBounds;
-      return TextureStyleRenderer.DrawText(renderer, target.Font ?? (target.Parent != null ? target.Parent.Font : null), overrideText ?? target.Text, trimmedBounds, this, StyleDrawingMode, target.TextFormatFlags, null, target.TextEffects.ToArray());
+      return TextureStyleRenderer.DrawText(renderer, target.Font ?? (target.Parent != null ? target.Parent.Font : null), overrideText ?? target.Text, target.GlobalBounds, this, StyleDrawingMode, target.TextFormatFlags, null, target.TextEffects.ToArray());
     }
 
     /// <summary>

@@ -128,7 +128,7 @@ namespace Yggdrasil.Utilities
 
         private bool UpdateSingle(float delta)
         {
-            float newValue = (float)MathHelper.Lerp((float)this.StartValue, (float)this.EndValue, this.timeElapsed / this.Duration);
+            float newValue = MathHelper.Lerp((float)this.StartValue, (float)this.EndValue, this.timeElapsed / this.Duration);
             SetValue(newValue);
 
             return (newValue == (float)this.EndValue);
@@ -136,7 +136,7 @@ namespace Yggdrasil.Utilities
 
         private bool UpdateDouble(float delta)
         {
-            double newValue = (double)MathHelper.Lerp((double)this.StartValue, (double)this.EndValue, this.timeElapsed / this.Duration);
+            double newValue = MathHelper.Lerp((double)this.StartValue, (double)this.EndValue, this.timeElapsed / this.Duration);
             SetValue(newValue);
 
             return (newValue == (double)this.EndValue);

@@ -111,7 +111,7 @@ namespace Yggdrasil.Utilities
         /// <param name="delta">The time that has elapsed since the last update.</param>
         public override void OnStep(Single delta)
         {
-            timeElapsed = (Single)Math.Min(timeSpan, timeElapsed + delta);
+            timeElapsed = Math.Min(timeSpan, timeElapsed + delta);
 
             if (fieldInfo != null)
             {

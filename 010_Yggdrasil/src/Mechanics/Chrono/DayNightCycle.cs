@@ -109,7 +109,7 @@ namespace Yggdrasil.Mechanics.Chrono
       (
         0,
         Palette.Length,
-        (float)new GameTimeSpan(0, dateTime.Hour, dateTime.Minute).TotalHours / (float)hoursPerDay
+        new GameTimeSpan(0, dateTime.Hour, dateTime.Minute).TotalHours / hoursPerDay
       );
     }
 
@@ -133,7 +133,7 @@ namespace Yggdrasil.Mechanics.Chrono
       float fh = (DayNightCycle.HoursPerDay / Palette.Length) * from;
       float th = (DayNightCycle.HoursPerDay / Palette.Length) * to;
 
-      return Color.Lerp(fc, tc, (float)(new GameTimeSpan(0, dateTime.Value.Hour, dateTime.Value.Minute).TotalHours - fh) / (DayNightCycle.HoursPerDay / Palette.Length));
+      return Color.Lerp(fc, tc, (new GameTimeSpan(0, dateTime.Value.Hour, dateTime.Value.Minute).TotalHours - fh) / (DayNightCycle.HoursPerDay / Palette.Length));
     }
 
     /// <summary>

@@ -24,9 +24,8 @@ namespace Yggdrasil.Utilities.Profiling
                 var maximum = float.MinValue;
                 var average = 0F;
 
-                foreach (var profileEntry_ in profileEntryCollection)
+                foreach (var profileEntry in profileEntryCollection)
                 {
-                    var profileEntry = profileEntry_;
                     var timeSpan = (float)profileEntry.TimeSpan.TotalSeconds;
 
                     minimum = System.Math.Min(minimum, timeSpan);
@@ -44,10 +43,8 @@ namespace Yggdrasil.Utilities.Profiling
                                                   new XElement("average", average));
                 var elementProfileEntries = new XElement("ProfileEntries");
 
-                foreach (var entry_ in profileEntryCollection)
+                foreach (var entry in profileEntryCollection)
                 {
-                    var entry = entry_;
-
                     elementProfileEntries.Add(new XElement("ProfileEntry",
                                                            new XElement("id", entry.Id),
                                                            new XElement("time", entry.TimeSpan.TotalSeconds)));
