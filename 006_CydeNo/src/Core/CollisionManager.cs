@@ -13,7 +13,7 @@ namespace CydeNo.Core
 
         public Func<Entity,Entity,bool> OnEntityCollision { get; set; }
         public Func<Entity,int,int,bool> OnMapCollision { get; set; }
-        public Action<Entity, Entity> OnProjectCollision { get; set; }
+        public Action<Entity, Entity> OnProjectileCollision { get; set; }
         public Action<Entity,Rectangle> OnBoundsCollision { get; set; }
         public CollisionManager(GameEngine engine)
         {
@@ -39,8 +39,8 @@ namespace CydeNo.Core
             
             if(!collision.IsEmpty) // There was a collision.
             {
-                if (OnProjectCollision != null)
-                    OnProjectCollision(projectile, entity);
+                if (OnProjectileCollision != null)
+                    OnProjectileCollision(projectile, entity);
             }
         }
 
@@ -94,32 +94,32 @@ namespace CydeNo.Core
 
             if (!map.Tiles.Bounds.IsEmpty) // bounds
             {
-                var froBounds = new Rectangle(map.Tiles.Bounds.X * 32,
+                var mapBounds = new Rectangle(map.Tiles.Bounds.X * 32,
                     map.Tiles.Bounds.Y * 32, map.Tiles.Bounds.Width * 32,
                     map.Tiles.Bounds.Height * 32);
 
-                if (OnBoundsCollision != null && !froBounds.Contains(collisionComponent.TranslatedCollisionBox))
+                if (OnBoundsCollision != null && !mapBounds.Contains(collisionComponent.TranslatedCollisionBox))
                 {
-                    OnBoundsCollision(entity, froBounds);
+                    OnBoundsCollision(entity, mapBounds);
                 }
                 
-                if (entityBox.Left < froBounds.Left)
+                if (entityBox.Left < mapBounds.Left)
                 {
-                    entity.X = froBounds.Left - collisionComponent.CollisionBox.X;
+                    entity.X = mapBounds.Left - collisionComponent.CollisionBox.X;
                 }
-                else if (entityBox.Right >= froBounds.Right)
+                else if (entityBox.Right >= mapBounds.Right)
                 {
-                    entity.X = (froBounds.Right - collisionComponent.CollisionBox.Width -
+                    entity.X = (mapBounds.Right - collisionComponent.CollisionBox.Width -
                         collisionComponent.CollisionBox.X);
                 }
 
-                if (entityBox.Top < froBounds.Top)
+                if (entityBox.Top < mapBounds.Top)
                 {
-                    entity.Y = froBounds.Top - collisionComponent.CollisionBox.Y;
+                    entity.Y = mapBounds.Top - collisionComponent.CollisionBox.Y;
                 }
-                else if (entityBox.Bottom >= froBounds.Bottom)
+                else if (entityBox.Bottom >= mapBounds.Bottom)
                 {
-                    entity.Y = (froBounds.Bottom - collisionComponent.CollisionBox.Height -
+                    entity.Y = (mapBounds.Bottom - collisionComponent.CollisionBox.Height -
                         collisionComponent.CollisionBox.Y);
                 }
             }
@@ -146,17 +146,17 @@ namespace CydeNo.Core
                     if(x >= map.CollisionLayer.Width)
                         break;
                     
-                    var tileCol = map.CollisionLayer[x,y] as MapNode;
+                    var collisionNode = map.CollisionLayer[x,y] as MapNode;
 
-                    if(tileCol == null)
+                    if(collisionNode == null)
                         continue;
 
                     if(entity.HasComponent<Components.ProjectileComponent>() &&
-                        tileCol.Passability.HasFlag(Passability.Projectiles))
+                        collisionNode.Passability.HasFlag(Passability.Projectiles))
                         continue; // Ignore.
 
                     if(entity.HasComponent<Yggdrasil.Components.FourWayInputComponent>() &&
-                        tileCol.Passability.HasFlag(Passability.Walking))
+                        collisionNode.Passability.HasFlag(Passability.Walking))
                         continue;
 
                     var tileBox = new Rectangle(x * 32, y * 32, 32, 32);

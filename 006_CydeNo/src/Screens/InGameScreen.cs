@@ -166,7 +166,7 @@ namespace CydeNo.Screens
                     colider.NeedsToBeDeleted = true;
                 }
             };
-            collisionManager.OnProjectCollision = (projectile, collidedWith) =>
+            collisionManager.OnProjectileCollision = (projectile, collidedWith) =>
             {
                 var projectComponent = projectile.Components.GetComponent<ProjectileComponent>();
                 if (projectComponent != null)

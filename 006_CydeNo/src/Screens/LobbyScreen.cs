@@ -140,7 +140,7 @@ namespace CydeNo.Screens
 					collider.NeedsToBeDeleted = true;
 				}
 			};
-			collisionManager.OnProjectCollision = (projectile, collidedWith) =>
+			collisionManager.OnProjectileCollision = (projectile, collidedWith) =>
 			{
 				ProjectileComponent projectileComponent = projectile.Components.GetComponent<ProjectileComponent>();
 				if (projectileComponent != null && !projectileComponent.IsDead && projectileComponent.Shooter.Id != collidedWith.Id)
