@@ -157,28 +157,28 @@ namespace CydeNo.Screens
                 
                 return true;
             };
-            collisionManager.OnBoundsCollision = (colider, bounds) =>
+            collisionManager.OnBoundsCollision = (collider, bounds) =>
             {
-                var projectile = colider.GetComponent<ProjectileComponent>();
+                var projectile = collider.GetComponent<ProjectileComponent>();
                 if (projectile != null)
                 {
                     projectile.IsDead = true;
-                    colider.NeedsToBeDeleted = true;
+                    collider.NeedsToBeDeleted = true;
                 }
             };
             collisionManager.OnProjectileCollision = (projectile, collidedWith) =>
             {
-                var projectComponent = projectile.Components.GetComponent<ProjectileComponent>();
-                if (projectComponent != null)
+                var projectileComponent = projectile.Components.GetComponent<ProjectileComponent>();
+                if (projectileComponent != null)
                 {
-                    if (!projectComponent.IsDead)
+                    if (!projectileComponent.IsDead)
                     {
-                        if (projectComponent.Shooter.Id != collidedWith.Id)
+                        if (projectileComponent.Shooter.Id != collidedWith.Id)
                         {
-                            projectComponent.IsDead = true;
+                            projectileComponent.IsDead = true;
                             projectile.NeedsToBeDeleted = true;
 
-                            if (Engine.CurrentLobby.AreTeamMembers(projectComponent.Shooter.Id, collidedWith.Id))
+                            if (Engine.CurrentLobby.AreTeamMembers(projectileComponent.Shooter.Id, collidedWith.Id))
                             {
                                 var setting = Engine.CurrentLobby.GameType.GetSettingByKey("friendlyfire");
                                 if (setting != null)
@@ -190,12 +190,12 @@ namespace CydeNo.Screens
                                 }
                             }
 
-                            var statsComponent1 = projectComponent.Shooter.GetComponent<StatsComponent>();
+                            var statsComponent1 = projectileComponent.Shooter.GetComponent<StatsComponent>();
                             var statsComponent2 = collidedWith.GetComponent<StatsComponent>();
                             Engine.CurrentLobby.DealDamage(
-                                projectComponent.Shooter.Id,
+                                projectileComponent.Shooter.Id,
                                 collidedWith.Id,
-                                projectComponent.Damage);
+                                projectileComponent.Damage);
                         }
                     }
                 }
