@@ -72,7 +72,7 @@ namespace CydeNo.Content
 			for (int i = 0; i < entityCount; i++)
 			{
 				string entityId = reader.ReadString();
-				string contentFileFlag = reader.ReadString();
+				string contentFileName = reader.ReadString();
 				Vector3 position = reader.ReadVector3();
 				Vector3 rotation = reader.ReadVector3();
 				Vector3 scaling = reader.ReadVector3();
@@ -85,7 +85,7 @@ namespace CydeNo.Content
 				}
 
 				Entity nextEntity = null;
-				if (string.IsNullOrWhiteSpace(contentFileFlag))
+				if (string.IsNullOrWhiteSpace(contentFileName))
 				{
 					string type = string.Empty;
 					if (!properties.TryGetValue("Type", out type))
@@ -131,7 +131,7 @@ namespace CydeNo.Content
 				}
 				else
 				{
-					nextEntity = reader.ContentManager.Load<Entity>(contentFileFlag.EnsurePrefixed("Data/"));
+					nextEntity = reader.ContentManager.Load<Entity>(contentFileName.EnsurePrefixed("Data/"));
 				}
 				nextEntity.Position = position + new Vector3(existingInstance.TileWidth / 2, existingInstance.TileHeight / 2, 0);
 				nextEntity.Rotation = rotation;
