@@ -32,9 +32,9 @@ namespace CydeNo.Packets
             {
                 case GameEvent.PlayerDied:
                     {
-                        var victims = (string[])EventValue;
-                        writer.Write(victims[0]);
-                        writer.Write(victims[1]);
+                        var killerAndDeceasedIds = (string[])EventValue;
+                        writer.Write(killerAndDeceasedIds[0]);
+                        writer.Write(killerAndDeceasedIds[1]);
                     }
                     break;
                 case GameEvent.GameEnded:
@@ -69,8 +69,8 @@ namespace CydeNo.Packets
             {
                 case GameEvent.PlayerDied:
                     {
-                        var victims = (string[])EventValue;
-                        engine.CurrentLobby.OnPlayerDeath(victims[1], victims[0]);
+                        var killerAndDeceasedIds = (string[])EventValue;
+                        engine.CurrentLobby.OnPlayerDeath(killerAndDeceasedIds[1], killerAndDeceasedIds[0]);
                     }
                     break;
                 case GameEvent.GameEnded:
