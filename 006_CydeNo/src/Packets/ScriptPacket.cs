@@ -51,9 +51,9 @@ namespace CydeNo.Packets
     /// <param name="data">The packet's custom data.</param>
     public override void Process(Server server, Client target, object data)
     {
-      var cont = data as GameEngine;
+      var gameEngine = data as GameEngine;
 
-      cont.ScriptVM.RunChunk(this.ScriptText);
+      gameEngine.ScriptVM.RunChunk(this.ScriptText);
     }
 
     protected override void Log(XElement parent)
