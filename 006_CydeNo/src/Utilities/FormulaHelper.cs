@@ -55,15 +55,15 @@ namespace CydeNo.Utilities
             StatsComponent targetStatsComponent = target.GetComponent<StatsComponent>();
             EquipmentComponent targetEquipmentComponent = target.GetComponent<EquipmentComponent>();
 
-            int targetEquimpmentDefense = 0;
+            int targetEquipmentDefense = 0;
             if (targetEquipmentComponent != null)
-                targetEquimpmentDefense = targetEquipmentComponent.FinalDefense;
+                targetEquipmentDefense = targetEquipmentComponent.FinalDefense;
 
 
             int damageBeforeResistance = CalculateDamage(weaponDamage, attackerStatsComponent.Strength + attackerEquipmentStrength);
-            int damage = (int)(damageBeforeResistance * CalculateDamageResistance(targetEquimpmentDefense, Math.Max(1, attackerStatsComponent.ExperienceLevel))); // The max is also required to prevent divisions by zero.
+            int resistedDamage = (int)(damageBeforeResistance * CalculateDamageResistance(targetEquipmentDefense, Math.Max(1, attackerStatsComponent.ExperienceLevel))); // The max is also required to prevent divisions by zero.
 
-            return damageBeforeResistance - damage;
+            return damageBeforeResistance - resistedDamage;
         }
 
         public static int CalculateDamage(int weaponDamage, int stat)
@@ -122,11 +122,11 @@ namespace CydeNo.Utilities
         {
             EquipmentComponent equipmentComponent = entity.GetComponent<EquipmentComponent>();
 
-            int newValue = 0;
+            int defense = 0;
             if (equipmentComponent != null)
-                newValue = equipmentComponent.FinalDefense; 
+                defense = equipmentComponent.FinalDefense; 
 
-            return newValue;
+            return defense;
         }
 
         public static int CalculateStatTotal(CharacterStat stat, int baseValue, ItemModificationSlot[] slots, ItemModification[] modifications)
