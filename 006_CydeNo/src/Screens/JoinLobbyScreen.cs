@@ -205,7 +205,7 @@ namespace CydeNo.Screens
 
          int Margin = 3;
          int Width = Panel.Width - 2 * Margin;
-         int lineHeightPlus2 = titleFont.CharacterSet.LineHeight;
+         int controlHeight = titleFont.CharacterSet.LineHeight;
 
          itemsPanel = new Panel();
          itemsPanel.Size = new Point(Width, Engine.InnerSafeArea.Height);
@@ -251,7 +251,7 @@ namespace CydeNo.Screens
          usernameTextBox.Hint = "Username";
          usernameTextBox.Text = Engine.Profile.Name;
          usernameTextBox.Position = new Point(Margin, usernameLabel.Position.Y + normalFont.CharacterSet.Base);
-         usernameTextBox.Size = new Point(Width, lineHeightPlus2);
+         usernameTextBox.Size = new Point(Width, controlHeight);
          usernameTextBox.TextFormatFlags = textFormatFlags;
          usernameTextBox.Tag = 1;
          usernameTextBox.MouseEntered = (control, x, y) => { selectedControlIndex = (int)control.Tag; };
@@ -262,7 +262,7 @@ namespace CydeNo.Screens
          hostLabel = new Label();
          hostLabel.Font = normalFont;
          hostLabel.Text = "Host";
-         hostLabel.Position = new Point(Margin, usernameTextBox.Y + usernameTextBox.Height + lineHeightPlus2/2);
+         hostLabel.Position = new Point(Margin, usernameTextBox.Y + usernameTextBox.Height + controlHeight/2);
          hostLabel.Size = new Point(Width, normalFont.CharacterSet.LineHeight);
          hostLabel.TextFormatFlags = textFormatFlags;
          FlatStyle.ApplyStyles(hostLabel, flatStyles);
@@ -273,7 +273,7 @@ namespace CydeNo.Screens
          hostTextBox.Hint = "Host";
          hostTextBox.Text = Properties.Settings.Default.JoinHost;
          hostTextBox.Position = new Point(Margin, hostLabel.Y + hostLabel.Height + Margin);
-         hostTextBox.Size = new Point(Width, lineHeightPlus2);
+         hostTextBox.Size = new Point(Width, controlHeight);
          hostTextBox.TextFormatFlags = textFormatFlags;
          hostTextBox.Tag = 3;
          hostTextBox.MouseEntered = (control, x, y) => { selectedControlIndex = (int)control.Tag; };
@@ -284,7 +284,7 @@ namespace CydeNo.Screens
          portLabel = new Label();
          portLabel.Font = normalFont;
          portLabel.Text = "Port";
-         portLabel.Position = new Point(Margin, hostTextBox.Y + hostTextBox.Height + lineHeightPlus2/2);
+         portLabel.Position = new Point(Margin, hostTextBox.Y + hostTextBox.Height + controlHeight/2);
          portLabel.Size = new Point(Width, normalFont.CharacterSet.LineHeight);
          portLabel.TextFormatFlags = textFormatFlags;
          FlatStyle.ApplyStyles(portLabel, flatStyles);
@@ -295,7 +295,7 @@ namespace CydeNo.Screens
          portTextBox.Hint = "Port";
          portTextBox.Text = Properties.Settings.Default.JoinPort;
          portTextBox.Position = new Point(Margin, portLabel.Y + portLabel.Height);
-         portTextBox.Size = new Point(Width, lineHeightPlus2);
+         portTextBox.Size = new Point(Width, controlHeight);
          portTextBox.TextFormatFlags = textFormatFlags;
          portTextBox.Tag = 5;
          portTextBox.MouseEntered = (control, x, y) => { selectedControlIndex = (int)control.Tag; };
@@ -306,7 +306,7 @@ namespace CydeNo.Screens
          serverPasswordLabel = new Label();
          serverPasswordLabel.Font = normalFont;
          serverPasswordLabel.Text = "Server Password";
-         serverPasswordLabel.Position = new Point(Margin, portTextBox.Y + portTextBox.Height + lineHeightPlus2 / 2);
+         serverPasswordLabel.Position = new Point(Margin, portTextBox.Y + portTextBox.Height + controlHeight / 2);
          serverPasswordLabel.Size = new Point(Width, normalFont.CharacterSet.LineHeight);
          serverPasswordLabel.TextFormatFlags = textFormatFlags;
          FlatStyle.ApplyStyles(serverPasswordLabel, flatStyles);
@@ -317,7 +317,7 @@ namespace CydeNo.Screens
          serverPasswordTextBox.Hint = "Server Password";
          serverPasswordTextBox.PasswordCharacter = '*';
          serverPasswordTextBox.Position = new Point(Margin, serverPasswordLabel.Y + serverPasswordLabel.Height);
-         serverPasswordTextBox.Size = new Point(Width, lineHeightPlus2);
+         serverPasswordTextBox.Size = new Point(Width, controlHeight);
          serverPasswordTextBox.TextFormatFlags = textFormatFlags;
          serverPasswordTextBox.Tag = 7;
          serverPasswordTextBox.MouseEntered = (control, x, y) => { selectedControlIndex = (int)control.Tag; };
@@ -328,7 +328,7 @@ namespace CydeNo.Screens
          acceptButton = new Button();
          acceptButton.Font = titleFont;
          acceptButton.Text = "Join Party";
-         acceptButton.Size = new Point(Width, lineHeightPlus2);
+         acceptButton.Size = new Point(Width, controlHeight);
          acceptButton.TextFormatFlags = textFormatFlags;
          acceptButton.Clicked = OnAcceptClicked;
          acceptButton.Tag = 8;
@@ -342,7 +342,7 @@ namespace CydeNo.Screens
          cancelButton.Font = titleFont;
          cancelButton.Text = "Back";
          cancelButton.Position = new Point(Margin, acceptButton.Y + acceptButton.Height + Margin);
-         cancelButton.Size = new Point(Width, lineHeightPlus2);
+         cancelButton.Size = new Point(Width, controlHeight);
          cancelButton.TextFormatFlags = textFormatFlags;
          cancelButton.Clicked = OnCancelClicked;
          cancelButton.Tag = 9;
@@ -356,7 +356,7 @@ namespace CydeNo.Screens
 
          MappedActionLabel<InputDeviceGroup> cancelActionLabel = null, selectActionLabel = null;
 
-         var padTextures = Content.Load<TextureAtlas>(@"Data/pc_keys");
+         var keyTextures = Content.Load<TextureAtlas>(@"Data/pc_keys");
          var buttonTextures = Content.Load<TextureAtlas>(@"Data/xbox_buttons");
 
          Panel.Controls.Add(cancelActionLabel = new MappedActionLabel<InputDeviceGroup>()
@@ -368,7 +368,7 @@ namespace CydeNo.Screens
             IconSize = 32
          });
 
-         CydeNo.Utilities.Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", padTextures, "B", buttonTextures);
+         CydeNo.Utilities.Helper.SetActionMaps(Engine, cancelActionLabel, "Esc", keyTextures, "B", buttonTextures);
          cancelActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
          cancelActionLabel.Refresh();
          cancelActionLabel.RightAlign().BottomAlign();
@@ -382,7 +382,7 @@ namespace CydeNo.Screens
             IconSize = 32
          });
 
-         CydeNo.Utilities.Helper.SetActionMaps(Engine, selectActionLabel, "Enter", padTextures, "A", buttonTextures);
+         CydeNo.Utilities.Helper.SetActionMaps(Engine, selectActionLabel, "Enter", keyTextures, "A", buttonTextures);
          selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
          selectActionLabel.Refresh();
          selectActionLabel.BottomAlign().PlaceLeftOf(cancelActionLabel, 10);
