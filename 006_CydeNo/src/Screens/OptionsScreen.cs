@@ -253,16 +253,16 @@ namespace CydeNo.Screens
             this.selectableControls = new Control[] { this.enableMusicScroller, this.musicLevelScroller, this.enableSoundEffectsScroller, this.soundEffectsLevelScroller, this.acceptLabel, this.backLabel };
             #region Keybindings Labels
             var keyButtonIcons = this.Content.Load<TextureAtlas>("Data/pc_keys");
-            var sonyButtonIcons = this.Content.Load<TextureAtlas>("Data/xbox_buttons");
+            var xboxButtonIcons = this.Content.Load<TextureAtlas>("Data/xbox_buttons");
 
             this.Panel.Controls.Add(this.cancelActionLabel = new MappedActionLabel<InputDeviceGroup>() { Name = "cancelActionLabel", Text = "Cancel", Font = this.Content.Load<BitmapFont>("Fonts/PortLligatSlab"), TextIsOnRight = true, IconSize = 32 });
-            CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.cancelActionLabel, "Esc", keyButtonIcons, "B", sonyButtonIcons);
+            CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.cancelActionLabel, "Esc", keyButtonIcons, "B", xboxButtonIcons);
             this.cancelActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             this.cancelActionLabel.Refresh();
             this.cancelActionLabel.RightAlign().BottomAlign();
 
             this.Panel.Controls.Add(this.selectActionLabel = new MappedActionLabel<InputDeviceGroup>() { Name = "selectActionLabel", Text = "Select", Font = this.Content.Load<BitmapFont>("Fonts/PortLligatSlab"), TextIsOnRight = true, IconSize = 32 });
-            CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.selectActionLabel, "Enter", keyButtonIcons, "A", sonyButtonIcons);
+            CydeNo.Utilities.Helper.SetActionMaps(this.Engine, this.selectActionLabel, "Enter", keyButtonIcons, "A", xboxButtonIcons);
             this.selectActionLabel.CurrentMapping = InputDeviceGroup.KeyboardAndMouse;
             this.selectActionLabel.Refresh();
             this.selectActionLabel.BottomAlign().PlaceLeftOf(this.cancelActionLabel, 10);
