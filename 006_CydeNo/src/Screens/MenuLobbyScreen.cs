@@ -101,8 +101,7 @@ namespace CydeNo.Screens
 				(this.Engine.CurrentLobby as LocalLobby).NetServer.Broadcast(new LobbyInfoPacket(this.Engine.CurrentLobby), DeliveryMethod.ReliableOrdered);
 			}
 		}
-		private void SettingChanged(object boxedSettingValue) {
-			SettingValue settingValue = boxedSettingValue as SettingValue;
+		private void SettingChanged(SettingValue settingValue) {
 			if(settingValue != null) {
 				if(settingValue.Value is Team) {
 					this.Engine.CurrentLobby.ChangePlayerTeam((Team)settingValue.Value);
