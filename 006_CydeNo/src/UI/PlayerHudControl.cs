@@ -33,7 +33,7 @@ namespace CydeNo.UI
 			InternalControls.Add(toolBox = new TextureBox());
 			toolBox.Parent = this;
 
-			FlatStyle teamRedStyle = new FlatStyle()
+			FlatStyle boxStyle = new FlatStyle()
 			{
 				BorderSize = 1,
 				BorderColor = Color.FromNonPremultiplied(32, 32, 32, 255),
@@ -41,9 +41,9 @@ namespace CydeNo.UI
 				TextColor = Color.White
 			};
 
-			FlatStyle.ApplyStyles(healthBar, teamRedStyle);
-			FlatStyle.ApplyStyles(weaponBox, teamRedStyle);
-			FlatStyle.ApplyStyles(toolBox, teamRedStyle);
+			FlatStyle.ApplyStyles(healthBar, boxStyle);
+			FlatStyle.ApplyStyles(weaponBox, boxStyle);
+			FlatStyle.ApplyStyles(toolBox, boxStyle);
 		}
 
 		protected override void OnParentChanged()
