@@ -67,12 +67,12 @@ namespace CydeNo.Screens
             int index = 0;
             int width = (this.tabsContainer.Width - 64) / this.PageCount;
             int lastX = 0;
-            foreach (var kvp in this.pages)
+            foreach (var page in this.pages)
             {
                 Button button = new Button();
                 button.Position = new Point(lastX, 3);
                 button.Size = new Point(width, this.tabsContainer.Height - 6);
-                button.Text = kvp.Item1;
+                button.Text = page.Item1;
                 button.TextFormatFlags = Lust.TextFormatFlags.HorizontalCenter | Lust.TextFormatFlags.VerticalCenter;
                 int tabIndex = index;
                 button.Clicked = (clickedControl, clickedButton, clickedX, clickedY) => { this.SelectedPage.Blur(); this.SelectedPageIndex = tabIndex; this.SelectedPage.Focus(); this.ResetPanel(); };
