@@ -582,8 +582,8 @@ namespace CydeNo.Core
 					if (current == Team.None)
 						current = current.PreviousTeam();
 
-					var teams = GetTeamPlayers(current);
-					if (teams.Length == 0)
+					var teamPlayers = GetTeamPlayers(current);
+					if (teamPlayers.Length == 0)
 					{
 						ChangePlayerTeam(current);
 						break;
@@ -611,8 +611,8 @@ namespace CydeNo.Core
 					if (current == Team.None)
 						current = current.NextTeam();
 
-					var teams = GetTeamPlayers(current);
-					if (teams.Length == 0)
+					var teamPlayers = GetTeamPlayers(current);
+					if (teamPlayers.Length == 0)
 					{
 						ChangePlayerTeam(current);
 						break;
