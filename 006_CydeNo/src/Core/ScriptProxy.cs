@@ -38,24 +38,24 @@ namespace CydeNo.Core
             }
             else
             {
-                ScriptPacket packet2 = new ScriptPacket
+                ScriptPacket packet = new ScriptPacket
                 {
                     ScriptText = string.Format("Remote_SpawnProjectile {0} '{1}' '{2}' {3} {4} {5} {6} {7} {8}", new object[] { type, ownerId, id, x, y, vx, vy, range, damage })
                 };
-                ((RemoteLobby)this.engine.CurrentLobby).NetClient.SendPacket(packet2, DeliveryMethod.Sequenced);
+                ((RemoteLobby)this.engine.CurrentLobby).NetClient.SendPacket(packet, DeliveryMethod.Sequenced);
             }
         }
 
         [ScriptCommand("Remote_SpawnProjectile")]
         public void Remote_SpawnProjectile(int type, string ownerId, string id, float x, float y, float vx, float vy, float range, int damage)
         {
-            LobbyClient clientById = this.engine.CurrentLobby.GetClientById(ownerId);
-            if ((clientById != null) && clientById.IsDead)
+            LobbyClient owner = this.engine.CurrentLobby.GetClientById(ownerId);
+            if ((owner != null) && owner.IsDead)
             {
                 return;
             }
-            Entity entity = this.engine.CurrentLobby.Map.Entities.Find(e => e.Id == ownerId);
-            if (entity == null)
+            Entity shooter = this.engine.CurrentLobby.Map.Entities.Find(e => e.Id == ownerId);
+            if (shooter == null)
             {
                 return;
             }
@@ -63,42 +63,42 @@ namespace CydeNo.Core
             {
                 case Direction.North:
                     {
-                        Entity entity2 = new Entity(id);
-                        entity2.Position = new Vector3(x, y, 0f);
-                        entity2.Components.Add(new ProjectileComponent(entity, new Vector2(vx, vy), range, damage));
-                        entity2.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0x10, 0, 5, 0x10)), Color.White));
-                        entity2.Components.Add(new CollisionComponent(new Rectangle(0, 0, 2, 0x10)));
-                        this.engine.CurrentLobby.Map.Entities.Add(entity2);
+                        Entity projectile = new Entity(id);
+                        projectile.Position = new Vector3(x, y, 0f);
+                        projectile.Components.Add(new ProjectileComponent(shooter, new Vector2(vx, vy), range, damage));
+                        projectile.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0x10, 0, 5, 0x10)), Color.White));
+                        projectile.Components.Add(new CollisionComponent(new Rectangle(0, 0, 2, 0x10)));
+                        this.engine.CurrentLobby.Map.Entities.Add(projectile);
                         return;
                     }
                 case Direction.South:
                     {
-                        Entity entity3 = new Entity(id);
-                        entity3.Position = new Vector3(x, y, 0f);
-                        entity3.Components.Add(new ProjectileComponent(entity, new Vector2(vx, vy), range, damage));
-                        entity3.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0x15, 0, 5, 0x10)), Color.White));
-                        entity3.Components.Add(new CollisionComponent(new Rectangle(0, 0, 2, 0x10)));
-                        this.engine.CurrentLobby.Map.Entities.Add(entity3);
+                        Entity projectile = new Entity(id);
+                        projectile.Position = new Vector3(x, y, 0f);
+                        projectile.Components.Add(new ProjectileComponent(shooter, new Vector2(vx, vy), range, damage));
+                        projectile.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0x15, 0, 5, 0x10)), Color.White));
+                        projectile.Components.Add(new CollisionComponent(new Rectangle(0, 0, 2, 0x10)));
+                        this.engine.CurrentLobby.Map.Entities.Add(projectile);
                         return;
                     }
                 case Direction.West:
                     {
-                        Entity entity4 = new Entity(id);
-                        entity4.Position = new Vector3(x, y, 0f);
-                        entity4.Components.Add(new ProjectileComponent(entity, new Vector2(vx, vy), range, damage));
-                        entity4.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0, 5, 0x10, 5)), Color.White));
-                        entity4.Components.Add(new CollisionComponent(new Rectangle(0, 0, 0x10, 2)));
-                        this.engine.CurrentLobby.Map.Entities.Add(entity4);
+                        Entity projectile = new Entity(id);
+                        projectile.Position = new Vector3(x, y, 0f);
+                        projectile.Components.Add(new ProjectileComponent(shooter, new Vector2(vx, vy), range, damage));
+                        projectile.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0, 5, 0x10, 5)), Color.White));
+                        projectile.Components.Add(new CollisionComponent(new Rectangle(0, 0, 0x10, 2)));
+                        this.engine.CurrentLobby.Map.Entities.Add(projectile);
                         return;
                     }
                 default:
                     {
-                        Entity entity5 = new Entity(id);
-                        entity5.Position = new Vector3(x, y, 0f);
-                        entity5.Components.Add(new ProjectileComponent(entity, new Vector2(vx, vy), range, damage));
-                        entity5.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0, 0, 0x10, 5)), Color.White));
-                        entity5.Components.Add(new CollisionComponent(new Rectangle(0, 0, 0x10, 2)));
-                        this.engine.CurrentLobby.Map.Entities.Add(entity5);
+                        Entity projectile = new Entity(id);
+                        projectile.Position = new Vector3(x, y, 0f);
+                        projectile.Components.Add(new ProjectileComponent(shooter, new Vector2(vx, vy), range, damage));
+                        projectile.Components.Add(new SpriteComponent(this.engine.Content.Load<Texture2D>("Textures/projectiles"), new Rectangle?(new Rectangle(0, 0, 0x10, 5)), Color.White));
+                        projectile.Components.Add(new CollisionComponent(new Rectangle(0, 0, 0x10, 2)));
+                        this.engine.CurrentLobby.Map.Entities.Add(projectile);
                         return;
                     }
             }
@@ -107,27 +107,27 @@ namespace CydeNo.Core
         [ScriptCommand("SpawnProjectileFromEntity")]
         public void SpawnProjectileFromEntity(int type, string ownerId, string id, float speed, float range, int damage)
         {
-            Entity entity = this.engine.CurrentLobby.Map.Entities.Find(e => e.Id == ownerId);
-            if (entity != null)
+            Entity owner = this.engine.CurrentLobby.Map.Entities.Find(e => e.Id == ownerId);
+            if (owner != null)
             {
-                AvatarComponent component = entity.GetComponent<AvatarComponent>();
-                Tuple<float, float> tuple = DirectionHelper.ToVector(component.Facing, 1f);
-                Vector2 vector = new Vector2(tuple.Item1, tuple.Item2);
-                if (component.Facing == Direction.East)
+                AvatarComponent avatar = owner.GetComponent<AvatarComponent>();
+                Tuple<float, float> tuple = DirectionHelper.ToVector(avatar.Facing, 1f);
+                Vector2 direction = new Vector2(tuple.Item1, tuple.Item2);
+                if (avatar.Facing == Direction.East)
                 {
-                    this.SpawnProjectile(type, ownerId, id, ((entity.X - component.Offset.X) + component.AnimationController.CurrentFrame.TextureRegion.Width) + 8f, (entity.Y - component.Offset.Y) + (component.AnimationController.CurrentFrame.TextureRegion.Height / 2) + 1f, vector.X * speed, vector.Y * speed, range, damage);
+                    this.SpawnProjectile(type, ownerId, id, ((owner.X - avatar.Offset.X) + avatar.AnimationController.CurrentFrame.TextureRegion.Width) + 8f, (owner.Y - avatar.Offset.Y) + (avatar.AnimationController.CurrentFrame.TextureRegion.Height / 2) + 1f, direction.X * speed, direction.Y * speed, range, damage);
                 }
-                else if (component.Facing == Direction.West)
+                else if (avatar.Facing == Direction.West)
                 {
-                    this.SpawnProjectile(type, ownerId, id, ((entity.X - component.Offset.X) - 8f), (entity.Y - component.Offset.Y) + (component.AnimationController.CurrentFrame.TextureRegion.Height / 2) + 1f, vector.X * speed, vector.Y * speed, range, damage);
+                    this.SpawnProjectile(type, ownerId, id, ((owner.X - avatar.Offset.X) - 8f), (owner.Y - avatar.Offset.Y) + (avatar.AnimationController.CurrentFrame.TextureRegion.Height / 2) + 1f, direction.X * speed, direction.Y * speed, range, damage);
                 }
-                else if (component.Facing == Direction.North)
+                else if (avatar.Facing == Direction.North)
                 {
-                    this.SpawnProjectile(type, ownerId, id, entity.X, ((entity.Y - component.Offset.Y) - 8f), vector.X * speed, vector.Y * speed, range, damage);
+                    this.SpawnProjectile(type, ownerId, id, owner.X, ((owner.Y - avatar.Offset.Y) - 8f), direction.X * speed, direction.Y * speed, range, damage);
                 }
                 else
                 {
-                    this.SpawnProjectile(type, ownerId, id, entity.X, entity.Y + 8f, vector.X * speed, vector.Y * speed, range, damage);
+                    this.SpawnProjectile(type, ownerId, id, owner.X, owner.Y + 8f, direction.X * speed, direction.Y * speed, range, damage);
                 }
                 if (type == 1)
                 {
@@ -151,11 +151,11 @@ namespace CydeNo.Core
             }
             else
             {
-                ScriptPacket packet2 = new ScriptPacket
+                ScriptPacket packet = new ScriptPacket
                 {
                     ScriptText = string.Format("Remote_PerformMeleeAttack '{0}'", attackerId)
                 };
-                ((RemoteLobby)this.engine.CurrentLobby).NetClient.SendPacket(packet2, DeliveryMethod.ReliableSequenced);
+                ((RemoteLobby)this.engine.CurrentLobby).NetClient.SendPacket(packet, DeliveryMethod.ReliableSequenced);
             }
             SoundEffect effect = this.engine.AudioManager.LoadSoundEffect("Sounds/sword-swing", 1f, 1f);
             effect.Play();
@@ -164,8 +164,8 @@ namespace CydeNo.Core
         [ScriptCommand("Remote_PerformMeleeAttack")]
         public void Remote_PerformMeleeAttack(string attackerId)
         {
-            LobbyClient clientById = this.engine.CurrentLobby.GetClientById(attackerId);
-            if ((clientById == null) || !clientById.IsDead)
+            LobbyClient attackingClient = this.engine.CurrentLobby.GetClientById(attackerId);
+            if ((attackingClient == null) || !attackingClient.IsDead)
             {
                 Entity attacker = this.engine.CurrentLobby.Map.Entities.Find(entity => entity.Id == attackerId);
                 if (attacker == null)
@@ -173,32 +173,32 @@ namespace CydeNo.Core
                     return;
                 }
                 AvatarComponent component = attacker.GetComponent<AvatarComponent>();
-                foreach (Entity entity2 in this.engine.CurrentLobby.Map.Entities)
+                foreach (Entity target in this.engine.CurrentLobby.Map.Entities)
                 {
-                    if ((entity2 != null) && !entity2.NeedsToBeDeleted && !(entity2.Id == attacker.Id))
+                    if ((target != null) && !target.NeedsToBeDeleted && !(target.Id == attacker.Id))
                     {
-                        AvatarComponent avatar = entity2.GetComponent<AvatarComponent>();
+                        AvatarComponent avatar = target.GetComponent<AvatarComponent>();
                         if ((avatar != null) && avatar.IsDead)
                         {
                             continue;
                         }
-                        GameTypeSetting settingByKey = this.engine.CurrentLobby.GameType.GetSettingByKey("invincible");
-                        if ((settingByKey != null) && ((bool)settingByKey.CurrentValue))
+                        GameTypeSetting invincible = this.engine.CurrentLobby.GameType.GetSettingByKey("invincible");
+                        if ((invincible != null) && ((bool)invincible.CurrentValue))
                         {
                             break;
                         }
-                        if (this.engine.CurrentLobby.AreTeamMembers(attacker.Id, entity2.Id))
+                        if (this.engine.CurrentLobby.AreTeamMembers(attacker.Id, target.Id))
                         {
-                            GameTypeSetting setting2 = this.engine.CurrentLobby.GameType.GetSettingByKey("friendlyfire");
-                            if ((setting2 != null) && !((bool)setting2.CurrentValue))
+                            GameTypeSetting friendlyFire = this.engine.CurrentLobby.GameType.GetSettingByKey("friendlyfire");
+                            if ((friendlyFire != null) && !((bool)friendlyFire.CurrentValue))
                             {
                                 continue;
                             }
                         }
-                        Vector3 vector = entity2.Position - attacker.Position;
-                        if (vector.Length() <= 32f)
+                        Vector3 offset = target.Position - attacker.Position;
+                        if (offset.Length() <= 32f)
                         {
-                            this.engine.CurrentLobby.DealDamage(attacker.Id, entity2.Id, FormulaHelper.CalculateDamage(attacker, entity2));
+                            this.engine.CurrentLobby.DealDamage(attacker.Id, target.Id, FormulaHelper.CalculateDamage(attacker, target));
                             return;
                         }
                     }
