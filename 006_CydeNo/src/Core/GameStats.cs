@@ -185,10 +185,10 @@ namespace CydeNo.Core {
     public void Deserialize(BinaryReader reader) {
       int count = reader.ReadInt32();
       for (int i = 0; i < count; i++) {
-        string key1 = reader.ReadString();
-        string key2 = reader.ReadString();
+        string killerId = reader.ReadString();
+        string deceasedId = reader.ReadString();
         int value = reader.ReadInt32();
-        this.kills[Tuple.Create(key1, key2)] = value;
+        this.kills[Tuple.Create(killerId, deceasedId)] = value;
       }
 
       count = reader.ReadInt32();
@@ -215,8 +215,8 @@ namespace CydeNo.Core {
       count = reader.ReadInt32();
       for (int i = 0; i < count; i++) {
         string playerKey = reader.ReadString();
-        int count1 = reader.ReadInt32();
-        for (int j = 0; j < count1; j++) {
+        int scoreCount = reader.ReadInt32();
+        for (int j = 0; j < scoreCount; j++) {
           string key = reader.ReadString();
           int value = reader.ReadInt32();
           this.SetScore(playerKey, key, value);
