@@ -34,8 +34,6 @@ namespace CydeNo.Core
                 entAvatar.BaseTexture.Height / 4);
             var projBox = projectileCollisionComponent.TranslatedCollisionBox;
             var collision = Rectangle.Intersect(entBox, projBox);
-            int xDeflect = Math.Sign(entBox.X - projBox.X);
-            int yDeflect = Math.Sign(entBox.Y - projBox.Y);
             
             if(!collision.IsEmpty) // There was a collision.
             {

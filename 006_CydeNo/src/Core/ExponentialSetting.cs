@@ -39,13 +39,13 @@ namespace CydeNo.Core
         public bool IsPassing(GameEngine gameEngine, string playerId, GameTypeSetting container)
         {
             VirtualMachine virtualMachine = gameEngine.ScriptVM;
-            virtualMachine["WIN_CONDITION_PLAYER"] = playerId;
-            virtualMachine["WIN_CONDITION"] = container;
-            virtualMachine["WIN_CONDITION_RESULT"] = null;
-            virtualMachine["SECONDS_IN_GAME"] = gameEngine.CurrentLobby.SecondsInGame;
+            virtualMachine[Setting.PlayerVariableName] = playerId;
+            virtualMachine[Setting.ConditionVariableName] = container;
+            virtualMachine[Setting.ConditionResultVariableName] = null;
+            virtualMachine[Setting.GameTimeVariableName] = gameEngine.CurrentLobby.SecondsInGame;
             ScriptThread thread = virtualMachine.LoadChunk(Script);
             while (thread.IsRunning) ;
-            return (bool)virtualMachine["WIN_CONDITION_RESULT"];
+            return (bool)virtualMachine[Setting.ConditionResultVariableName];
         }
     }
 }

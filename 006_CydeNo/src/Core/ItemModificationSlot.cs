@@ -40,7 +40,7 @@ namespace CydeNo.Core
 
         public static ItemModificationSlot ReadFromFile(BinaryReader reader)
         {
-            ItemModificationSlot slot = new ItemModificationSlot()
+            return new ItemModificationSlot()
             {
                 Data = new Item()
                 {
@@ -48,7 +48,6 @@ namespace CydeNo.Core
                 },
                 Modification = ItemModification.ReadFromFile(reader)
             };
-            return slot;
         }
     }
 }

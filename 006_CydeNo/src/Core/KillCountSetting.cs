@@ -62,8 +62,7 @@ namespace CydeNo.Core
 
         public int GetValueIndex(object value)
         {
-            int count = (int)value;
-            return count / 5;
+            return (int)value / 5;
         }
 
         public bool IsPassing(GameEngine gameEngine, string playerId, GameTypeSetting container)

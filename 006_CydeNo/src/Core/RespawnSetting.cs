@@ -34,8 +34,7 @@ namespace CydeNo.Core
         }
         public int GetValueIndex(object value)
         {
-            int newValue = (int)value;
-            return newValue;
+            return (int)value;
         }
 
         public bool IsPassing(GameEngine gameEngine, string playerId, GameTypeSetting container)

@@ -172,7 +172,6 @@ namespace CydeNo.Core
                 {
                     return;
                 }
-                AvatarComponent component = attacker.GetComponent<AvatarComponent>();
                 foreach (Entity target in this.engine.CurrentLobby.Map.Entities)
                 {
                     if ((target != null) && !target.NeedsToBeDeleted && !(target.Id == attacker.Id))

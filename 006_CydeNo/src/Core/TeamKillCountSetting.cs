@@ -28,9 +28,7 @@ namespace CydeNo.Core
 
 		public int GetValueIndex(object value)
 		{
-			int intVal = (int)value;
-
-			return intVal / 5;
+			return (int)value / 5;
 		}
 
 		public bool IsPassing(GameEngine gameEngine, string playerId, GameTypeSetting container)

@@ -146,8 +146,7 @@ namespace CydeNo.Screens
                 var projectile = collider.GetComponent<ProjectileComponent>();
                 if (projectile != null)
                 {
-                    var hasFlag = ((MapNode)Engine.CurrentLobby.Map.CollisionLayer[column, row]).Passability.HasFlag(Passability.Projectiles);
-                    if (hasFlag == false)
+                    if (!((MapNode)Engine.CurrentLobby.Map.CollisionLayer[column, row]).Passability.HasFlag(Passability.Projectiles))
                     {
                         projectile.IsDead = true;
                         collider.NeedsToBeDeleted = true;
@@ -190,8 +189,6 @@ namespace CydeNo.Screens
                                 }
                             }
 
-                            var statsComponent1 = projectileComponent.Shooter.GetComponent<StatsComponent>();
-                            var statsComponent2 = collidedWith.GetComponent<StatsComponent>();
                             Engine.CurrentLobby.DealDamage(
                                 projectileComponent.Shooter.Id,
                                 collidedWith.Id,
@@ -399,10 +396,8 @@ namespace CydeNo.Screens
                     {
                         var equip = Engine.CurrentLobby.LocalClient.ControlledEntity.GetComponent<EquipmentComponent>();
                         var heldItem = equip[EquipmentSlot.Tool];
-                        var hasWeapon = heldItem != null;
-                        if (hasWeapon)
+                        if (heldItem != null)
                         {
-                            var stats = Engine.CurrentLobby.LocalClient.ControlledEntity.GetComponent<StatsComponent>();
                             avatar.OnAttack(true);
                             Engine.ScriptProxy.SpawnProjectileFromEntity(1, Engine.CurrentLobby.LocalClient.Id, System.Guid.NewGuid().ToString(), 768, 768, heldItem.Data.WeaponDamage); ;
                         }

@@ -464,10 +464,10 @@ namespace CydeNo.Screens
 
          Renderer.Begin(0, 0);
          float x = bounds.Right - length - 32, y = bounds.Center.Y - 16;
-         Renderer.DrawTexture(highlightTexture, new Vector2((float)(x), (float)(y)), new Rectangle(96, 96, 32, 32), Color.White);
+         Renderer.DrawTexture(highlightTexture, new Vector2(x, y), new Rectangle(96, 96, 32, 32), Color.White);
          x = bounds.Right;
          y = bounds.Center.Y - 16;
-         Renderer.DrawTexture(highlightTexture, new Vector2((float)(x), (float)(y)), new Rectangle(64, 96, 32, 32), Color.White);
+         Renderer.DrawTexture(highlightTexture, new Vector2(x, y), new Rectangle(64, 96, 32, 32), Color.White);
          Renderer.End();
 
          base.Draw();

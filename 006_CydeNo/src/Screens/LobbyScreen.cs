@@ -155,9 +155,6 @@ namespace CydeNo.Screens
 							return;
 					}
 
-					StatsComponent shooterStats = projectileComponent.Shooter.GetComponent<StatsComponent>();
-					StatsComponent targetStats = collidedWith.GetComponent<StatsComponent>();
-
 					Engine.CurrentLobby.DealDamage(projectileComponent.Shooter.Id, collidedWith.Id,
 						projectileComponent.Damage);
 				}

@@ -227,8 +227,7 @@ namespace CydeNo.Screens
         /// </param>
         public static void Alert(GameEngine engine, string message, Action callback = null, string buttonText = "OK")
         {
-            var screenManager = engine.ScreenManager;
-            screenManager.AddScreen(new PopupScreen(message, new string[] { buttonText }, 
+            engine.ScreenManager.AddScreen(new PopupScreen(message, new string[] { buttonText }, 
                 callback == null ? (Action<bool>) null : (result) => callback()));
         }
 
@@ -252,8 +251,7 @@ namespace CydeNo.Screens
         /// </param>
         public static void Prompt(GameEngine engine, string message, Action<bool> callback, string okButtonText = "OK", string cancelButtonText = "Cancel")
         {
-            var screenManager = engine.ScreenManager;
-            screenManager.AddScreen(new PopupScreen(message, new string[] { okButtonText, cancelButtonText }, callback));
+            engine.ScreenManager.AddScreen(new PopupScreen(message, new string[] { okButtonText, cancelButtonText }, callback));
         }
 
         #endregion

@@ -121,14 +121,12 @@ namespace CydeNo.Utilities
 			if (avatarComponent != null && avatarComponent.AnimationController.CurrentAnimation != null)
 			{
 				AnimationFrame frame = avatarComponent.AnimationController.CurrentFrame;
-				var result = new Rectangle(
+				return new Rectangle(
 					(int)(entity.X - frame.Offset.X),
 					(int)(entity.Y - frame.Offset.Y),
 					frame.TextureRegion.Width,
 					frame.TextureRegion.Height
 					);
-
-				return result;
 			}
 
 			return Rectangle.Empty;
@@ -158,9 +156,7 @@ namespace CydeNo.Utilities
 		public static MappedActionLabel<InputDeviceGroup>.ActionMapEntry CreateActionMap(GameEngine engine, string key, TextureAtlas textureAtlas)
 		{
 			var entry = textureAtlas[key];
-			var actionMap = new MappedActionLabel<InputDeviceGroup>.ActionMapEntry(engine.Content.Load<Texture2D>(entry.TextureAssetName.EnsurePrefixed("Textures/", false)), entry.TextureRegion);
-
-			return actionMap;
+			return new MappedActionLabel<InputDeviceGroup>.ActionMapEntry(engine.Content.Load<Texture2D>(entry.TextureAssetName.EnsurePrefixed("Textures/", false)), entry.TextureRegion);
 		}
 
 		public static void SetActionMaps(GameEngine engine, MappedActionLabel<InputDeviceGroup> actionLabel, string pcKey, TextureAtlas pcAtlas, string gamepadKey, TextureAtlas gamepadAtlas)
