@@ -45,7 +45,7 @@ namespace ContentBuilder
 			return code;
 		}
 
-		/// <summary>Effects/effects.txt: one effect name a line.</summary>
+		/// <summary>Effects/*.effects.txt: one effect name a line.</summary>
 		public static void WriteList(SourceText source, string outputDir)
 		{
 			var code = PassThroughBytecode();

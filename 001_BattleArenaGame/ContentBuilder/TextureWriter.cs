@@ -6,7 +6,7 @@ namespace ContentBuilder
 	public static class TextureWriter
 	{
 		/// <summary>
-		/// Textures/textures.txt: one line "name width height" per texture.
+		/// Textures/*.textures.txt: one line "name width height" per texture.
 		/// </summary>
 		public static void WriteList(SourceText source, string outputDir)
 		{
