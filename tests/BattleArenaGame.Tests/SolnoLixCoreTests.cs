@@ -113,6 +113,12 @@ namespace BattleArenaGame.Tests
             Assert.Equal("Ari", ((SaveData)read[0]).Name);
             Assert.Equal(42, read[1]);
 
+            // A stream names the types to build: one of the runtime's that is no plain value is not built.
+            stream = new MemoryStream();
+            new BinaryWriter(stream).WriteObject(new Exception("saved"));
+            stream.Position = 0;
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => new BinaryReader(stream).ReadObject());
+
             SaveData clone = data.Clone();
             clone.Scores.Add(8);
             Assert.NotSame(data, clone);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 using SolnoLix.Core.Storage;
@@ -17,7 +18,33 @@ namespace SolnoLix.Core.Extensions
         /// <summary>
         /// The format to use when saving arbitrary objects to the stream.
         /// </summary>
-        private static readonly BinaryFormatter formatter = new BinaryFormatter();
+        private static readonly BinaryFormatter formatter = new BinaryFormatter { Binder = new KnownTypeBinder() };
+
+        /// <summary>
+        /// Lets the formatter build only plain values, generic collections of them and the types of the program's own
+        /// assemblies, none of the runtime's other types.
+        /// </summary>
+        private sealed class KnownTypeBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, true);
+                if (!IsKnown(type))
+                    throw new SerializationException("The type " + type.FullName + " may not be read from a stream.");
+                return type;
+            }
+
+            private static bool IsKnown(Type type)
+            {
+                if (type.IsArray)
+                    return IsKnown(type.GetElementType());
+                if (type.IsGenericType && type.Namespace == "System.Collections.Generic")
+                    return type.GetGenericArguments().All(IsKnown);
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
+                    || type == typeof(TimeSpan) || type == typeof(Guid)
+                    || Path.GetDirectoryName(type.Assembly.Location) != Path.GetDirectoryName(typeof(object).Assembly.Location);
+            }
+        }
 
         /// <summary>
         /// Writes the specified <see cref="System.Drawing.Point"/>.
