@@ -136,6 +136,11 @@ namespace BattleArenaGame.Tests
             EncryptedString reused = new EncryptedString(AlgorithmType.Encrypted, "other", first.Salt);
             Assert.Equal("other", reused.Data);
             Assert.Equal(Convert.ToBase64String(first.Salt), Convert.ToBase64String(reused.Salt));
+
+            // The same text under the same salt is encrypted differently each time, and still reads back.
+            EncryptedString again = new EncryptedString(AlgorithmType.Encrypted, "same", first.Salt);
+            Assert.NotEqual(first.GetBytes("d"), again.GetBytes("d"));
+            Assert.Equal("same", again.Data);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -15,7 +16,8 @@ namespace SolnoLix.Core.Security
 		public string Key { get; private set; }
 
 		/// <summary>
-		/// Gets the initialization vector, encoded as base-64.
+		/// Gets the initialization vector that the instance was made with, encoded as base-64; <see cref="Encrypt"/> draws
+		/// a fresh one for each message.
 		/// </summary>
 		public string Vector { get; private set; }
 
@@ -38,32 +40,36 @@ namespace SolnoLix.Core.Security
 		}
 
 		/// <summary>
-		/// Encrypts the text.
+		/// Encrypts the text with a fresh initialization vector, which leads the encrypted bytes.
 		/// </summary>
 		/// <param name="text">The plain text.</param>
-		/// <returns>The encrypted bytes, encoded as base-64.</returns>
+		/// <returns>The vector and the encrypted bytes, encoded as base-64.</returns>
 		public string Encrypt(string text)
 		{
 			using (Aes aes = CreateAes())
-			using (ICryptoTransform encryptor = aes.CreateEncryptor())
 			{
-				byte[] bytes = Encoding.UTF8.GetBytes(text);
-				return Convert.ToBase64String(encryptor.TransformFinalBlock(bytes, 0, bytes.Length));
+				aes.GenerateIV();
+				using (ICryptoTransform encryptor = aes.CreateEncryptor())
+				{
+					byte[] bytes = Encoding.UTF8.GetBytes(text);
+					return Convert.ToBase64String(aes.IV.Concat(encryptor.TransformFinalBlock(bytes, 0, bytes.Length)).ToArray());
+				}
 			}
 		}
 
 		/// <summary>
 		/// Decrypts the text.
 		/// </summary>
-		/// <param name="encryptedText">The encrypted bytes, encoded as base-64.</param>
+		/// <param name="encryptedText">The vector and the encrypted bytes, encoded as base-64.</param>
 		/// <returns>The plain text.</returns>
 		public string Decrypt(string encryptedText)
 		{
 			using (Aes aes = CreateAes())
-			using (ICryptoTransform decryptor = aes.CreateDecryptor())
 			{
 				byte[] bytes = Convert.FromBase64String(encryptedText);
-				return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, 0, bytes.Length));
+				aes.IV = bytes.Take(16).ToArray();
+				using (ICryptoTransform decryptor = aes.CreateDecryptor())
+					return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, 16, bytes.Length - 16));
 			}
 		}
 
