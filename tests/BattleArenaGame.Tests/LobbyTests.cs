@@ -8,6 +8,7 @@ using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using CydeNo.Core;
 using CydeNo.Data;
+using CydeNo.Packets;
 using CydeNo.Screens;
 using CydeNo.UI;
 using Sloth;
@@ -194,6 +195,12 @@ namespace BattleArenaGame.Tests
                     Assert.Contains(lobby.Map.Entities, entity => entity.Id == hostLobby.Host.Id);
                     Assert.Contains(lobby.Map.Entities, entity => entity.Id == joiner.Id);
                 }
+
+                // Of the joiner's script packets the host runs only a remote command for the joiner's own player.
+                clientLobby.NetClient.SendPacket(new ScriptPacket { ScriptText = "@sent = true" }, DeliveryMethod.ReliableOrdered);
+                clientLobby.NetClient.SendPacket(new ScriptPacket { ScriptText = string.Format("Remote_SpawnProjectile 1 '{0}' 'bolt' {1} {2} 0 0 1 0", joiner.Id, joiner.ControlledEntity.X, joiner.ControlledEntity.Y) }, DeliveryMethod.ReliableOrdered);
+                WaitFor(() => hostLobby.Map.Entities.Any(entity => entity.Id == "bolt"), "the joiner's bolt", host, client);
+                Assert.Null(host.ScriptVM["sent"]);
             }
             finally
             {

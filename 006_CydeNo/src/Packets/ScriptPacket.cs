@@ -53,6 +53,12 @@ namespace CydeNo.Packets
     {
       var gameEngine = data as GameEngine;
 
+      // Only the remote commands that the players send each other run, and the host runs a client's only for its own player.
+      int ownerQuote = this.ScriptText.IndexOf('\'');
+      if (!this.ScriptText.StartsWith("Remote_") || this.ScriptText.Contains("\n")
+        || (server != null && !this.ScriptText.Substring(ownerQuote + 1).StartsWith(this.ClientKey + "'")))
+        return;
+
       gameEngine.ScriptVM.RunChunk(this.ScriptText);
     }
 
