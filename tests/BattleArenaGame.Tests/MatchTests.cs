@@ -244,6 +244,10 @@ namespace BattleArenaGame.Tests
                 var swordDamage = FormulaHelper.CalculateDamage(lobby.Host.ControlledEntity, client.ControlledEntity) - FormulaHelper.CalculateDefense(client.ControlledEntity);
                 Assert.Equal(12, boltDamage);  // the crossbow's weapon-damage, no armour
                 Assert.Equal(20, swordDamage); // wood_sword's 10 * (1 + strength 17 / 10)
+                var wearer = new Yggdrasil.Components.Entity("wearer");
+                wearer.Components.Add(new EquipmentComponent());
+                wearer.GetComponent<EquipmentComponent>()[EquipmentSlot.Body] = new ItemInstance { Data = new Item { ArmorDefense = 3, StatModifiers = new StatSet { Endurance = 5 } } };
+                Assert.Equal(3, FormulaHelper.CalculateDefense(wearer)); // worn armour takes its armor-defense off each hit, not the endurance it adds
                 int max = clientStats.MaxHealth;
 
                 // A bolt across the arena takes the crossbow's damage, on the host and (mirrored) on the client.

@@ -150,7 +150,7 @@ namespace CydeNo.Components
                               continue;
                          ItemInstance item = this.equipment.GetSlot(slot);
                          if(item != null)
-                              res += item.GetTotalStatModifications().Endurance;
+                              res += item.GetTotalDefense();
                     }
                     return res;
                }
