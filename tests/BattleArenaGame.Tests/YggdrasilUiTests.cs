@@ -112,6 +112,30 @@ namespace BattleArenaGame.Tests
             }
         }
 
+        [Fact]
+        public void L8_AShownNotificationIsDrawnOverThePanelsUntilItIsCleared()
+        {
+            var engine = GameHost.Keep(new TestEngine());
+            engine.RunOneFrame();
+            var notification = new Notification { Message = "Saved", Alignment = Alignment.Center, Duration = 0f };
+            var target = new RenderTarget2D(engine.GraphicsDevice, 320, 240);
+            var pixels = new Color[320 * 240];
+            System.Func<int> drawnPixels = () =>
+            {
+                engine.GraphicsDevice.SetRenderTarget(target);
+                engine.GraphicsDevice.Clear(Color.Black);
+                UIEnvironment.Draw();
+                engine.GraphicsDevice.SetRenderTarget(null);
+                target.GetData(pixels);
+                return pixels.Count(pixel => pixel != Color.Black);
+            };
+
+            UIEnvironment.ShowNotification(notification);
+            Assert.NotEqual(0, drawnPixels());
+            UIEnvironment.ClearNotification(notification);
+            Assert.Equal(0, drawnPixels());
+        }
+
         private sealed class Ground : MapNodeBase
         {
             public Ground(int brushIndex, Color color) : base(brushIndex, MapNodeFlags.None, color) { }

@@ -75,7 +75,14 @@ namespace Yggdrasil.UI
             notificationBar.Orientation = Orientation.Vertical;
             notificationBar.FillOppositeSide = false;
             FlatStyle.ApplyStyles(notificationBar, FlatStyle.ClearTheme);
-            notificationBar.IsVisible = false;
+            notificationBar.IsVisible = true;
+
+            // Create the panel that draws the notification bar over all other panels and hands it input
+            notificationPanel = new Panel();
+            notificationPanel.IsTopMost = true;
+            notificationPanel.Size = notificationBar.Size = new Point(game.ScreenWidth, game.ScreenHeight);
+            FlatStyle.ApplyStyles(notificationPanel, FlatStyle.ClearTheme);
+            notificationPanel.Controls.Add(notificationBar);
 
             UIEnvironment.game = game;
             isInitialized = true;
@@ -377,6 +384,9 @@ namespace Yggdrasil.UI
             NotificationControl notifyControl = new NotificationControl();
             notifyControl.SelectedNotification = notification;
             notifyControl.MessageLabel.Text = text;
+            notifyControl.Font = UIFont;
+            notifyControl.MessageLabel.AutoSize = true;
+            Control.FitToControls(notifyControl, notifyControl.Controls);
 
             if (notification.Duration > 0.0f)
             {
