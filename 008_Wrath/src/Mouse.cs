@@ -275,6 +275,11 @@ namespace Wrath
             else
                 movement = Point.Zero;
 
+            // ...and the wheel.
+            if (previousState.ScrollWheelValue != state.ScrollWheelValue)
+                OnMouseWheel(state.ScrollWheelValue - previousState.ScrollWheelValue);
+            scrollWheel = state.ScrollWheelValue;
+
             return state;
         }
 

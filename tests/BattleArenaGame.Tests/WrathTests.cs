@@ -90,6 +90,14 @@ namespace BattleArenaGame.Tests
             Assert.False(mouse.IsButtonReleased(MouseButton.Left, true));
             Assert.True(mouse.IsButtonReleased(MouseButton.Left, false));
             Assert.Equal(Point.Zero, mouse.Movement);
+
+            // The wheel turned a notch since the last state: one wheel event, and ScrollWheel follows the polled value.
+            listener.Events.Clear();
+            MouseState scrolled = new MouseState(state.X, state.Y, state.ScrollWheelValue + 120, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            mouse.Update(scrolled, 0.1f);
+            mouse.ProcessEvents(listener);
+            Assert.Equal(new[] { "mouse wheel" }, listener.Events);
+            Assert.Equal(state.ScrollWheelValue, mouse.ScrollWheel);
         }
 
         [Fact]
