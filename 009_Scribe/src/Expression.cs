@@ -403,17 +403,20 @@ namespace Scribe
 			{
 				keyword = line.Substring(0, firstSpaceIndex);
 			}
+
+			// The rest of the line after the keyword; empty when the keyword stands alone
+			string arguments = (keyword.Length == line.Length) ? string.Empty : line.Substring(keyword.Length + 1);
 			
 			// Alias
 			if (keyword[0] == '@')
 			{
-				return new Expression(ExpressionType.Set, keyword.Substring(1), ExpressionValue.Parse(line.Substring(keyword.Length + 1)), debugState);
+				return new Expression(ExpressionType.Set, keyword.Substring(1), ExpressionValue.Parse(arguments), debugState);
 			}
 
 			// Method call
 			else if (keyword[0] == '#')
 			{
-				return new Expression(ExpressionType.Call, keyword.Substring(1), ExpressionValue.Parse(line.Substring(keyword.Length + 1)), debugState);
+				return new Expression(ExpressionType.Call, keyword.Substring(1), ExpressionValue.Parse(arguments), debugState);
 			}
 
 			// If expression is a label
@@ -449,7 +452,7 @@ namespace Scribe
 			else if ((keyword == "if") || (keyword == "elseif"))
 			{
 				// Legal if or elseif statement, set Values and initialize keyword
-				return new Expression(ExpressionType.Conditional, keyword, ExpressionValue.Parse(line.Substring(keyword.Length + 1)), debugState);
+				return new Expression(ExpressionType.Conditional, keyword, ExpressionValue.Parse(arguments), debugState);
 			}
 
 			// If expression is the 'else' statement
@@ -461,7 +464,7 @@ namespace Scribe
 			// If expression is a loop
 			else if (keyword == "while")
 			{
-				return new Expression(ExpressionType.Loop, keyword, ExpressionValue.Parse(line.Substring(keyword.Length + 1)), debugState);
+				return new Expression(ExpressionType.Loop, keyword, ExpressionValue.Parse(arguments), debugState);
 			}
 			
 			// If expression is a yield
@@ -481,7 +484,7 @@ namespace Scribe
 			// If expression is an unconditional jump
 			else if (keyword == "goto")
 			{
-				return new Expression(ExpressionType.Jump, keyword, ExpressionValue.Parse(line.Substring(keyword.Length + 1)), debugState);
+				return new Expression(ExpressionType.Jump, keyword, ExpressionValue.Parse(arguments), debugState);
 			}
 
 			// Parameterless method call

@@ -52,6 +52,7 @@ namespace BattleArenaGame.Tests
                 "if @v > 10\n\t@r = \"big\"\nelseif @v > 3\n\t@r = \"mid\"\nelse\n\t@r = \"small\"\n" +
                 "@no = false\nif @no && @v < 10\n\t@both = true\nelse\n\t@both = false\n" +
                 "if @v > 10\n\t// nothing yet\nelse\n\t@empty = \"else\"\n" +
+                "if\n\t@bare = true\n" +
                 "function add a b\n\t@sum = @a + @b\n" +
                 "#add 4 @v\n" +
                 "@after = true");
@@ -59,6 +60,8 @@ namespace BattleArenaGame.Tests
             Assert.Equal("mid", vm.GetLiteral("r"));
             Assert.Equal(false, vm.GetLiteral("both")); // the bare @no before && counts
             Assert.Equal("else", vm.GetLiteral("empty"));
+            Assert.Equal(true, vm.GetLiteral("bare")); // an if with nothing to test holds, as an else
+            Parser.Parse("#add\n@alias\nwhile\n\tyield\ngoto"); // keywords alone on their lines parse
             Assert.Equal(9f, vm.GetLiteral("sum"));
             Assert.Null(vm.GetLiteral("a")); // arguments stay local to the call
             Assert.Equal(true, vm.GetLiteral("after"));
